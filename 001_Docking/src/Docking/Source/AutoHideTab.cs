@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Forms;
+using Telerik.WinControls.UI;
+using Telerik.WinControls;
+
+namespace Telerik.WinControls.Docking
+{
+    public class AutoHideTab {
+        private LayoutList list;
+        private Control content;
+        
+        public AutoHideTab(Control content) {
+            this.content = content;
+        }
+        
+        public AutoHideTabGroup AutoHideTabGroup {
+            get { throw new Exception("Implement logic to DockingManager and give AutoHideTabGroup by IDockable"); }
+        }
+
+        public LayoutList LayoutList {
+            get { return this.list;  }
+            set { this.list = value; }
+        }
+
+        public Control Content { 
+            get { return this.content;  }
+        }
+
+        public bool Selected { 
+            get { return this.AutoHideTabGroup.SelectedContent == this.content;  }
+        }
+
+    }
+}

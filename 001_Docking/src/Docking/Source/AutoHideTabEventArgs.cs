@@ -1,0 +1,22 @@
+using System;
+
+namespace Telerik.WinControls.Docking
+{
+    public class AutoHideTabEventArgs : EventArgs
+    {
+        private AutoHideTab tab;
+
+        public AutoHideTabEventArgs(AutoHideTab tab)
+        {
+            this.tab = tab;
+        }
+
+        public AutoHideTab Item
+        {
+            get
+            {
+                return tab;
+            }
+        }
+    }
+}

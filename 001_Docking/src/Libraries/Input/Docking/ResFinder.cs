@@ -1,0 +1,11 @@
+using System.Resources;
+
+namespace Telerik.WinControls.Docking
+{
+    internal class ResFinder
+    {
+        public ResFinder()
+        {
+        }
+    }
+}

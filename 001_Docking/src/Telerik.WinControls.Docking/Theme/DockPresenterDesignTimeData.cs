@@ -1,0 +1,44 @@
+using Telerik.WinControls.Themes.Design;
+using System.Windows.Forms;
+using Telerik.WinControls.Primitives;
+using Telerik.WinControls.Elements;
+using Telerik.WinControls.Themes;
+using Telerik.WinControls.UI;
+
+namespace Telerik.WinControls.Docking
+{
+    public class DockPresenterDesignTimeData : RadControlDesignTimeData
+    {
+        public DockPresenterDesignTimeData()
+            : base()
+        {
+        }
+
+        public DockPresenterDesignTimeData(string name)
+            : base(name)
+        {
+        }
+
+        public override ControlStyleBuilderInfoList GetThemeDesignedControls(Control previewSurface)
+        {
+            DockPresenterControl presenter = new DockPresenterControl();
+            presenter.Bounds = new System.Drawing.Rectangle(System.Drawing.Point.Empty, presenter.Size);
+            presenter.DockPresenterElement.CaptionElement.Text = "Presenter Preview";
+
+            presenter.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab1", false));
+            presenter.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab2", false));
+            presenter.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab3", false));
+
+            DockPresenterControl presenter2 = new DockPresenterControl();
+            presenter2.Bounds = new System.Drawing.Rectangle(System.Drawing.Point.Empty, presenter2.Size);
+            presenter2.DockPresenterElement.CaptionElement.Text = "Presenter Preview";
+            presenter2.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab1", false));
+            ControlStyleBuilderInfo info = new ControlStyleBuilderInfo(presenter, presenter2.RootElement);
+
+            ControlStyleBuilderInfoList list = new ControlStyleBuilderInfoList();
+            list.Add(info);
+
+            return list;
+        }
+    }
+}
