@@ -20,7 +20,7 @@ namespace Fenlatec.Web.Parser
 
             m_fileName = m_queryPathString; //start the query to get web page specified with a URL
             m_encoding = Encoding.UTF8; //this is set to indicate that the web page stream contains UTF8 encoded text
-            m_source = ReadSource.URI;
+            m_source = ReadSource.Web;
             m_baseUri = new Uri(m_fileName);
             m_addressLinkLocation = new Uri("http://www.lycos.com");
 

@@ -15,7 +15,7 @@ namespace Fenlatec.Web.Parser
 
 			m_fileName									=m_queryPathString;
 			m_encoding									=System.Text.Encoding.UTF8;
-			m_source									= ParserBasics.ReadSource.WebSite;
+			m_source									= ParserBasics.ReadSource.Web;
 			m_baseUri									= new Uri(m_fileName);
 			m_addressLinkLocation						= new Uri("http://www.altavista.com");
 

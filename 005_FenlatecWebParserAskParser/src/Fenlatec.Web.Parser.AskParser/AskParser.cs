@@ -21,7 +21,7 @@ namespace Fenlatec.Web.Parser
 			m_encoding = Encoding.UTF8;
 			
 			// set the source to read from 
-			m_source = ParserBasics.ReadSource.FROM_WEB;
+			m_source = ParserBasics.ReadSource.Web;
 			m_baseUri = new System.Uri(m_fileName);
 			m_addressLinkLocation = new System.Uri("http://www.ask.com");
 			

@@ -21,7 +21,7 @@ namespace Fenlatec.Web.Parser
 			m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern + m_pageIndex.ToString();
 			m_fileName = m_queryPathString; 
 			m_encoding = System.Text.Encoding.UTF8;
-			m_source = ReadSource.File ;
+			m_source = ReadSource.Web ;
 			m_baseUri = new Uri (m_fileName);
 			m_addressLinkLocation = new Uri ("http://www.netscape.com");
 		    base.LoadConfiguration("netscape.config");

@@ -18,7 +18,7 @@ namespace Fenlatec.Web.Parser
             
             m_fileName                  = m_queryPathString;
             m_encoding                  = System.Text.Encoding.UTF8;
-            m_source                    = ReadSource.WebSource;
+            m_source                    = ReadSource.Web;
             m_baseUri                   = new System.Uri(m_fileName);
             m_addressLinkLocation       = new System.Uri("http://www.yahoo.com");
             

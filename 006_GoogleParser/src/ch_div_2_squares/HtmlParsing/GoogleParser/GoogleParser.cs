@@ -21,7 +21,7 @@ namespace Fenlatec.Web.Parser
 
 			m_fileName = m_queryPathString;
 			m_encoding = Encoding.UTF8;
-			m_source = ReadSource.Url;
+			m_source = ReadSource.Web;
 			m_baseUri = new Uri(m_fileName);
 
 			m_addressLinkLocation = new Uri("http://www.google.com");
