@@ -127,8 +127,6 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search()
         {
-            m_totalLinksRetrieved = 0;
-
             m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern +
                                              m_totalLinksRetrieved;
             m_baseUri = new Uri(m_fileName);
