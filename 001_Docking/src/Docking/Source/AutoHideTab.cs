@@ -8,13 +8,15 @@ namespace Telerik.WinControls.Docking
     public class AutoHideTab {
         private LayoutList list;
         private Control content;
+        private AutoHideTabGroup tabGroup;
         
         public AutoHideTab(Control content) {
             this.content = content;
         }
         
         public AutoHideTabGroup AutoHideTabGroup {
-            get { throw new Exception("Implement logic to DockingManager and give AutoHideTabGroup by IDockable"); }
+            get { return this.tabGroup; }
+            internal set { this.tabGroup = value; }
         }
 
         public LayoutList LayoutList {

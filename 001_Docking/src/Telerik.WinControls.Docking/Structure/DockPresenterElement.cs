@@ -751,7 +751,7 @@ namespace Telerik.WinControls.Docking
         {
             LayoutList newList = sender as LayoutList;
 
-            if (this.list != null && newList == null && e.DockState != DockState.None)
+            if (this.list != null && newList == null && e.DockState != DockState.Default)
             {
                 IDockable dockable = sender as IDockable;
 
@@ -946,16 +946,21 @@ namespace Telerik.WinControls.Docking
         }
     }
 
-    internal class DockTabStripElement : RadTabStripElement
+    internal class DockingTabStripElement : RadTabStripElement
     {
-        public DockTabStripElement()
+        public DockingTabStripElement()
             : base()
         {
 
         }
 
+        public bool AllowDragingInDocking { get; set; }
+
+        public bool IsUsedInDocking { get; set; }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            base.OnMouseDown(e);
         }
     }
 }

@@ -826,7 +826,7 @@ namespace Telerik.WinControls.Docking
 		{
 			LayoutList list = sender as LayoutList;
 			IDockable dockable = sender as IDockable;
-			if (this.list != null && list == null && dockable != null && (e.DockState != DockState.Unknown && this.list.Contains(dockable)))
+			if (this.list != null && list == null && dockable != null && (e.DockState != DockState.Default && this.list.Contains(dockable)))
 			{
 				DockableTab tab = GetTabByElement(dockable);
 				if (e.DockState != DockState.Docked)

@@ -410,7 +410,7 @@ namespace Telerik.WinControls.Docking
 
 							if (!found)
 							{
-								AutoHideTab tab = new AutoHideTab(list[j]);
+								AutoHideTab tab = new AutoHideTab((Control)list[j]);
 								tab.LayoutList = list;
 								tabStrip.TabGroups[i].Tabs.Add(tab);
 							}
@@ -468,7 +468,7 @@ namespace Telerik.WinControls.Docking
 
                 ((ISupportDockingInternal)list[i]).SetState(DockState.AutoHide);
 
-				AutoHideTab tabTemp = new AutoHideTab(list[i]);
+				AutoHideTab tabTemp = new AutoHideTab((Control)list[i]);
 				
 				tabTemp.LayoutList = list;
 				tempGroup.Tabs.Add(tabTemp);
@@ -476,7 +476,7 @@ namespace Telerik.WinControls.Docking
                 list[i].Visible = false;
 
                 if (!this.DesignMode)
-                     popup.Controls.Add(list[i]);
+                     popup.Controls.Add((Control)list[i]);
 			}
 
 			list.BuildList = false;

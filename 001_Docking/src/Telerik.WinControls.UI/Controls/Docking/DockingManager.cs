@@ -372,6 +372,12 @@ namespace Telerik.WinControls.Docking
         private void LoadFromXmlCore(XmlDockingManager xmlManager)
         {
             this.SuspendLayout();
+            IDesignerHost host = null;
+            if (this.DesignMode)
+            {
+                host = (IDesignerHost)this.Site.GetService(typeof(IDesignerHost));
+            }
+            List<IDockingSite> tdcList = xmlManager.Deserialize(this, host);
 
             // we need to reverse in order to close the secondary containers 
             // and then the Nodes will update themselves - thus not resulting 
@@ -391,12 +397,6 @@ namespace Telerik.WinControls.Docking
             }
             // just in case someone does not close the FloatForm;
             DockingSites.Clear();
-            IDesignerHost host = null;
-            if (this.DesignMode)
-            {
-                host = (IDesignerHost)this.Site.GetService(typeof(IDesignerHost));
-            }
-            List<IDockingSite> tdcList = xmlManager.Deserialize(this, host);
 
             if ((tdcList.Count > 0) && (tdcList[0] is DockSite))
             {

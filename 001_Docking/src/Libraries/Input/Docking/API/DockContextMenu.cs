@@ -269,7 +269,7 @@ namespace Telerik.WinControls.Docking
                 case "CloseAllText": 
                     this.menus["CloseAll"].Text = this.dockManager.LocalizationSettings.CloseAllText; 
                     break;
-                case "Close": 
+                case "CloseText": 
                     this.menus["Close"].Text = this.dockManager.LocalizationSettings.CloseText; 
                     break;
                 case "DockableText": 
@@ -287,7 +287,7 @@ namespace Telerik.WinControls.Docking
                 case "MoveToNextText": 
                     this.menus["MoveToNext"].Text = this.dockManager.LocalizationSettings.MoveToNextText; 
                     break;
-                case "MoveToPrevious": 
+                case "MoveToPreviousText": 
                     this.menus["MoveToPrevious"].Text = this.dockManager.LocalizationSettings.MoveToPreviousText; 
                     break;
                 case "TabbedDocumentText": 

@@ -173,7 +173,7 @@ namespace Telerik.WinControls.Docking
         #region DragManager Overrides
         public override void BeginDrag(Point mousePosition, IDraggable draggedInstance, ILayoutPresenter presenter)
         {
-            if (!(draggedInstance is IDockable) && (draggedInstance as IDockable).DockingSite == null)
+            if (!(draggedInstance is IDockable) || (draggedInstance as IDockable).DockingSite == null)
             {
                 this.CancelDrag();
                 return;

@@ -1,0 +1,20 @@
+// Namespaces that `using` lines of the docking files name but from which nothing is used.
+namespace Telerik.WinControls.Paint
+{
+}
+
+namespace Telerik.WinControls.Elements
+{
+}
+
+namespace Telerik.WinControls.Themes
+{
+}
+
+namespace Telerik.WinControls.UI.Docking
+{
+}
+
+namespace Telerik.WinControls.Docking.Resources
+{
+}

@@ -1,0 +1,25 @@
+using System.Drawing;
+
+namespace Telerik.WinControls.Docking
+{
+    /// <summary>
+    /// Something a drag manager can drag.
+    /// </summary>
+    public interface IDraggable
+    {
+        IDragManager DragManager
+        {
+            get;
+            set;
+        }
+
+        Rectangle DragableFrame
+        {
+            get;
+        }
+
+        void OnDragBegan();
+
+        void OnDragEnded();
+    }
+}
