@@ -10,7 +10,7 @@ namespace Telerik.WinControls.Docking
     /// </summary>
     public class AutoHideTabStrip : RadTabStrip
     {
-        private const int StripSize = 25;
+        private const int STRIP_SIZE = 25;
         private AutoHideTabGroupCollection tabGroups;
 
         public AutoHideTabStrip(DockStyle dock)
@@ -20,7 +20,7 @@ namespace Telerik.WinControls.Docking
             this.tabGroups.ItemRemoved += new AutoHideTabGroupHandler(tabGroups_ItemRemoved);
 
             this.Dock = dock;
-            this.Size = new Size(StripSize, StripSize);
+            this.Size = new Size(STRIP_SIZE, STRIP_SIZE);
             this.Visible = false;
 
             switch (dock)

@@ -64,9 +64,11 @@ namespace Telerik.WinControls.Docking
             child.FormClosed += new FormClosedEventHandler(child_FormClosed);
             this.panes.Add(child, pane);
 
-            // the form stays an MDI child of the host form, shown inside its document pane
+            // the form stays an MDI child of the host form, shown inside its document pane; it may only be added
+            // to a control that sits on the host form, so the pane does until the document area takes it
             child.FormBorderStyle = FormBorderStyle.None;
             child.Dock = DockStyle.Fill;
+            this.hostForm.Controls.Add(pane);
             pane.Controls.Add(child);
 
             this.manager.SetDocument(pane);

@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Telerik.WinControls.UI;
+using Xunit;
+
+namespace Telerik.WinControls.Docking.Tests
+{
+    /// <summary>
+    /// Issue 9: the DockContextMenu of a tool window (opened from its caption) and of a document tab (opened by
+    /// DocumentPresenterElement in TabContext mode).
+    /// </summary>
+    public class ContextMenuTests
+    {
+        private static List<string> VisibleItems(DockContextMenu menu)
+        {
+            List<string> texts = new List<string>();
+            foreach (RadItem item in menu.Items)
+            {
+                if (item.Visibility == ElementVisibility.Visible && item.Text.Length > 0)
+                {
+                    texts.Add(item.Text);
+                }
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void ToolWindowMenuListsTheStatesAndHideHidesTheWindow()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockContextMenu menu = a.DockContextMenu;
+                menu.Show(new Point(100, 100));
+                ScreenHost.Pump();
+
+                Assert.Equal(new[] { "Floating", "Dockable", "Tabbed Document", "Auto Hide", "Hide" }, VisibleItems(menu));
+                Assert.True(menu.GetDefaultItem("Dockable").IsChecked);
+                ScreenHost.Click(menu, menu.GetDefaultItem("Hide"));
+
+                Assert.Equal(DockState.Hidden, a.DockState);
+            }
+        }
+
+        [Fact]
+        public void DocumentTabMenuListsTheDocumentCommandsAndCloseClosesTheDocument()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
+                DocumentPane d2 = host.Add(new DocumentPane(), "D2", DockPosition.Fill);
+                DockContextMenu menu = d2.DockContextMenu;
+                menu.TdiContextMenuMode = TdiContextMenuMode.TabContext;
+                menu.Show(new Point(300, 100));
+                ScreenHost.Pump();
+
+                Assert.Equal(new[] { "Close", "Close All But This", "New Horizontal Tab Group", "New Vertical Tab Group" }, VisibleItems(menu));
+                ScreenHost.Click(menu, menu.GetDefaultItem("Close"));
+
+                Assert.Equal(1, host.Manager.Documents.Count);
+                Assert.Same(d1, host.Manager.Documents[0]);
+            }
+        }
+
+        [Fact]
+        public void ChangedLocalizationTextRenamesTheOpenMenusItem()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                a.DockContextMenu.Show(new Point(100, 100));
+                ScreenHost.Pump();
+
+                host.Manager.LocalizationSettings.CloseText = "Schliessen";
+                host.Manager.LocalizationSettings.HideText = "Ausblenden";
+
+                Assert.Equal("Schliessen", a.DockContextMenu.GetDefaultItem("Close").Text);
+                Assert.Equal("Ausblenden", a.DockContextMenu.GetDefaultItem("Hide").Text);
+            }
+        }
+
+        [Fact]
+        public void TdiContextMenuVisibleFalseLeavesTheDocumentMenuEmpty()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
+                host.Manager.TdiContextMenuVisible = false;
+                d1.DockContextMenu.TdiContextMenuMode = TdiContextMenuMode.TabContext;
+                d1.DockContextMenu.Show(new Point(300, 100));
+                ScreenHost.Pump();
+
+                Assert.Empty(VisibleItems(d1.DockContextMenu));
+            }
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Telerik.WinControls.Docking.Tests
+{
+    /// <summary>
+    /// Issue 8: dragging a tool window by its caption (DockPresenterElement starts the drag through the DragManager)
+    /// over the docking guides, and dropping it.
+    /// </summary>
+    public class DragDockTests
+    {
+        private static List<Form> VisibleGuides()
+        {
+            List<Form> guides = new List<Form>();
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form.GetType().Name == "DockingGuidesForm" && form.Visible)
+                {
+                    guides.Add(form);
+                }
+            }
+            return guides;
+        }
+
+        // Presses on the caption of the window's presenter and moves the mouse to the middle of the target's presenter.
+        private static void DragOver(DockWindow window, DockWindow target)
+        {
+            Rectangle caption = ScreenHost.ScreenBounds((Control)window.DefaultPresenter);
+            Point start = new Point(caption.X + 10, caption.Y + 8);
+            Point end = ScreenHost.Center(ScreenHost.ScreenBounds((Control)target.DefaultPresenter));
+            ScreenHost.MoveTo(start);
+            ScreenHost.Button(true);
+            for (int i = 1; i <= 4; i++)
+            {
+                ScreenHost.MoveTo(new Point(start.X + (end.X - start.X) * i / 4, start.Y + (end.Y - start.Y) * i / 4));
+            }
+        }
+
+        private static Point CrossCenter()
+        {
+            foreach (Form guide in VisibleGuides())
+            {
+                if (guide.Width == 90)
+                {
+                    return ScreenHost.Center(guide.Bounds);
+                }
+            }
+            return Point.Empty;
+        }
+
+        private static void DropAt(Point p)
+        {
+            ScreenHost.MoveTo(p);
+            ScreenHost.MoveTo(new Point(p.X, p.Y + 1));
+            ScreenHost.Button(false);
+        }
+
+        [Fact]
+        public void DropOnTheBottomArmOfTheCrossDocksBelowTheTarget()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+
+                DragOver(b, a);
+                Assert.True(host.Manager.DragManager.Dragging);
+                Assert.Equal(5, VisibleGuides().Count);
+                Point cross = CrossCenter();
+                DropAt(new Point(cross.X - 2, cross.Y + 30));
+
+                Assert.Empty(VisibleGuides());
+                Assert.Equal(DockState.Docked, b.DockState);
+                Rectangle ra = ScreenHost.ScreenBounds(a), rb = ScreenHost.ScreenBounds(b);
+                Assert.Equal(ra.Left, rb.Left);
+                Assert.True(rb.Top > ra.Bottom);
+            }
+        }
+
+        [Fact]
+        public void DropOnTheLeftSiteGuideDocksAtTheLeftOfTheSite()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+
+                DragOver(b, a);
+                Rectangle site = ScreenHost.ScreenBounds((Control)host.Manager.PrimarySite);
+                DropAt(new Point(site.Left + 8 + 15, site.Top + site.Height / 2));
+
+                Rectangle ra = ScreenHost.ScreenBounds(a), rb = ScreenHost.ScreenBounds(b);
+                Assert.Equal(site.Left, rb.Left);
+                Assert.True(ra.Left > rb.Right);
+            }
+        }
+
+        [Fact]
+        public void DropWhereThereIsNoTargetFloatsTheWindow()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+
+                DragOver(b, a);
+                DropAt(new Point(900, 700));
+
+                Assert.Equal(DockState.Floating, b.DockState);
+                Assert.Equal(2, host.Manager.DockingSites.Count);
+            }
+        }
+
+        [Fact]
+        public void EscapeCancelsTheDragAndControlDragsWithoutGuides()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+                ILayoutPresenter presenter = b.DefaultPresenter;
+
+                DragOver(b, a);
+                ScreenHost.Key(ScreenHost.EscapeKey, true);
+                ScreenHost.Key(ScreenHost.EscapeKey, false);
+                Assert.False(host.Manager.DragManager.Dragging);
+                DropAt(CrossCenter());
+                Assert.Same(presenter, b.DefaultPresenter);
+
+                DragOver(b, a);
+                ScreenHost.Key(ScreenHost.ControlKey, true);
+                ScreenHost.MoveTo(ScreenHost.Center(ScreenHost.ScreenBounds(a)));
+                Assert.Empty(VisibleGuides());
+                ScreenHost.Button(false);
+                ScreenHost.Key(ScreenHost.ControlKey, false);
+                Assert.Same(presenter, b.DefaultPresenter);
+                Assert.True(host.Manager.AllowDocking);
+            }
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Telerik.WinControls.Docking.Tests
+{
+    /// <summary>
+    /// Issue 11: DockingManager.SaveXML / LoadXML, GetTreeXml / SetTreeXml and LayoutTree.
+    /// </summary>
+    public class LayoutXmlTests
+    {
+        // The splitters share the site out again from the saved sizes, which may round by a pixel.
+        private static void AssertNear(Rectangle expected, Rectangle actual)
+        {
+            Assert.True(Math.Abs(expected.X - actual.X) <= 1 && Math.Abs(expected.Y - actual.Y) <= 1 &&
+                Math.Abs(expected.Width - actual.Width) <= 1 && Math.Abs(expected.Height - actual.Height) <= 1, expected + " != " + actual);
+        }
+
+        [Fact]
+        public void LoadXmlRestoresTheSavedLayoutWithTheSameWindows()
+        {
+            string file = Path.GetTempFileName();
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockingManager manager = host.Manager;
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel b = new DockPanel();
+                b.Text = "B";
+                manager.SetDock(b, a, DockPosition.Bottom);
+                DockPanel c = host.Add(new DockPanel(), "C", DockPosition.Right);
+                DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
+                DocumentPane d2 = host.Add(new DocumentPane(), "D2", DockPosition.Fill);
+                manager.Hide(c, true);
+                manager.NewVerticalTabGroup(d2);
+                ScreenHost.Pump();
+                Rectangle aBounds = ScreenHost.ScreenBounds(a), bBounds = ScreenHost.ScreenBounds(b);
+                int events = 0;
+                manager.LayoutSaved += delegate { events++; };
+                manager.LayoutLoaded += delegate { events++; };
+                manager.SaveXML(file);
+
+                manager.Show(c);
+                manager.SetDock(b, DockPosition.Right);
+                manager.Float(a);
+                manager.MoveToPreviousTabGroup(d2);
+                ScreenHost.Pump();
+                Assert.Same(d1.DefaultPresenter, d2.DefaultPresenter);
+                manager.LoadXML(file);
+                ScreenHost.Pump();
+
+                Assert.Equal(2, events);
+                AssertNear(aBounds, ScreenHost.ScreenBounds(a));
+                AssertNear(bBounds, ScreenHost.ScreenBounds(b));
+                Assert.Equal(DockState.AutoHide, c.DockState);
+                Assert.Single(manager.DockingSites);
+                Assert.Equal(2, manager.Documents.Count);
+                Assert.IsType<DocumentPresenterControl>(d1.DefaultPresenter);
+                Assert.IsType<DocumentPresenterControl>(d2.DefaultPresenter);
+                Assert.NotSame(d1.DefaultPresenter, d2.DefaultPresenter);
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void LayoutTreeSetBeforeEndInitIsAppliedWithItsWindows()
+        {
+            string xml;
+            Guid id;
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Right);
+                id = a.ID;
+                xml = host.Manager.GetTreeXml();
+            }
+
+            using (Form form = new Form())
+            {
+                DockingManager manager = new DockingManager();
+                ((ISupportInitialize)manager).BeginInit();
+                manager.LayoutTree = xml;
+                form.Controls.Add(manager);
+                ((ISupportInitialize)manager).EndInit();
+
+                IDockable created = manager.PrimarySite.ManagedDockables[0];
+                Assert.IsType<DockPanel>(created);
+                Assert.Equal(id, created.ID);
+                Assert.Equal("A", created.Text);
+                Assert.Equal(DockState.Docked, created.DockState);
+            }
+        }
+
+        [Fact]
+        public void MissingFileFailsAndKeepsTheLayout()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+
+                Assert.ThrowsAny<Exception>(() => host.Manager.LoadXML(Path.Combine(Path.GetTempPath(), "no-such-layout.xml")));
+
+                Assert.Equal(DockState.Docked, a.DockState);
+                Assert.Same(a, host.Manager.PrimarySite.ManagedDockables[0]);
+            }
+        }
+    }
+}

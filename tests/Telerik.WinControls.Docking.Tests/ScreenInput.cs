@@ -1,0 +1,127 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Telerik.WinControls.Docking.Tests
+{
+    /// <summary>
+    /// Real mouse and keyboard input on the X display (XTest), so that the message filters of the drag manager,
+    /// the quick navigator and the menus see what a user does; and a host form at a known place on the screen.
+    /// </summary>
+    internal sealed class ScreenHost : IDisposable
+    {
+        public const int ControlKey = 0xffe3, TabKey = 0xff09, EscapeKey = 0xff1b;
+
+        private static readonly IntPtr Display = XOpenDisplay(IntPtr.Zero);
+
+        public readonly Form Form = new Form();
+        public readonly DockingManager Manager = new DockingManager();
+
+        public ScreenHost(bool mdiContainer = false)
+        {
+            this.Form.StartPosition = FormStartPosition.Manual;
+            this.Form.Bounds = new Rectangle(0, 0, 800, 600);
+            this.Form.IsMdiContainer = mdiContainer;
+            this.Manager.Dock = DockStyle.Fill;
+            ((ISupportInitialize)this.Manager).BeginInit();
+            this.Manager.AutoDetectMdiChildForms = mdiContainer;
+            this.Form.Controls.Add(this.Manager);
+            ((ISupportInitialize)this.Manager).EndInit();
+            this.Form.Show();
+            Pump();
+        }
+
+        public T Add<T>(T window, string text, DockPosition position) where T : DockWindow
+        {
+            window.Text = text;
+            if (window is DocumentPane)
+            {
+                this.Manager.SetDocument(window);
+            }
+            else
+            {
+                this.Manager.SetDock(window, position);
+            }
+            Pump();
+            return window;
+        }
+
+        public static Rectangle ScreenBounds(Control control)
+        {
+            return control.RectangleToScreen(control.ClientRectangle);
+        }
+
+        public static Point Center(Rectangle r)
+        {
+            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+        }
+
+        public static void MoveTo(Point p)
+        {
+            XTestFakeMotionEvent(Display, -1, p.X, p.Y, IntPtr.Zero);
+            Pump();
+        }
+
+        public static void Button(bool down)
+        {
+            XTestFakeButtonEvent(Display, 1, down, IntPtr.Zero);
+            Pump();
+        }
+
+        public static void Click(Point p)
+        {
+            MoveTo(p);
+            Button(true);
+            Button(false);
+        }
+
+        public static void Click(Control control, RadElement element)
+        {
+            Click(control.PointToScreen(Center(element.ControlBoundingRectangle)));
+        }
+
+        public static void Key(int keysym, bool down)
+        {
+            XTestFakeKeyEvent(Display, XKeysymToKeycode(Display, (IntPtr)keysym), down, IntPtr.Zero);
+            Pump();
+        }
+
+        public static void Pump()
+        {
+            XFlush(Display);
+            for (int i = 0; i < 10; i++)
+            {
+                Thread.Sleep(10);
+                Application.DoEvents();
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Form.Close();
+            this.Form.Dispose();
+            Pump();
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XFlush(IntPtr display);
+
+        [DllImport("libX11.so.6")]
+        private static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, IntPtr delay);
+
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, IntPtr delay);
+
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, IntPtr delay);
+    }
+}
