@@ -33,6 +33,8 @@ namespace Telerik.WinControls.Docking.Tests
                 DockPanel c = host.Add(new DockPanel(), "C", DockPosition.Right);
                 DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
                 DocumentPane d2 = host.Add(new DocumentPane(), "D2", DockPosition.Fill);
+                DockPanel f = host.Add(new DockPanel(), "F", DockPosition.Top);
+                manager.Float(f, new Rectangle(300, 200, 200, 150));
                 manager.Hide(c, true);
                 manager.NewVerticalTabGroup(d2);
                 ScreenHost.Pump();
@@ -46,6 +48,7 @@ namespace Telerik.WinControls.Docking.Tests
                 manager.SetDock(b, DockPosition.Right);
                 manager.Float(a);
                 manager.MoveToPreviousTabGroup(d2);
+                manager.SetDock(f, DockPosition.Bottom);
                 ScreenHost.Pump();
                 Assert.Same(d1.DefaultPresenter, d2.DefaultPresenter);
                 manager.LoadXML(file);
@@ -55,7 +58,9 @@ namespace Telerik.WinControls.Docking.Tests
                 AssertNear(aBounds, ScreenHost.ScreenBounds(a));
                 AssertNear(bBounds, ScreenHost.ScreenBounds(b));
                 Assert.Equal(DockState.AutoHide, c.DockState);
-                Assert.Single(manager.DockingSites);
+                Assert.Equal(2, manager.DockingSites.Count);
+                Assert.Equal(DockState.Floating, f.DockState);
+                Assert.Equal(new Point(300, 200), f.FindForm().Location);
                 Assert.Equal(2, manager.Documents.Count);
                 Assert.IsType<DocumentPresenterControl>(d1.DefaultPresenter);
                 Assert.IsType<DocumentPresenterControl>(d2.DefaultPresenter);

@@ -29,6 +29,7 @@ namespace Telerik.WinControls.Docking
             this.ShowInTaskbar = false;
             this.site = new DockSite();
             this.InitSite();
+            this.Controls.Add(this.site);
         }
 
         public static Size StartupSize
@@ -57,7 +58,19 @@ namespace Telerik.WinControls.Docking
             this.site.InitSiteType(DockingSiteType.FloatingContainerSite);
             this.site.DockingManager = this.manager;
             this.site.Dock = DockStyle.Fill;
-            this.Controls.Add(this.site);
+        }
+
+        /// <summary>
+        /// A site read back from a saved layout joins the form when it shows: by then the manager has rebuilt it,
+        /// and its saved location has placed the form.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            if (this.site.Parent != this)
+            {
+                this.Controls.Add(this.site);
+            }
+            base.OnLoad(e);
         }
 
         /// <summary>
