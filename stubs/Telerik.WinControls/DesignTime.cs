@@ -21,13 +21,8 @@ namespace Telerik.WinControls.Themes.Design
 
     public class ControlStyleBuilderInfo
     {
-        private Control control;
-        private RadElement element;
-
         public ControlStyleBuilderInfo(Control control, RadElement element)
         {
-            this.control = control;
-            this.element = element;
         }
     }
 
@@ -38,11 +33,8 @@ namespace Telerik.WinControls.Themes.Design
     [AttributeUsage(AttributeTargets.Class)]
     public class RadThemeDesignerDataAttribute : Attribute
     {
-        private Type designTimeDataType;
-
         public RadThemeDesignerDataAttribute(Type designTimeDataType)
         {
-            this.designTimeDataType = designTimeDataType;
         }
     }
 

@@ -27,7 +27,6 @@ namespace Telerik.WinControls
         private Padding margin;
         private ContentAlignment alignment = ContentAlignment.TopLeft;
         private Size minSize;
-        private Size maxSize;
         private Color foreColor;
         private Color backColor;
         private Font font;
@@ -138,12 +137,6 @@ namespace Telerik.WinControls
                 base.ClearItems();
                 this.owner.InvalidateLayout();
             }
-
-            protected override void SetItem(int index, RadElement item)
-            {
-                this.RemoveItem(index);
-                this.InsertItem(index, item);
-            }
         }
 
         #endregion
@@ -220,21 +213,13 @@ namespace Telerik.WinControls
                 }
                 return this.tree != null ? this.tree.Control.ForeColor : SystemColors.ControlText;
             }
-            set
-            {
-                this.foreColor = value;
-                this.Invalidate();
-            }
+            set { this.SetPaintField(ref this.foreColor, value); }
         }
 
         public Color BackColor
         {
             get { return this.backColor; }
-            set
-            {
-                this.backColor = value;
-                this.Invalidate();
-            }
+            set { this.SetPaintField(ref this.backColor, value); }
         }
 
         public Font Font
@@ -251,21 +236,13 @@ namespace Telerik.WinControls
                 }
                 return this.tree != null ? this.tree.Control.Font : Control.DefaultFont;
             }
-            set
-            {
-                this.font = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.font, value); }
         }
 
         public bool Enabled
         {
             get { return this.enabled && (this.parent == null || this.parent.Enabled); }
-            set
-            {
-                this.enabled = value;
-                this.Invalidate();
-            }
+            set { this.SetPaintField(ref this.enabled, value); }
         }
 
         #endregion
@@ -275,11 +252,7 @@ namespace Telerik.WinControls
         public RadAutoSizeMode AutoSizeMode
         {
             get { return this.autoSizeMode; }
-            set
-            {
-                this.autoSizeMode = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.autoSizeMode, value); }
         }
 
         public ElementVisibility Visibility
@@ -315,36 +288,24 @@ namespace Telerik.WinControls
         public Padding Margin
         {
             get { return this.margin; }
-            set
-            {
-                this.margin = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.margin, value); }
         }
 
         public ContentAlignment Alignment
         {
             get { return this.alignment; }
-            set
-            {
-                this.alignment = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.alignment, value); }
         }
 
         public Size MinSize
         {
             get { return this.minSize; }
-            set
-            {
-                this.minSize = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.minSize, value); }
         }
 
         public Size MaxSize
         {
-            get { return this.maxSize; }
+            get { return Size.Empty; }
         }
 
         public bool AutoSize
@@ -497,7 +458,7 @@ namespace Telerik.WinControls
 
         public void ResumeLayout(bool performLayout)
         {
-            this.layoutSuspended = Math.Max(0, this.layoutSuspended - 1);
+            this.layoutSuspended--;
             if (performLayout && this.layoutSuspended == 0)
             {
                 this.PerformLayout();
@@ -539,7 +500,7 @@ namespace Telerik.WinControls
             {
                 return Size.Empty;
             }
-            return TelerikLayoutEngine.CheckSize(this.GetPreferredSizeCore(proposedSize), this.maxSize, this.minSize);
+            return TelerikLayoutEngine.CheckSize(this.GetPreferredSizeCore(proposedSize), this.MaxSize, this.minSize);
         }
 
         // The element's own content size, grown to hold each child with its margin.
@@ -587,6 +548,20 @@ namespace Telerik.WinControls
             }
         }
 
+        // Sets a field that the layout depends on.
+        internal void SetLayoutField<T>(ref T field, T value)
+        {
+            field = value;
+            this.InvalidateLayout();
+        }
+
+        // Sets a field that only the painting depends on.
+        internal void SetPaintField<T>(ref T field, T value)
+        {
+            field = value;
+            this.Invalidate();
+        }
+
         private class BorderlessLayoutEngine : ILayoutEngine
         {
             public static readonly BorderlessLayoutEngine Instance = new BorderlessLayoutEngine();
@@ -626,6 +601,17 @@ namespace Telerik.WinControls
         {
         }
 
+        internal void FillBackColor(Graphics g, Rectangle rect)
+        {
+            if (this.BackColor.A > 0)
+            {
+                using (SolidBrush brush = new SolidBrush(this.BackColor))
+                {
+                    g.FillRectangle(brush, rect);
+                }
+            }
+        }
+
         internal static void DrawText(Graphics g, string text, Font font, Rectangle rect, Color color, TextFormatFlags align)
         {
             if (!string.IsNullOrEmpty(text))
@@ -633,25 +619,6 @@ namespace Telerik.WinControls
                 TextRenderer.DrawText(g, text, font, rect, color,
                     align | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
             }
-        }
-
-        internal static void DrawImage(Graphics g, Image image, Rectangle rect, ContentAlignment alignment)
-        {
-            if (image == null)
-            {
-                return;
-            }
-            int x = rect.X + (rect.Width - image.Width) / 2;
-            int y = rect.Y + (rect.Height - image.Height) / 2;
-            if (alignment == ContentAlignment.TopLeft || alignment == ContentAlignment.MiddleLeft || alignment == ContentAlignment.BottomLeft)
-            {
-                x = rect.X;
-            }
-            else if (alignment == ContentAlignment.TopRight || alignment == ContentAlignment.MiddleRight || alignment == ContentAlignment.BottomRight)
-            {
-                x = rect.Right - image.Width;
-            }
-            g.DrawImage(image, new Rectangle(x, y, image.Width, image.Height));
         }
 
         #endregion
@@ -670,7 +637,7 @@ namespace Telerik.WinControls
 
         public event MouseEventHandler MouseMove;
 
-        protected virtual void OnMouseDown(MouseEventArgs e)
+        protected internal virtual void OnMouseDown(MouseEventArgs e)
         {
             if (this.MouseDown != null)
             {
@@ -678,7 +645,7 @@ namespace Telerik.WinControls
             }
         }
 
-        protected virtual void OnMouseUp(MouseEventArgs e)
+        protected internal virtual void OnMouseUp(MouseEventArgs e)
         {
             if (this.MouseUp != null)
             {
@@ -686,7 +653,7 @@ namespace Telerik.WinControls
             }
         }
 
-        protected virtual void OnMouseMove(MouseEventArgs e)
+        protected internal virtual void OnMouseMove(MouseEventArgs e)
         {
             if (this.MouseMove != null)
             {
@@ -694,28 +661,8 @@ namespace Telerik.WinControls
             }
         }
 
-        protected virtual void OnDoubleClick(EventArgs e)
+        protected internal virtual void OnDoubleClick(EventArgs e)
         {
-        }
-
-        internal void CallMouseDown(MouseEventArgs e)
-        {
-            this.OnMouseDown(e);
-        }
-
-        internal void CallMouseUp(MouseEventArgs e)
-        {
-            this.OnMouseUp(e);
-        }
-
-        internal void CallMouseMove(MouseEventArgs e)
-        {
-            this.OnMouseMove(e);
-        }
-
-        internal void CallDoubleClick(EventArgs e)
-        {
-            this.OnDoubleClick(e);
         }
 
         // The mouse button that was pressed on this element is up again (wherever the mouse is).
@@ -792,10 +739,7 @@ namespace Telerik.WinControls
             get { return this.text; }
             set
             {
-                if (value == null)
-                {
-                    value = string.Empty;
-                }
+                value = value ?? string.Empty;
                 if (this.text != value)
                 {
                     this.text = value;

@@ -16,24 +16,9 @@ namespace Telerik.WinControls
             return Control.FromHandle(UnsafeNativeMethods.WindowFromPoint(screen.X, screen.Y));
         }
 
-        // The resource of exactly that name, else the one whose name ends with it.
         public static Stream GetStreamFromResource(Assembly assembly, string resourceName)
         {
-            foreach (string name in assembly.GetManifestResourceNames())
-            {
-                if (name == resourceName)
-                {
-                    return assembly.GetManifestResourceStream(name);
-                }
-            }
-            foreach (string name in assembly.GetManifestResourceNames())
-            {
-                if (name.EndsWith(resourceName, StringComparison.Ordinal))
-                {
-                    return assembly.GetManifestResourceStream(name);
-                }
-            }
-            return null;
+            return assembly.GetManifestResourceStream(resourceName);
         }
 
         public static RadShimControl CreateOutlineForm1(Bitmap image)

@@ -21,31 +21,19 @@ namespace Telerik.WinControls.Layouts
         public Orientation Orientation
         {
             get { return this.orientation; }
-            set
-            {
-                this.orientation = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.orientation, value); }
         }
 
         public bool EqualChildrenWidth
         {
             get { return this.equalChildrenWidth; }
-            set
-            {
-                this.equalChildrenWidth = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.equalChildrenWidth, value); }
         }
 
         public bool ForceElementsWidth
         {
             get { return this.forceElementsWidth; }
-            set
-            {
-                this.forceElementsWidth = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.forceElementsWidth, value); }
         }
 
         internal override bool AlignsChildren
@@ -139,11 +127,7 @@ namespace Telerik.WinControls.Layouts
         public bool ForceChildWidthToParent
         {
             get { return this.forceChildWidthToParent; }
-            set
-            {
-                this.forceChildWidthToParent = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.forceChildWidthToParent, value); }
         }
 
         internal override bool AlignsChildren

@@ -138,4 +138,37 @@ namespace Telerik.WinControls
             return ((Message)args[0]).Result == (IntPtr)HTTRANSPARENT;
         }
     }
+
+    // Stands in for user32's WM_MOUSEACTIVATE: on Windows a mouse button pressed over a window that is not the active
+    // top-level one sends WM_MOUSEACTIVATE to it before the press, and DefWindowProc passes it up to each parent in turn.
+    // Mono's X11 driver never sends it, so this filter, installed once by RadControl's static constructor, delivers it
+    // to the pressed control and then to each of its parents, innermost first.
+    internal sealed class MouseActivateFilter : IMessageFilter
+    {
+        private const int WM_MOUSEACTIVATE = 0x0021;
+        private static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        public bool PreFilterMessage(ref Message m)
+        {
+            switch (m.Msg)
+            {
+                case NativeMethods.WM_LBUTTONDOWN:
+                case NativeMethods.WM_RBUTTONDOWN:
+                case 0x0207: // WM_MBUTTONDOWN
+                case 0x00A1: // WM_NCLBUTTONDOWN
+                case NativeMethods.WM_NCRBUTTONDOWN:
+                case NativeMethods.WM_NCMBUTTONDOWN:
+                    Control control = Control.FromChildHandle(m.HWnd);
+                    if (control != null && control != Form.ActiveForm)
+                    {
+                        for (Control c = control; c != null; c = c.Parent)
+                        {
+                            WndProc.Invoke(c, new object[] { Message.Create(c.Handle, WM_MOUSEACTIVATE, IntPtr.Zero, IntPtr.Zero) });
+                        }
+                    }
+                    break;
+            }
+            return false;
+        }
+    }
 }

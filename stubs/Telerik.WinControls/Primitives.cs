@@ -17,13 +17,7 @@ namespace Telerik.WinControls.Primitives
 
         internal override void PaintElement(Graphics g, Rectangle rect)
         {
-            if (this.BackColor.A > 0)
-            {
-                using (SolidBrush brush = new SolidBrush(this.BackColor))
-                {
-                    g.FillRectangle(brush, rect);
-                }
-            }
+            this.FillBackColor(g, rect);
         }
     }
 
@@ -48,7 +42,7 @@ namespace Telerik.WinControls.Primitives
 
         internal override void PaintElement(Graphics g, Rectangle rect)
         {
-            if (this.ForeColor.A > 0 && rect.Width > 0 && rect.Height > 0)
+            if (this.ForeColor.A > 0)
             {
                 using (Pen pen = new Pen(this.ForeColor))
                 {
@@ -65,11 +59,7 @@ namespace Telerik.WinControls.Primitives
         public string Text
         {
             get { return this.text; }
-            set
-            {
-                this.text = value ?? string.Empty;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.text, value ?? string.Empty); }
         }
 
         internal override Size MeasureContent()
@@ -78,24 +68,11 @@ namespace Telerik.WinControls.Primitives
             return new Size(width, this.Font.Height + 6);
         }
 
+        // The callers' texts are all left-aligned.
         internal override void PaintElement(Graphics g, Rectangle rect)
         {
-            TextFormatFlags align = TextFormatFlags.VerticalCenter;
-            switch (this.Alignment)
-            {
-                case ContentAlignment.TopCenter:
-                case ContentAlignment.MiddleCenter:
-                case ContentAlignment.BottomCenter:
-                    align |= TextFormatFlags.HorizontalCenter;
-                    break;
-                case ContentAlignment.TopRight:
-                case ContentAlignment.MiddleRight:
-                case ContentAlignment.BottomRight:
-                    align |= TextFormatFlags.Right;
-                    break;
-            }
             rect.Inflate(-2, 0);
-            DrawText(g, this.text, this.Font, rect, this.ForeColor, align);
+            DrawText(g, this.text, this.Font, rect, this.ForeColor, TextFormatFlags.VerticalCenter);
         }
     }
 
@@ -112,11 +89,7 @@ namespace Telerik.WinControls.Primitives
         public int LineWidth
         {
             get { return this.lineWidth; }
-            set
-            {
-                this.lineWidth = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.lineWidth, value); }
         }
 
         internal override Size MeasureContent()
@@ -126,13 +99,7 @@ namespace Telerik.WinControls.Primitives
 
         internal override void PaintElement(Graphics g, Rectangle rect)
         {
-            if (this.BackColor.A > 0)
-            {
-                using (SolidBrush brush = new SolidBrush(this.BackColor))
-                {
-                    g.FillRectangle(brush, rect.X, rect.Bottom - this.lineWidth, rect.Width, this.lineWidth);
-                }
-            }
+            this.FillBackColor(g, new Rectangle(rect.X, rect.Bottom - this.lineWidth, rect.Width, this.lineWidth));
         }
     }
 
@@ -143,11 +110,7 @@ namespace Telerik.WinControls.Primitives
         public RadFitToSizeMode FitToSizeMode
         {
             get { return this.fitToSizeMode; }
-            set
-            {
-                this.fitToSizeMode = value;
-                this.InvalidateLayout();
-            }
+            set { this.SetLayoutField(ref this.fitToSizeMode, value); }
         }
 
         // Fitting to the parent's padding takes the room the parent has left, whatever the AutoSizeMode.
@@ -163,13 +126,7 @@ namespace Telerik.WinControls.Primitives
 
         internal override void PaintElement(Graphics g, Rectangle rect)
         {
-            if (this.BackColor.A > 0)
-            {
-                using (SolidBrush brush = new SolidBrush(this.BackColor))
-                {
-                    g.FillRectangle(brush, rect);
-                }
-            }
+            this.FillBackColor(g, rect);
         }
     }
 

@@ -7,7 +7,6 @@ namespace Telerik.WinControls
     [Flags]
     public enum ElementPropertyOptions
     {
-        None = 0,
         AffectsDisplay = 1
     }
 
@@ -41,24 +40,18 @@ namespace Telerik.WinControls
             property.PropertyType = propType;
             property.OwnerType = ownerType;
             property.Metadata = md;
-            lock (registered)
-            {
-                registered.Add(property);
-            }
+            registered.Add(property);
             return property;
         }
 
         // A property registered for the type or a base type, else any property of that name.
         internal static RadProperty Find(Type elementType, string name, bool anyOwner)
         {
-            lock (registered)
+            foreach (RadProperty property in registered)
             {
-                foreach (RadProperty property in registered)
+                if (property.Name == name && (property.OwnerType.IsAssignableFrom(elementType) || anyOwner))
                 {
-                    if (property.Name == name && (property.OwnerType.IsAssignableFrom(elementType) || anyOwner))
-                    {
-                        return property;
-                    }
+                    return property;
                 }
             }
             return null;

@@ -12,12 +12,16 @@ namespace Telerik.WinControls
     {
         private RootRadElement rootElement;
         private string themeName;
-        private string themeClassName;
         private bool layoutDirty = true;
         private bool inLayout;
         private RadElement pressed;
         private Point lastDown;
         private List<RadElement> hovered = new List<RadElement>();
+
+        static RadControl()
+        {
+            Application.AddMessageFilter(new MouseActivateFilter());
+        }
 
         public RadControl()
         {
@@ -47,11 +51,7 @@ namespace Telerik.WinControls
             }
         }
 
-        public virtual string ThemeClassName
-        {
-            get { return this.themeClassName ?? this.GetType().FullName; }
-            set { this.themeClassName = value; }
-        }
+        public virtual string ThemeClassName { get; set; }
 
         public virtual void BeginInit()
         {
@@ -241,7 +241,7 @@ namespace Telerik.WinControls
             RadElement target = this.GetTarget(e.Location);
             if (target != null)
             {
-                target.CallMouseMove(e);
+                target.OnMouseMove(e);
             }
         }
 
@@ -263,7 +263,7 @@ namespace Telerik.WinControls
                 return;
             }
             target.SetValue(RadElement.IsMouseDownProperty, true);
-            target.CallMouseDown(e);
+            target.OnMouseDown(e);
             RadItem item = target as RadItem;
             if (item != null && item.ClickMode == ClickMode.Press && e.Button == MouseButtons.Left)
             {
@@ -286,7 +286,7 @@ namespace Telerik.WinControls
             {
                 return;
             }
-            target.CallMouseUp(e);
+            target.OnMouseUp(e);
             RadItem item = target as RadItem;
             if (item != null && item == wasPressed && item.ClickMode == ClickMode.Release && e.Button == MouseButtons.Left)
             {
@@ -300,7 +300,7 @@ namespace Telerik.WinControls
             RadElement target = this.GetTarget(this.lastDown);
             if (target != null)
             {
-                target.CallDoubleClick(e);
+                target.OnDoubleClick(e);
             }
         }
 

@@ -73,8 +73,9 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         // A left click in the middle of an element of a presenter, as Windows delivers it: the pointer moves there,
-        // WM_MOUSEACTIVATE goes to the control and up its parents (Mono's X11 driver does not send it), then move, down
-        // and up. A click that does not move is no drag, so the drag manager that a caption press starts sees the button go up.
+        // WM_MOUSEACTIVATE goes to the control and up its parents (these On* calls bypass the message loop, where the
+        // stand-in sends it for real presses), then move, down and up. A click that does not move is no drag, so the drag
+        // manager that a caption press starts sees the button go up.
         public void Click(RadElement element)
         {
             Control control = element.ElementTree.Control;
@@ -319,17 +320,17 @@ namespace Telerik.WinControls.Docking.Tests
         [Fact]
         public void ClickingAWindowActivatesItAndDeactivatesTheLastOne()
         {
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
-                DockPanel first = host.Dock("First", DockPosition.Left);
-                DockPanel second = host.Dock("Second", DockPosition.Right);
-                host.Click(Host.Presenter(first).CaptionElement);
+                DockPanel first = host.Add(new DockPanel(), "First", DockPosition.Left);
+                DockPanel second = host.Add(new DockPanel(), "Second", DockPosition.Right);
+                ScreenHost.Click(ScreenHost.Center(ScreenHost.ScreenBounds(first)));
                 List<string> events = new List<string>();
                 first.Activated += delegate { events.Add("first activated"); };
                 first.Deactivated += delegate { events.Add("first deactivated"); };
                 second.Activated += delegate { events.Add("second activated"); };
 
-                host.Click(Host.Presenter(second).CaptionElement);
+                ScreenHost.Click(ScreenHost.Center(ScreenHost.ScreenBounds(second)));
 
                 Assert.Contains("second activated", events);
                 Assert.Contains("first deactivated", events);

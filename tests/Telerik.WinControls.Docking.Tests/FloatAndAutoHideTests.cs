@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
@@ -34,6 +35,96 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         [Fact]
+        public void FloatAtAPointAndSizeOrARectanglePlacesTheFloatWindowThere()
+        {
+            using (Host host = new Host())
+            {
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
+                List<string> events = new List<string>();
+                host.Manager.DockingStateChanging += delegate(object sender, DockingChangingEventArgs e) { events.Add("changing " + e.DockState); };
+                host.Manager.DockingStateChanged += delegate(object sender, DockingChangedEventArgs e) { events.Add("changed " + e.DockState); };
+
+                host.Manager.Float(a, new Point(100, 120), new Size(200, 150));
+                host.Manager.Float(b, new Rectangle(300, 200, 220, 160));
+                Host.Pump();
+
+                Assert.Equal(new Rectangle(100, 120, 200, 150), new Rectangle(a.DockingSite.HostForm.Location, a.DockingSite.HostForm.ClientSize));
+                Assert.Equal(new Rectangle(300, 200, 220, 160), new Rectangle(b.DockingSite.HostForm.Location, b.DockingSite.HostForm.ClientSize));
+                Assert.Equal(DockState.Floating, b.DockState);
+                Assert.Contains("changing Floating", events);
+                Assert.Contains("changed Floating", events);
+            }
+        }
+
+        [Fact]
+        public void DoubleClickingADockedCaptionOrTheMenusFloatingItemFloatsTheWindow()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+                Control presenter = (Control)a.DefaultPresenter;
+                Point caption = presenter.PointToScreen(ScreenHost.Center(Host.Presenter(a).CaptionElement.ControlBoundingRectangle));
+                ScreenHost.Click(caption);
+                ScreenHost.Click(caption);
+                Assert.Equal(DockState.Floating, a.DockState);
+
+                b.DockContextMenu.Show(new Point(600, 100));
+                ScreenHost.Pump();
+                ScreenHost.Click(b.DockContextMenu, b.DockContextMenu.GetDefaultItem("Floating"));
+                Assert.Equal(DockState.Floating, b.DockState);
+                Assert.Equal(3, host.Manager.DockingSites.Count);
+            }
+        }
+
+        [Fact]
+        public void WindowsTabbedInAFloatWindowShareItUntilTheLastOneCloses()
+        {
+            using (Host host = new Host())
+            {
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
+                host.Manager.Float(a);
+                host.Manager.SetDock(b, a.DockingSite, a, DockPosition.Fill);
+                Host.Pump();
+                Form container = a.DockingSite.HostForm;
+                Assert.Same(container, b.DockingSite.HostForm);
+                Assert.Equal(DockState.Floating, b.DockState);
+                Assert.Equal(2, Host.Presenter(a).TabStripElement.Items.Count);
+
+                host.Manager.Remove(a);
+                Host.Pump();
+                Assert.True(container.Visible);
+                host.Manager.Remove(b);
+                Host.Pump();
+                Assert.True(container.IsDisposed);
+                Assert.Equal(1, host.Manager.DockingSites.Count);
+            }
+        }
+
+        [Fact]
+        public void ResetAndDisposeOfTheManagerCloseTheOpenFloatWindows()
+        {
+            using (Host host = new Host())
+            {
+                host.Manager.Float(host.Dock("A", DockPosition.Left));
+                host.Manager.Float(host.Dock("B", DockPosition.Left));
+                Host.Pump();
+                host.Manager.Reset();
+                Host.Pump();
+                Assert.Equal(1, host.Manager.DockingSites.Count);
+                Assert.Equal(0, FloatContainers());
+
+                host.Manager.Float(host.Dock("C", DockPosition.Left));
+                Host.Pump();
+                host.Manager.Dispose();
+                Host.Pump();
+                Assert.Equal(0, FloatContainers());
+            }
+        }
+
+        [Fact]
         public void ClosingAFloatContainerTakesItsSiteFromTheManager()
         {
             using (Host host = new Host())
@@ -55,14 +146,7 @@ namespace Telerik.WinControls.Docking.Tests
             {
                 DockPanel panel = host.Dock("Panel", DockPosition.Left);
                 host.Dock("Other", DockPosition.Right);
-                AutoHideTabStrip strip = null;
-                foreach (Control control in host.Manager.Controls)
-                {
-                    if (control is AutoHideTabStrip && control.Dock == DockStyle.Left)
-                    {
-                        strip = (AutoHideTabStrip)control;
-                    }
-                }
+                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Left);
                 Assert.False(strip.Visible);
 
                 host.Click(Host.FindByClass(Host.Presenter(panel).CaptionElement, "DockPresenterCaptionButtonPin"));
@@ -80,6 +164,152 @@ namespace Telerik.WinControls.Docking.Tests
                 Host.Pump();
                 Assert.Equal(DockState.Docked, panel.DockState);
                 Assert.False(strip.Visible);
+            }
+        }
+
+        private static int FloatContainers()
+        {
+            int count = 0;
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form is FloatContainer)
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+
+        private static AutoHideTabStrip Strip(DockingManager manager, DockStyle side)
+        {
+            foreach (Control control in manager.Controls)
+            {
+                if (control is AutoHideTabStrip && control.Dock == side)
+                {
+                    return (AutoHideTabStrip)control;
+                }
+            }
+            return null;
+        }
+
+        private static Point TabCenter(AutoHideTabStrip strip, int index)
+        {
+            return strip.PointToScreen(ScreenHost.Center(((TabItem)strip.Items[index]).ControlBoundingRectangle));
+        }
+
+        private static void Wait(int milliseconds)
+        {
+            for (int i = 0; i < milliseconds / 100; i++)
+            {
+                ScreenHost.Pump();
+            }
+        }
+
+        [Fact]
+        public void HoveringAStripTabSlidesTheWindowOutUntilTheMouseLeavesAndItsSplitterResizesIt()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel panel = host.Add(new DockPanel(), "Panel", DockPosition.Left);
+                host.Add(new DockPanel(), "Other", DockPosition.Right);
+                panel.AutoHideSize = new Size(200, 200);
+                host.Manager.Hide(panel, true);
+                ScreenHost.Pump();
+                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Left);
+                AutoHidePanel popup = host.Manager.AutoHidePanel;
+
+                ScreenHost.MoveTo(TabCenter(strip, 0));
+                Wait(500);
+                Assert.True(popup.Visible);
+                Assert.Same(popup, panel.Parent);
+                Assert.Equal(new Rectangle(strip.Right, 0, 200, host.Manager.Height), popup.Bounds);
+
+                Rectangle grip = popup.RectangleToScreen(new Rectangle(popup.Width - 3, popup.Height / 2, 1, 1));
+                ScreenHost.MoveTo(grip.Location);
+                Wait(500);
+                ScreenHost.Button(true);
+                ScreenHost.MoveTo(new Point(grip.X + 50, grip.Y));
+                ScreenHost.Button(false);
+                Assert.Equal(250, popup.Width);
+                Assert.Equal(250, panel.AutoHideSize.Width);
+
+                ScreenHost.MoveTo(new Point(600, 300));
+                Wait(500);
+                Assert.False(popup.Visible);
+            }
+        }
+
+        [Fact]
+        public void AClickedStripTabStaysOutUntilAnotherWindowIsClicked()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel panel = host.Add(new DockPanel(), "Panel", DockPosition.Left);
+                DockPanel other = host.Add(new DockPanel(), "Other", DockPosition.Right);
+                host.Manager.Hide(panel, true);
+                ScreenHost.Pump();
+                AutoHidePanel popup = host.Manager.AutoHidePanel;
+
+                ScreenHost.Click(TabCenter(Strip(host.Manager, DockStyle.Left), 0));
+                Wait(500);
+                Assert.True(popup.Visible);
+                ScreenHost.MoveTo(ScreenHost.Center(ScreenHost.ScreenBounds(other)));
+                Wait(500);
+                Assert.True(popup.Visible);
+
+                ScreenHost.Click(ScreenHost.Center(ScreenHost.ScreenBounds(other)));
+                Assert.False(popup.Visible);
+            }
+        }
+
+        [Fact]
+        public void ThePinButtonOfTheSlidOutWindowDocksItBackWhereItWas()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel panel = host.Add(new DockPanel(), "Panel", DockPosition.Left);
+                host.Add(new DockPanel(), "Other", DockPosition.Right);
+                host.Manager.Hide(panel, true);
+                ScreenHost.Pump();
+                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Left);
+                AutoHidePanel popup = host.Manager.AutoHidePanel;
+                ScreenHost.Click(TabCenter(strip, 0));
+                Wait(500);
+
+                ScreenHost.Click(popup.Presenter, Host.FindByClass(popup.Presenter.DockPresenterElement.CaptionElement, "DockPresenterCaptionButtonPin"));
+
+                Assert.Equal(DockState.Docked, panel.DockState);
+                Assert.False(popup.Visible);
+                Assert.False(strip.Visible);
+                Assert.Equal(0, strip.Items.Count);
+                Assert.True(((Control)panel.DefaultPresenter).Left < ((Control)host.Manager.PrimarySite).Width / 2);
+            }
+        }
+
+        [Fact]
+        public void WindowsTabbedTogetherPinAsOneGroupWhoseShownTabIsSelected()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel first = host.Add(new DockPanel(), "First", DockPosition.Bottom);
+                DockPanel second = new DockPanel();
+                second.Text = "Second";
+                host.Manager.SetDock(second, first, DockPosition.Fill);
+                host.Manager.Hide(first, true);
+                ScreenHost.Pump();
+                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Bottom);
+                AutoHideTab one = (AutoHideTab)strip.Items[0].Tag;
+                AutoHideTab two = (AutoHideTab)strip.Items[1].Tag;
+                Assert.Equal(DockState.AutoHide, second.DockState);
+                Assert.Single(strip.TabGroups);
+                Assert.Same(strip.TabGroups[0], one.AutoHideTabGroup);
+                Assert.Same(one.AutoHideTabGroup, two.AutoHideTabGroup);
+
+                ScreenHost.Click(TabCenter(strip, 1));
+                Wait(500);
+                Assert.Same(second, two.Content);
+                Assert.True(two.Selected);
+                Assert.False(one.Selected);
             }
         }
     }

@@ -98,7 +98,7 @@ namespace Telerik.WinControls.Docking.Tests
                 PressControlTab();
                 Assert.NotNull(OpenSelector());
 
-                ScreenHost.Click(new Point(100, 100));
+                ScreenHost.Click(new Point(400, 300));
                 ScreenHost.Key(ScreenHost.ControlKey, false);
 
                 Assert.Null(OpenSelector());

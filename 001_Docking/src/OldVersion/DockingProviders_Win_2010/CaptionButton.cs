@@ -91,12 +91,9 @@ namespace Telerik.WinControls.Docking
                 bool hover = this.IsMouseOver;
                 this.SetIcon( clicked, active, hover);
             }
-            else if (this.Image == glyphDefault)
+            else if (e.NewValue is Image)
             {
-                if (this.GlyphActiveNormal != null)
-                {
-                    this.Image = this.GlyphActiveNormal;
-                }
+                this.ResetIcon();
             }
         }
 

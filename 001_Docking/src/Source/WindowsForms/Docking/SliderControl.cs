@@ -174,7 +174,7 @@ namespace Telerik.WinControls.Docking
             }
         }
 
-        public override DockStyle Dock
+        public new DockStyle Dock
         {
             get
             {
