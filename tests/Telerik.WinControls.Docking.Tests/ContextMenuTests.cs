@@ -29,14 +29,14 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel a = host.Dock("A", DockPosition.Left);
                 DockContextMenu menu = a.DockContextMenu;
                 menu.Show(new Point(100, 100));
                 ScreenHost.Pump();
 
                 Assert.Equal(new[] { "Floating", "Dockable", "Tabbed Document", "Auto Hide", "Hide" }, VisibleItems(menu));
                 Assert.True(menu.GetDefaultItem("Dockable").IsChecked);
-                ScreenHost.Click(menu, menu.GetDefaultItem("Hide"));
+                ScreenHost.Click(menu.GetDefaultItem("Hide"));
 
                 Assert.Equal(DockState.Hidden, a.DockState);
             }
@@ -47,15 +47,15 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
-                DocumentPane d2 = host.Add(new DocumentPane(), "D2", DockPosition.Fill);
+                DocumentPane d1 = host.Document("D1");
+                DocumentPane d2 = host.Document("D2");
                 DockContextMenu menu = d2.DockContextMenu;
                 menu.TdiContextMenuMode = TdiContextMenuMode.TabContext;
                 menu.Show(new Point(300, 100));
                 ScreenHost.Pump();
 
                 Assert.Equal(new[] { "Close", "Close All But This", "New Horizontal Tab Group", "New Vertical Tab Group" }, VisibleItems(menu));
-                ScreenHost.Click(menu, menu.GetDefaultItem("Close"));
+                ScreenHost.Click(menu.GetDefaultItem("Close"));
 
                 Assert.Equal(1, host.Manager.Documents.Count);
                 Assert.Same(d1, host.Manager.Documents[0]);
@@ -67,7 +67,7 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel a = host.Dock("A", DockPosition.Left);
                 a.DockContextMenu.Show(new Point(100, 100));
                 ScreenHost.Pump();
 
@@ -84,7 +84,7 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
+                DocumentPane d1 = host.Document("D1");
                 host.Manager.TdiContextMenuVisible = false;
                 d1.DockContextMenu.TdiContextMenuMode = TdiContextMenuMode.TabContext;
                 d1.DockContextMenu.Show(new Point(300, 100));

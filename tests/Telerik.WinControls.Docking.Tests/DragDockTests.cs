@@ -62,8 +62,8 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
-                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
 
                 DragOver(b, a);
                 Assert.True(host.Manager.DragManager.Dragging);
@@ -84,8 +84,8 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
-                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
 
                 DragOver(b, a);
                 Rectangle site = ScreenHost.ScreenBounds((Control)host.Manager.PrimarySite);
@@ -102,8 +102,8 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
-                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
 
                 DragOver(b, a);
                 DropAt(new Point(900, 700));
@@ -118,8 +118,8 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
-                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
                 ILayoutPresenter presenter = b.DefaultPresenter;
 
                 DragOver(b, a);

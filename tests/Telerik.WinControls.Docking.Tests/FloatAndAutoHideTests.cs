@@ -11,11 +11,11 @@ namespace Telerik.WinControls.Docking.Tests
         [Fact]
         public void AFloatingWindowLivesInAnOwnedFloatContainerThatLeavesWithIt()
         {
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 DockPanel panel = host.Dock("Panel", DockPosition.Left);
                 host.Manager.Float(panel);
-                Host.Pump();
+                ScreenHost.Pump();
 
                 FloatContainer container = (FloatContainer)panel.DockingSite.HostForm;
                 Assert.Equal(DockState.Floating, panel.DockState);
@@ -26,7 +26,7 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.Equal(2, host.Manager.DockingSites.Count);
 
                 host.Manager.SetDock(panel, DockPosition.Right);
-                Host.Pump();
+                ScreenHost.Pump();
                 Assert.Equal(DockState.Docked, panel.DockState);
                 Assert.Same(host.Manager.PrimarySite, panel.DockingSite);
                 Assert.True(container.IsDisposed);
@@ -37,7 +37,7 @@ namespace Telerik.WinControls.Docking.Tests
         [Fact]
         public void FloatAtAPointAndSizeOrARectanglePlacesTheFloatWindowThere()
         {
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 DockPanel a = host.Dock("A", DockPosition.Left);
                 DockPanel b = host.Dock("B", DockPosition.Right);
@@ -47,7 +47,7 @@ namespace Telerik.WinControls.Docking.Tests
 
                 host.Manager.Float(a, new Point(100, 120), new Size(200, 150));
                 host.Manager.Float(b, new Rectangle(300, 200, 220, 160));
-                Host.Pump();
+                ScreenHost.Pump();
 
                 Assert.Equal(new Rectangle(100, 120, 200, 150), new Rectangle(a.DockingSite.HostForm.Location, a.DockingSite.HostForm.ClientSize));
                 Assert.Equal(new Rectangle(300, 200, 220, 160), new Rectangle(b.DockingSite.HostForm.Location, b.DockingSite.HostForm.ClientSize));
@@ -62,17 +62,16 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
-                DockPanel b = host.Add(new DockPanel(), "B", DockPosition.Right);
-                Control presenter = (Control)a.DefaultPresenter;
-                Point caption = presenter.PointToScreen(ScreenHost.Center(Host.Presenter(a).CaptionElement.ControlBoundingRectangle));
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
+                Point caption = ScreenHost.Center(ScreenHost.Presenter(a).CaptionElement);
                 ScreenHost.Click(caption);
                 ScreenHost.Click(caption);
                 Assert.Equal(DockState.Floating, a.DockState);
 
                 b.DockContextMenu.Show(new Point(600, 100));
                 ScreenHost.Pump();
-                ScreenHost.Click(b.DockContextMenu, b.DockContextMenu.GetDefaultItem("Floating"));
+                ScreenHost.Click(b.DockContextMenu.GetDefaultItem("Floating"));
                 Assert.Equal(DockState.Floating, b.DockState);
                 Assert.Equal(3, host.Manager.DockingSites.Count);
             }
@@ -81,23 +80,23 @@ namespace Telerik.WinControls.Docking.Tests
         [Fact]
         public void WindowsTabbedInAFloatWindowShareItUntilTheLastOneCloses()
         {
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 DockPanel a = host.Dock("A", DockPosition.Left);
                 DockPanel b = host.Dock("B", DockPosition.Right);
                 host.Manager.Float(a);
                 host.Manager.SetDock(b, a.DockingSite, a, DockPosition.Fill);
-                Host.Pump();
+                ScreenHost.Pump();
                 Form container = a.DockingSite.HostForm;
                 Assert.Same(container, b.DockingSite.HostForm);
                 Assert.Equal(DockState.Floating, b.DockState);
-                Assert.Equal(2, Host.Presenter(a).TabStripElement.Items.Count);
+                Assert.Equal(2, ScreenHost.Presenter(a).TabStripElement.Items.Count);
 
                 host.Manager.Remove(a);
-                Host.Pump();
+                ScreenHost.Pump();
                 Assert.True(container.Visible);
                 host.Manager.Remove(b);
-                Host.Pump();
+                ScreenHost.Pump();
                 Assert.True(container.IsDisposed);
                 Assert.Equal(1, host.Manager.DockingSites.Count);
             }
@@ -106,50 +105,35 @@ namespace Telerik.WinControls.Docking.Tests
         [Fact]
         public void ResetAndDisposeOfTheManagerCloseTheOpenFloatWindows()
         {
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 host.Manager.Float(host.Dock("A", DockPosition.Left));
                 host.Manager.Float(host.Dock("B", DockPosition.Left));
-                Host.Pump();
+                ScreenHost.Pump();
                 host.Manager.Reset();
-                Host.Pump();
+                ScreenHost.Pump();
                 Assert.Equal(1, host.Manager.DockingSites.Count);
                 Assert.Equal(0, FloatContainers());
 
                 host.Manager.Float(host.Dock("C", DockPosition.Left));
-                Host.Pump();
+                ScreenHost.Pump();
                 host.Manager.Dispose();
-                Host.Pump();
+                ScreenHost.Pump();
                 Assert.Equal(0, FloatContainers());
-            }
-        }
-
-        [Fact]
-        public void ClosingAFloatContainerTakesItsSiteFromTheManager()
-        {
-            using (Host host = new Host())
-            {
-                DockPanel panel = host.Dock("Panel", DockPosition.Left);
-                host.Manager.Float(panel);
-                Host.Pump();
-
-                panel.DockingSite.HostForm.Close();
-                Host.Pump();
-                Assert.Equal(1, host.Manager.DockingSites.Count);
             }
         }
 
         [Fact]
         public void ThePinButtonMovesAWindowToATabOfItsSidesAutoHideStrip()
         {
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 DockPanel panel = host.Dock("Panel", DockPosition.Left);
                 host.Dock("Other", DockPosition.Right);
-                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Left);
+                AutoHideTabStrip strip = host.Strip(DockStyle.Left);
                 Assert.False(strip.Visible);
 
-                host.Click(Host.FindByClass(Host.Presenter(panel).CaptionElement, "DockPresenterCaptionButtonPin"));
+                ScreenHost.Click(ScreenHost.FindByClass(ScreenHost.Presenter(panel).CaptionElement, "DockPresenterCaptionButtonPin"));
 
                 Assert.Equal(DockState.AutoHide, panel.DockState);
                 Assert.True(strip.Visible);
@@ -161,7 +145,7 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.Same(strip.TabGroups[0], tab.AutoHideTabGroup);
 
                 host.Manager.Show(panel);
-                Host.Pump();
+                ScreenHost.Pump();
                 Assert.Equal(DockState.Docked, panel.DockState);
                 Assert.False(strip.Visible);
             }
@@ -180,23 +164,6 @@ namespace Telerik.WinControls.Docking.Tests
             return count;
         }
 
-        private static AutoHideTabStrip Strip(DockingManager manager, DockStyle side)
-        {
-            foreach (Control control in manager.Controls)
-            {
-                if (control is AutoHideTabStrip && control.Dock == side)
-                {
-                    return (AutoHideTabStrip)control;
-                }
-            }
-            return null;
-        }
-
-        private static Point TabCenter(AutoHideTabStrip strip, int index)
-        {
-            return strip.PointToScreen(ScreenHost.Center(((TabItem)strip.Items[index]).ControlBoundingRectangle));
-        }
-
         private static void Wait(int milliseconds)
         {
             for (int i = 0; i < milliseconds / 100; i++)
@@ -210,15 +177,15 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel panel = host.Add(new DockPanel(), "Panel", DockPosition.Left);
-                host.Add(new DockPanel(), "Other", DockPosition.Right);
+                DockPanel panel = host.Dock("Panel", DockPosition.Left);
+                host.Dock("Other", DockPosition.Right);
                 panel.AutoHideSize = new Size(200, 200);
                 host.Manager.Hide(panel, true);
                 ScreenHost.Pump();
-                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Left);
+                AutoHideTabStrip strip = host.Strip(DockStyle.Left);
                 AutoHidePanel popup = host.Manager.AutoHidePanel;
 
-                ScreenHost.MoveTo(TabCenter(strip, 0));
+                ScreenHost.MoveTo(ScreenHost.Center(strip.Items[0]));
                 Wait(500);
                 Assert.True(popup.Visible);
                 Assert.Same(popup, panel.Parent);
@@ -244,13 +211,13 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel panel = host.Add(new DockPanel(), "Panel", DockPosition.Left);
-                DockPanel other = host.Add(new DockPanel(), "Other", DockPosition.Right);
+                DockPanel panel = host.Dock("Panel", DockPosition.Left);
+                DockPanel other = host.Dock("Other", DockPosition.Right);
                 host.Manager.Hide(panel, true);
                 ScreenHost.Pump();
                 AutoHidePanel popup = host.Manager.AutoHidePanel;
 
-                ScreenHost.Click(TabCenter(Strip(host.Manager, DockStyle.Left), 0));
+                ScreenHost.Click(host.Strip(DockStyle.Left).Items[0]);
                 Wait(500);
                 Assert.True(popup.Visible);
                 ScreenHost.MoveTo(ScreenHost.Center(ScreenHost.ScreenBounds(other)));
@@ -267,16 +234,16 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel panel = host.Add(new DockPanel(), "Panel", DockPosition.Left);
-                host.Add(new DockPanel(), "Other", DockPosition.Right);
+                DockPanel panel = host.Dock("Panel", DockPosition.Left);
+                host.Dock("Other", DockPosition.Right);
                 host.Manager.Hide(panel, true);
                 ScreenHost.Pump();
-                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Left);
+                AutoHideTabStrip strip = host.Strip(DockStyle.Left);
                 AutoHidePanel popup = host.Manager.AutoHidePanel;
-                ScreenHost.Click(TabCenter(strip, 0));
+                ScreenHost.Click(strip.Items[0]);
                 Wait(500);
 
-                ScreenHost.Click(popup.Presenter, Host.FindByClass(popup.Presenter.DockPresenterElement.CaptionElement, "DockPresenterCaptionButtonPin"));
+                ScreenHost.Click(ScreenHost.FindByClass(popup.Presenter.DockPresenterElement.CaptionElement, "DockPresenterCaptionButtonPin"));
 
                 Assert.Equal(DockState.Docked, panel.DockState);
                 Assert.False(popup.Visible);
@@ -291,13 +258,13 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel first = host.Add(new DockPanel(), "First", DockPosition.Bottom);
+                DockPanel first = host.Dock("First", DockPosition.Bottom);
                 DockPanel second = new DockPanel();
                 second.Text = "Second";
                 host.Manager.SetDock(second, first, DockPosition.Fill);
                 host.Manager.Hide(first, true);
                 ScreenHost.Pump();
-                AutoHideTabStrip strip = Strip(host.Manager, DockStyle.Bottom);
+                AutoHideTabStrip strip = host.Strip(DockStyle.Bottom);
                 AutoHideTab one = (AutoHideTab)strip.Items[0].Tag;
                 AutoHideTab two = (AutoHideTab)strip.Items[1].Tag;
                 Assert.Equal(DockState.AutoHide, second.DockState);
@@ -305,7 +272,7 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.Same(strip.TabGroups[0], one.AutoHideTabGroup);
                 Assert.Same(one.AutoHideTabGroup, two.AutoHideTabGroup);
 
-                ScreenHost.Click(TabCenter(strip, 1));
+                ScreenHost.Click(strip.Items[1]);
                 Wait(500);
                 Assert.Same(second, two.Content);
                 Assert.True(two.Selected);

@@ -26,14 +26,14 @@ namespace Telerik.WinControls.Docking.Tests
             using (ScreenHost host = new ScreenHost())
             {
                 DockingManager manager = host.Manager;
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel a = host.Dock("A", DockPosition.Left);
                 DockPanel b = new DockPanel();
                 b.Text = "B";
                 manager.SetDock(b, a, DockPosition.Bottom);
-                DockPanel c = host.Add(new DockPanel(), "C", DockPosition.Right);
-                DocumentPane d1 = host.Add(new DocumentPane(), "D1", DockPosition.Fill);
-                DocumentPane d2 = host.Add(new DocumentPane(), "D2", DockPosition.Fill);
-                DockPanel f = host.Add(new DockPanel(), "F", DockPosition.Top);
+                DockPanel c = host.Dock("C", DockPosition.Right);
+                DocumentPane d1 = host.Document("D1");
+                DocumentPane d2 = host.Document("D2");
+                DockPanel f = host.Dock("F", DockPosition.Top);
                 manager.Float(f, new Rectangle(300, 200, 200, 150));
                 manager.Hide(c, true);
                 manager.NewVerticalTabGroup(d2);
@@ -76,7 +76,7 @@ namespace Telerik.WinControls.Docking.Tests
             Guid id;
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Right);
+                DockPanel a = host.Dock("A", DockPosition.Right);
                 id = a.ID;
                 xml = host.Manager.GetTreeXml();
             }
@@ -102,7 +102,7 @@ namespace Telerik.WinControls.Docking.Tests
         {
             using (ScreenHost host = new ScreenHost())
             {
-                DockPanel a = host.Add(new DockPanel(), "A", DockPosition.Left);
+                DockPanel a = host.Dock("A", DockPosition.Left);
 
                 Assert.ThrowsAny<Exception>(() => host.Manager.LoadXML(Path.Combine(Path.GetTempPath(), "no-such-layout.xml")));
 

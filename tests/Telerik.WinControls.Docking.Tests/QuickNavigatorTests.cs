@@ -31,9 +31,9 @@ namespace Telerik.WinControls.Docking.Tests
         private static ScreenHost HostWithWindows()
         {
             ScreenHost host = new ScreenHost();
-            host.Add(new DockPanel(), "A", DockPosition.Left).Description = "tool A";
-            host.Add(new DockPanel(), "B", DockPosition.Right).Description = "tool B";
-            host.Add(new DocumentPane(), "D1", DockPosition.Fill).Description = "document 1";
+            host.Dock("A", DockPosition.Left).Description = "tool A";
+            host.Dock("B", DockPosition.Right).Description = "tool B";
+            host.Document("D1").Description = "document 1";
             ScreenHost.MoveTo(new Point(400, 300));
             return host;
         }
@@ -81,7 +81,7 @@ namespace Telerik.WinControls.Docking.Tests
                 DefaultDockableSelector form = OpenSelector();
                 RadDockableSelector selector = Content(form);
                 RadItem item = selector.List.Items[1];
-                ScreenHost.Click(selector, item);
+                ScreenHost.Click(item);
                 ScreenHost.Key(ScreenHost.ControlKey, false);
 
                 Assert.Null(OpenSelector());

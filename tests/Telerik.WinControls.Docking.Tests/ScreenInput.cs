@@ -4,12 +4,13 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using Telerik.WinControls.UI;
 
 namespace Telerik.WinControls.Docking.Tests
 {
     /// <summary>
     /// Real mouse and keyboard input on the X display (XTest), so that the message filters of the drag manager,
-    /// the quick navigator and the menus see what a user does; and a host form at a known place on the screen.
+    /// the quick navigator and the menus see what a user does; and a host form with a DockingManager at a known place on the screen.
     /// </summary>
     internal sealed class ScreenHost : IDisposable
     {
@@ -34,19 +35,56 @@ namespace Telerik.WinControls.Docking.Tests
             Pump();
         }
 
-        public T Add<T>(T window, string text, DockPosition position) where T : DockWindow
+        public DockPanel Dock(string text, DockPosition position)
         {
-            window.Text = text;
-            if (window is DocumentPane)
-            {
-                this.Manager.SetDocument(window);
-            }
-            else
-            {
-                this.Manager.SetDock(window, position);
-            }
+            DockPanel panel = new DockPanel();
+            panel.Text = text;
+            this.Manager.SetDock(panel, position);
             Pump();
-            return window;
+            return panel;
+        }
+
+        public DocumentPane Document(string text)
+        {
+            DocumentPane document = new DocumentPane();
+            document.Text = text;
+            this.Manager.SetDocument(document);
+            Pump();
+            return document;
+        }
+
+        public AutoHideTabStrip Strip(DockStyle side)
+        {
+            foreach (Control control in this.Manager.Controls)
+            {
+                if (control is AutoHideTabStrip && control.Dock == side)
+                {
+                    return (AutoHideTabStrip)control;
+                }
+            }
+            return null;
+        }
+
+        public static DockPresenterElement Presenter(DockWindow window)
+        {
+            return ((DockPresenterControl)window.DefaultPresenter).DockPresenterElement;
+        }
+
+        public static RadElement FindByClass(RadElement element, string className)
+        {
+            if (element.Class == className)
+            {
+                return element;
+            }
+            foreach (RadElement child in element.Children)
+            {
+                RadElement found = FindByClass(child, className);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         public static Rectangle ScreenBounds(Control control)
@@ -78,9 +116,15 @@ namespace Telerik.WinControls.Docking.Tests
             Button(false);
         }
 
-        public static void Click(Control control, RadElement element)
+        // The middle of an element on the screen.
+        public static Point Center(RadElement element)
         {
-            Click(control.PointToScreen(Center(element.ControlBoundingRectangle)));
+            return element.ElementTree.Control.PointToScreen(Center(element.ControlBoundingRectangle));
+        }
+
+        public static void Click(RadElement element)
+        {
+            Click(Center(element));
         }
 
         public static void Key(int keysym, bool down)

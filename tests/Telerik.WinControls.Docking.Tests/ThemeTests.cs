@@ -13,13 +13,13 @@ namespace Telerik.WinControls.Docking.Tests
     {
         private static int Fill(RadElement element, string className)
         {
-            return Host.FindByClass(element, className).BackColor.ToArgb();
+            return ScreenHost.FindByClass(element, className).BackColor.ToArgb();
         }
 
         // The colour of the close glyph the caption shows (the middle of its cross).
         private static int CloseGlyph(DockPresenterElement presenter)
         {
-            CaptionButton close = (CaptionButton)Host.FindByClass(presenter.CaptionElement, "DockPresenterCaptionButtonClose");
+            CaptionButton close = (CaptionButton)ScreenHost.FindByClass(presenter.CaptionElement, "DockPresenterCaptionButtonClose");
             return ((Bitmap)close.Image).GetPixel(5, 5).ToArgb();
         }
 
@@ -27,26 +27,26 @@ namespace Telerik.WinControls.Docking.Tests
         public void BreezeExtendedRestylesThePresentersAndTheDefaultComesBack()
         {
             new BreezeExtendedTheme();
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 DockPanel panel = host.Dock("Panel", DockPosition.Left);
                 host.Manager.ThemeName = "BreezeExtended";
                 DockPanel later = host.Dock("Later", DockPosition.Right);
-                host.Click(Host.Presenter(panel).CaptionElement);
-                DockPresenterElement presenter = Host.Presenter(panel);
+                ScreenHost.Click(ScreenHost.Presenter(panel).CaptionElement);
+                DockPresenterElement presenter = ScreenHost.Presenter(panel);
 
                 Assert.Equal(Color.FromArgb(0xEE, 0xF0, 0xF3).ToArgb(), Fill(presenter, "DockPresenterElementFill"));
                 Assert.Equal(Color.FromArgb(0xCD, 0xE6, 0xF7).ToArgb(), Fill(presenter.CaptionElement, "DockPresenterCaptionFill"));
                 Assert.Equal(Color.FromArgb(0x1E, 0x5A, 0x8C).ToArgb(), CloseGlyph(presenter));
-                Assert.Equal(Color.FromArgb(0xEE, 0xF0, 0xF3).ToArgb(), Fill(Host.Presenter(later), "DockPresenterElementFill"));
-                Assert.Equal(Color.FromArgb(0xF7, 0xF8, 0xFA).ToArgb(), Fill(Host.Presenter(later).CaptionElement, "DockPresenterCaptionFill"));
+                Assert.Equal(Color.FromArgb(0xEE, 0xF0, 0xF3).ToArgb(), Fill(ScreenHost.Presenter(later), "DockPresenterElementFill"));
+                Assert.Equal(Color.FromArgb(0xF7, 0xF8, 0xFA).ToArgb(), Fill(ScreenHost.Presenter(later).CaptionElement, "DockPresenterCaptionFill"));
 
                 host.Manager.ThemeName = "";
 
                 Assert.Equal(Color.FromArgb(0xC3, 0xD5, 0xEE).ToArgb(), Fill(presenter, "DockPresenterElementFill"));
                 Assert.Equal(Color.FromArgb(0xFF, 0xE7, 0xA2).ToArgb(), Fill(presenter.CaptionElement, "DockPresenterCaptionFill"));
                 Assert.Equal(Color.FromArgb(0x15, 0x42, 0x8B).ToArgb(), CloseGlyph(presenter));
-                Assert.Equal(Color.FromArgb(0xC3, 0xD5, 0xEE).ToArgb(), Fill(Host.Presenter(later), "DockPresenterElementFill"));
+                Assert.Equal(Color.FromArgb(0xC3, 0xD5, 0xEE).ToArgb(), Fill(ScreenHost.Presenter(later), "DockPresenterElementFill"));
             }
         }
 
@@ -54,15 +54,15 @@ namespace Telerik.WinControls.Docking.Tests
         public void AnUnknownThemeNameLeavesTheDefaults()
         {
             new BreezeExtendedTheme();
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
-                DockPresenterElement presenter = Host.Presenter(host.Dock("Panel", DockPosition.Left));
+                DockPresenterElement presenter = ScreenHost.Presenter(host.Dock("Panel", DockPosition.Left));
                 int glyph = CloseGlyph(presenter);
 
                 host.Manager.ThemeName = "NoSuchTheme";
 
                 Assert.Equal(Color.FromArgb(0xC3, 0xD5, 0xEE).ToArgb(), Fill(presenter, "DockPresenterElementFill"));
-                Assert.Equal(Color.FromArgb(0x15, 0x42, 0x8B).ToArgb(), Host.FindByClass(presenter.CaptionElement, "DockPresenterCaptionText").ForeColor.ToArgb());
+                Assert.Equal(Color.FromArgb(0x15, 0x42, 0x8B).ToArgb(), ScreenHost.FindByClass(presenter.CaptionElement, "DockPresenterCaptionText").ForeColor.ToArgb());
                 Assert.Equal(glyph, CloseGlyph(presenter));
             }
         }
@@ -71,19 +71,12 @@ namespace Telerik.WinControls.Docking.Tests
         public void TheAutoHideStripAndPopupFollowTheThemeName()
         {
             new BreezeExtendedTheme();
-            using (Host host = new Host())
+            using (ScreenHost host = new ScreenHost())
             {
                 DockPanel panel = host.Dock("Panel", DockPosition.Left);
                 host.Dock("Other", DockPosition.Right);
-                host.Click(Host.FindByClass(Host.Presenter(panel).CaptionElement, "DockPresenterCaptionButtonPin"));
-                TabItem tab = null;
-                foreach (Control control in host.Manager.Controls)
-                {
-                    if (control is AutoHideTabStrip && control.Visible)
-                    {
-                        tab = (TabItem)((AutoHideTabStrip)control).Items[0];
-                    }
-                }
+                ScreenHost.Click(ScreenHost.FindByClass(ScreenHost.Presenter(panel).CaptionElement, "DockPresenterCaptionButtonPin"));
+                TabItem tab = (TabItem)host.Strip(DockStyle.Left).Items[0];
                 Color defaultText = tab.ForeColor;
 
                 host.Manager.ThemeName = "BreezeExtended";

@@ -12,12 +12,12 @@ namespace Telerik.WinControls.Docking.Assistance
     internal class DockingGuidesManager : IDisposable
     {
         private const int HostGuideMargin = 8;
-        private static readonly DockPosition[] HostPositions = { DockPosition.Left, DockPosition.Top, DockPosition.Right, DockPosition.Bottom };
+        private const int HostGuideCount = 4;
+        private static readonly DockPosition[] Positions = { DockPosition.Left, DockPosition.Top, DockPosition.Right, DockPosition.Bottom, DockPosition.Fill };
 
         private DockingManager manager;
         private DragDockManager dragManager;
-        private DockingGuidesForm[] hostGuides;
-        private DockingGuidesForm targetGuide;
+        private DockingGuidesForm[] guides;
         private IDockTarget target;
         private string themeName = string.Empty;
 
@@ -33,14 +33,12 @@ namespace Telerik.WinControls.Docking.Assistance
             set
             {
                 this.themeName = value;
-                if (this.targetGuide != null)
+                if (this.guides != null)
                 {
-                    foreach (DockingGuidesForm guide in this.hostGuides)
+                    foreach (DockingGuidesForm guide in this.guides)
                     {
                         guide.radDockingGuidesControl1.ThemeName = value;
                     }
-
-                    this.targetGuide.radDockingGuidesControl1.ThemeName = value;
                 }
             }
         }
@@ -59,22 +57,25 @@ namespace Telerik.WinControls.Docking.Assistance
                     return null;
                 }
 
-                return new DockingGuidesInfo(position, IsMouseOver(this.targetGuide) ? this.target : null);
+                return new DockingGuidesInfo(position, IsMouseOver(this.TargetGuide) ? this.target : null);
             }
         }
 
         public void InitializeDockingGuides()
         {
-            if (this.targetGuide == null)
+            if (this.guides == null)
             {
-                this.hostGuides = new DockingGuidesForm[HostPositions.Length];
-                for (int i = 0; i < HostPositions.Length; i++)
+                this.guides = new DockingGuidesForm[Positions.Length];
+                for (int i = 0; i < Positions.Length; i++)
                 {
-                    this.hostGuides[i] = this.CreateGuide(HostPositions[i]);
+                    this.guides[i] = this.CreateGuide(Positions[i]);
                 }
-
-                this.targetGuide = this.CreateGuide(DockPosition.Fill);
             }
+        }
+
+        private DockingGuidesForm TargetGuide
+        {
+            get { return this.guides[HostGuideCount]; }
         }
 
         private DockingGuidesForm CreateGuide(DockPosition position)
@@ -114,11 +115,11 @@ namespace Telerik.WinControls.Docking.Assistance
             {
                 Control site = (Control)this.manager.PrimarySite;
                 Rectangle bounds = site.RectangleToScreen(site.ClientRectangle);
-                for (int i = 0; i < HostPositions.Length; i++)
+                for (int i = 0; i < HostGuideCount; i++)
                 {
-                    DockingGuidesForm guide = this.hostGuides[i];
-                    Point location = new Point(bounds.X + (bounds.Width - guide.Width) / 2, bounds.Y + (bounds.Height - guide.Height) / 2);
-                    switch (HostPositions[i])
+                    DockingGuidesForm guide = this.guides[i];
+                    Point location = CenterIn(bounds, guide);
+                    switch (Positions[i])
                     {
                         case DockPosition.Left:
                             location.X = bounds.Left + HostGuideMargin;
@@ -144,11 +145,14 @@ namespace Telerik.WinControls.Docking.Assistance
                 Control control = this.target as Control;
                 if (control != null)
                 {
-                    Rectangle bounds = control.RectangleToScreen(control.ClientRectangle);
-                    this.ShowGuide(this.targetGuide, new Point(bounds.X + (bounds.Width - this.targetGuide.Width) / 2,
-                        bounds.Y + (bounds.Height - this.targetGuide.Height) / 2));
+                    this.ShowGuide(this.TargetGuide, CenterIn(control.RectangleToScreen(control.ClientRectangle), this.TargetGuide));
                 }
             }
+        }
+
+        private static Point CenterIn(Rectangle bounds, DockingGuidesForm guide)
+        {
+            return new Point(bounds.X + (bounds.Width - guide.Width) / 2, bounds.Y + (bounds.Height - guide.Height) / 2);
         }
 
         private void ShowGuide(DockingGuidesForm guide, Point location)
@@ -163,35 +167,30 @@ namespace Telerik.WinControls.Docking.Assistance
 
         public void HideDockingGuides(DockingGuidesType type)
         {
-            if (this.targetGuide == null)
+            if (this.guides == null)
             {
                 return;
             }
 
             if ((type & DockingGuidesType.HostGuides) == DockingGuidesType.HostGuides)
             {
-                foreach (DockingGuidesForm guide in this.hostGuides)
+                for (int i = 0; i < HostGuideCount; i++)
                 {
-                    guide.Visible = false;
+                    this.guides[i].Visible = false;
                 }
             }
 
             if ((type & DockingGuidesType.TargetGuides) == DockingGuidesType.TargetGuides)
             {
-                this.targetGuide.Visible = false;
+                this.TargetGuide.Visible = false;
                 this.target = null;
             }
         }
 
         public bool IsDisplayingGuides(DockingGuidesType type)
         {
-            if (this.targetGuide == null)
-            {
-                return false;
-            }
-
-            return ((type & DockingGuidesType.HostGuides) != DockingGuidesType.HostGuides || this.hostGuides[0].Visible) &&
-                ((type & DockingGuidesType.TargetGuides) != DockingGuidesType.TargetGuides || this.targetGuide.Visible);
+            return ((type & DockingGuidesType.HostGuides) != DockingGuidesType.HostGuides || this.guides[0].Visible) &&
+                ((type & DockingGuidesType.TargetGuides) != DockingGuidesType.TargetGuides || this.TargetGuide.Visible);
         }
 
         /// <summary>
@@ -199,38 +198,35 @@ namespace Telerik.WinControls.Docking.Assistance
         /// </summary>
         public DockPosition GetDockingPosition()
         {
-            if (this.targetGuide == null)
+            if (this.guides != null)
             {
-                return DockPosition.Default;
-            }
-
-            foreach (DockingGuidesForm guide in this.hostGuides)
-            {
-                if (IsMouseOver(guide))
+                foreach (DockingGuidesForm guide in this.guides)
                 {
-                    return guide.DockPosition;
+                    if (IsMouseOver(guide))
+                    {
+                        return guide.DockPosition;
+                    }
                 }
             }
 
-            return IsMouseOver(this.targetGuide) ? this.targetGuide.DockPosition : DockPosition.Default;
+            return DockPosition.Default;
         }
 
         private static bool IsMouseOver(DockingGuidesForm guide)
         {
-            return guide != null && guide.Visible && guide.IsMouseOver;
+            return guide.Visible && guide.IsMouseOver;
         }
 
         public void Dispose()
         {
-            if (this.targetGuide != null)
+            if (this.guides != null)
             {
-                foreach (DockingGuidesForm guide in this.hostGuides)
+                foreach (DockingGuidesForm guide in this.guides)
                 {
                     guide.Dispose();
                 }
 
-                this.targetGuide.Dispose();
-                this.targetGuide = null;
+                this.guides = null;
             }
         }
     }

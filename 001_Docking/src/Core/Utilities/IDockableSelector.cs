@@ -1,6 +1,3 @@
-using System.Drawing;
-using System.Windows.Forms;
-
 namespace Telerik.WinControls.Docking.Assistance
 {
     /// <summary>
@@ -8,24 +5,5 @@ namespace Telerik.WinControls.Docking.Assistance
     /// </summary>
     public interface IDockableSelector
     {
-        bool IsVisible
-        {
-            get;
-        }
-
-        Rectangle FormBounds
-        {
-            get;
-        }
-
-        void SetDockingManager(IDockManager manager);
-
-        void ShowSelector(Form owner);
-
-        void HideSelector(bool selectWindow);
-
-        void OnSelectWindow();
-
-        void OnSelectNextWindow();
     }
 }

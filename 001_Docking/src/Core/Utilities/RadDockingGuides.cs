@@ -24,7 +24,11 @@ namespace Telerik.WinControls.Docking.Assistance
             get { return base.ThemeName; }
             set
             {
-                this.guidesElement.ClearImages();
+                foreach (RadElement guide in this.guidesElement.Children)
+                {
+                    ((RadButtonElement)guide).Image = null;
+                }
+
                 base.ThemeName = value;
                 this.guidesElement.OnThemeChanged();
             }
@@ -102,14 +106,6 @@ namespace Telerik.WinControls.Docking.Assistance
             this.rightGuide.Visibility = position == DockPosition.Right ? ElementVisibility.Visible : ElementVisibility.Collapsed;
             this.bottomGuide.Visibility = position == DockPosition.Bottom ? ElementVisibility.Visible : ElementVisibility.Collapsed;
             this.centerGuide.Visibility = position == DockPosition.Fill ? ElementVisibility.Visible : ElementVisibility.Collapsed;
-        }
-
-        internal void ClearImages()
-        {
-            foreach (RadElement guide in this.Children)
-            {
-                ((RadButtonElement)guide).Image = null;
-            }
         }
 
         internal void OnThemeChanged()

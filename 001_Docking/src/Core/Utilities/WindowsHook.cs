@@ -20,14 +20,12 @@ namespace Telerik.WinControls.Docking.Assistance
 
         public delegate bool HookEventHandler(object sender, HookEventArgs e);
 
-        [StructLayout(LayoutKind.Sequential)]
         public struct POINT
         {
             public int x;
             public int y;
         }
 
-        [StructLayout(LayoutKind.Sequential)]
         public struct MSLLHOOKSTRUCT
         {
             public POINT pt;

@@ -1,36 +1,18 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace Telerik.WinControls.Docking
 {
     /// <summary>
     /// The auto-hide tab groups of one AutoHideTabStrip.
     /// </summary>
-    public sealed class AutoHideTabGroupCollection : IList<AutoHideTabGroup>
+    public sealed class AutoHideTabGroupCollection : IEnumerable<AutoHideTabGroup>
     {
-        private AutoHideTabGroupHandler itemAdded;
-        private AutoHideTabGroupHandler itemRemoved;
-
         private List<AutoHideTabGroup> items;
         private AutoHideTabStrip tabStrip;
 
-        public event AutoHideTabGroupHandler ItemAdded
-        {
-            [MethodImplAttribute(MethodImplOptions.Synchronized)]
-            add { this.itemAdded += value; }
+        public event AutoHideTabGroupHandler ItemAdded;
 
-            [MethodImplAttribute(MethodImplOptions.Synchronized)]
-            remove { this.itemAdded -= value; }
-        }
-
-        public event AutoHideTabGroupHandler ItemRemoved
-        {
-            [MethodImplAttribute(MethodImplOptions.Synchronized)]
-            add { this.itemRemoved += value; }
-
-            [MethodImplAttribute(MethodImplOptions.Synchronized)]
-            remove { this.itemRemoved -= value; }
-        }
+        public event AutoHideTabGroupHandler ItemRemoved;
 
         public AutoHideTabGroupCollection(AutoHideTabStrip tabStrip)
         {
@@ -43,29 +25,33 @@ namespace Telerik.WinControls.Docking
             get { return this.tabStrip; }
         }
 
-        #region IList Members
-        public int IndexOf(AutoHideTabGroup item)
+        public int Count
         {
-            return this.items.IndexOf(item);
+            get { return this.items.Count; }
         }
 
-        public void Insert(int index, AutoHideTabGroup item)
+        public AutoHideTabGroup this[int index]
         {
-            this.items.Insert(index, item);
-            this.OnItemAdded(item);
+            get { return this.items[index]; }
+        }
+
+        public void Add(AutoHideTabGroup item)
+        {
+            this.items.Add(item);
+            if (this.ItemAdded != null)
+            {
+                this.ItemAdded(this, new AutoHideTabGroupEventArgs(item));
+            }
         }
 
         public void RemoveAt(int index)
         {
             AutoHideTabGroup group = this.items[index];
             this.items.RemoveAt(index);
-            this.OnItemRemoved(group);
-        }
-
-        public AutoHideTabGroup this[int index]
-        {
-            get { return this.items[index]; }
-            set { this.items[index] = value; }
+            if (this.ItemRemoved != null)
+            {
+                this.ItemRemoved(this, new AutoHideTabGroupEventArgs(group));
+            }
         }
 
         public void Clear()
@@ -76,38 +62,6 @@ namespace Telerik.WinControls.Docking
             }
         }
 
-        public bool Contains(AutoHideTabGroup item)
-        {
-            return this.items.Contains(item);
-        }
-
-        public void CopyTo(AutoHideTabGroup[] array, int arrayIndex)
-        {
-            this.items.CopyTo(array, arrayIndex);
-        }
-
-        public int Count
-        {
-            get { return this.items.Count; }
-        }
-
-        public bool IsReadOnly
-        {
-            get { return false; }
-        }
-
-        public bool Remove(AutoHideTabGroup item)
-        {
-            bool retVal = this.items.Remove(item);
-
-            if (retVal)
-            {
-                this.OnItemRemoved(item);
-            }
-
-            return retVal;
-        }
-
         public IEnumerator<AutoHideTabGroup> GetEnumerator()
         {
             return this.items.GetEnumerator();
@@ -116,29 +70,6 @@ namespace Telerik.WinControls.Docking
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
             return this.items.GetEnumerator();
-        }
-        #endregion
-
-        public void Add(AutoHideTabGroup item)
-        {
-            this.items.Add(item);
-            this.OnItemAdded(item);
-        }
-
-        private void OnItemAdded(AutoHideTabGroup item)
-        {
-            if (this.itemAdded != null)
-            {
-                this.itemAdded(this, new AutoHideTabGroupEventArgs(item));
-            }
-        }
-
-        private void OnItemRemoved(AutoHideTabGroup item)
-        {
-            if (this.itemRemoved != null)
-            {
-                this.itemRemoved(this, new AutoHideTabGroupEventArgs(item));
-            }
         }
     }
 }

@@ -62,7 +62,6 @@ namespace Telerik.WinControls.Docking
             {
                 this.AddTabItem(e.Item, tab);
             }
-            this.Visible = this.Items.Count > 0;
         }
 
         private void tabGroups_ItemRemoved(object sender, AutoHideTabGroupEventArgs e)
@@ -74,7 +73,6 @@ namespace Telerik.WinControls.Docking
             {
                 this.RemoveTabItem(tab);
             }
-            this.Visible = this.Items.Count > 0;
         }
 
         private void Tabs_ItemAdded(object sender, AutoHideTabEventArgs e)
@@ -86,13 +84,11 @@ namespace Telerik.WinControls.Docking
                     this.AddTabItem(group, e.Item);
                 }
             }
-            this.Visible = this.Items.Count > 0;
         }
 
         private void Tabs_ItemRemoved(object sender, AutoHideTabEventArgs e)
         {
             this.RemoveTabItem(e.Item);
-            this.Visible = this.Items.Count > 0;
         }
 
         private void AddTabItem(AutoHideTabGroup group, AutoHideTab tab)
@@ -103,6 +99,7 @@ namespace Telerik.WinControls.Docking
             item.Text = tab.Content.Text;
             item.Tag = tab;
             this.Items.Add(item);
+            this.Visible = this.Items.Count > 0;
         }
 
         private void RemoveTabItem(AutoHideTab tab)
@@ -114,6 +111,7 @@ namespace Telerik.WinControls.Docking
                     this.Items.RemoveAt(i);
                 }
             }
+            this.Visible = this.Items.Count > 0;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
 
@@ -17,11 +16,6 @@ namespace Telerik.WinControls.Docking
         static DocumentPresenterControl()
         {
             ThemeResolutionService.RegisterThemeFromStorage(ThemeStorageType.Resource, "Telerik.WinControls.Docking.Resources.DockPresenterBlue.xml");
-        }
-
-        public DocumentPresenterControl()
-            : base()
-        {
         }
 
         [Browsable(false)]
@@ -135,11 +129,6 @@ namespace Telerik.WinControls.Docking
             {
                 return this.DocumentPresenterElement.IsActive;
             }
-        }
-
-        public bool Initialize(LayoutList list)
-        {
-            return this.DocumentPresenterElement.Initialize(list);
         }
 
         public bool Clear()

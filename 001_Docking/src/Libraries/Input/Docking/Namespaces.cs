@@ -1,13 +1,5 @@
 // Namespaces that `using` lines of the docking files name but from which nothing is used.
-namespace Telerik.WinControls.Paint
-{
-}
-
 namespace Telerik.WinControls.Elements
-{
-}
-
-namespace Telerik.WinControls.Themes
 {
 }
 

@@ -171,12 +171,6 @@ namespace Telerik.WinControls.Docking
 
         #region IDraggable Members
 
-        public IDragManager DragManager
-        {
-            get { return this.manager.DragManager; }
-            set { }
-        }
-
         public Rectangle DragableFrame
         {
             get { return this.Bounds; }

@@ -11,10 +11,6 @@ namespace Telerik.WinControls.Docking
         private BinaryNode<T> right;
         private BinaryNode<T> parent;
 
-        public BinaryNode()
-        {
-        }
-
         public T Value
         {
             get { return this.value; }

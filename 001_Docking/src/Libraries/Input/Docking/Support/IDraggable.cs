@@ -7,12 +7,6 @@ namespace Telerik.WinControls.Docking
     /// </summary>
     public interface IDraggable
     {
-        IDragManager DragManager
-        {
-            get;
-            set;
-        }
-
         Rectangle DragableFrame
         {
             get;

@@ -32,8 +32,6 @@ namespace Telerik.WinControls.Docking
             get;
         }
 
-        bool Initialize(LayoutList list);
-
         bool Clear();
 
         void Activate();
