@@ -7,7 +7,7 @@ namespace Telerik.WinControls.Docking.Tests
 {
     /// <summary>
     /// Issue 9: the DockContextMenu of a tool window (opened from its caption) and of a document tab (opened by
-    /// DocumentPresenterElement in TabContext mode).
+    /// right-clicking its tab).
     /// </summary>
     public class ContextMenuTests
     {
@@ -50,9 +50,9 @@ namespace Telerik.WinControls.Docking.Tests
                 DocumentPane d1 = host.Document("D1");
                 DocumentPane d2 = host.Document("D2");
                 DockContextMenu menu = d2.DockContextMenu;
-                menu.TdiContextMenuMode = TdiContextMenuMode.TabContext;
-                menu.Show(new Point(300, 100));
-                ScreenHost.Pump();
+                ScreenHost.MoveTo(ScreenHost.Center(((DocumentPresenterControl)d2.DefaultPresenter).DocumentPresenterElement.TabStripElement.SelectedTab));
+                ScreenHost.Button(true, 3);
+                ScreenHost.Button(false, 3);
 
                 Assert.Equal(new[] { "Close", "Close All But This", "New Horizontal Tab Group", "New Vertical Tab Group" }, VisibleItems(menu));
                 ScreenHost.Click(menu.GetDefaultItem("Close"));

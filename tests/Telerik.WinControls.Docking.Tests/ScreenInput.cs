@@ -103,9 +103,10 @@ namespace Telerik.WinControls.Docking.Tests
             Pump();
         }
 
-        public static void Button(bool down)
+        // Button 1 is the left, 2 the middle and 3 the right mouse button.
+        public static void Button(bool down, uint button = 1)
         {
-            XTestFakeButtonEvent(Display, 1, down, IntPtr.Zero);
+            XTestFakeButtonEvent(Display, button, down, IntPtr.Zero);
             Pump();
         }
 

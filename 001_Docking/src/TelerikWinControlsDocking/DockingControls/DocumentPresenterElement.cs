@@ -209,7 +209,7 @@ namespace Telerik.WinControls.Docking
             //Context Menu
             if (e.Button == MouseButtons.Right)
             {
-                Rectangle r = tabStripElement.SelectedTab.Bounds;
+                Rectangle r = tabStripElement.SelectedTab.ControlBoundingRectangle;
                 if (r.Contains(new Point(e.X, e.Y)))
                 {
 					tab = (DockableTab)tabStripElement.SelectedTab;
@@ -231,7 +231,7 @@ namespace Telerik.WinControls.Docking
             //Close docked window
             if (e.Button == MouseButtons.Middle)
             {
-                Rectangle r = tabStripElement.SelectedTab.Bounds;
+                Rectangle r = tabStripElement.SelectedTab.ControlBoundingRectangle;
                 if (r.Contains(new Point(e.X, e.Y)))
                 {
 					tab = (DockableTab)tabStripElement.SelectedTab;
