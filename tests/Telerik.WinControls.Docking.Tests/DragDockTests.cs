@@ -7,7 +7,7 @@ namespace Telerik.WinControls.Docking.Tests
 {
     /// <summary>
     /// Issue 8: dragging a tool window by its caption (DockPresenterElement starts the drag through the DragManager)
-    /// over the docking guides, and dropping it.
+    /// or a document tab out of its strip (DocumentPresenterElement) over the docking guides, and dropping it.
     /// </summary>
     public class DragDockTests
     {
@@ -137,6 +137,68 @@ namespace Telerik.WinControls.Docking.Tests
                 ScreenHost.Key(ScreenHost.ControlKey, false);
                 Assert.Same(presenter, b.DefaultPresenter);
                 Assert.True(host.Manager.AllowDocking);
+            }
+        }
+
+        [Fact]
+        public void DroppingADocumentTabOnTheDocumentAreaOpensTheDropMenuWhoseItemMakesATabGroup()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                host.Document("D1");
+                DocumentPane d2 = host.Document("D2");
+                DocumentPresenterControl presenter = (DocumentPresenterControl)d2.DefaultPresenter;
+                Point tab = ScreenHost.Center(presenter.DocumentPresenterElement.TabStripElement.SelectedTab);
+                Rectangle area = ScreenHost.ScreenBounds(presenter);
+                Point drop = new Point(area.X + area.Width / 4, area.Y + area.Height / 2);
+
+                ScreenHost.MoveTo(tab);
+                ScreenHost.Button(true);
+                for (int i = 1; i <= 4; i++)
+                {
+                    ScreenHost.MoveTo(new Point(tab.X + (drop.X - tab.X) * i / 4, tab.Y + (drop.Y - tab.Y) * i / 4));
+                }
+                Assert.True(host.Manager.DragManager.Dragging);
+                Assert.Single(VisibleGuides());
+                DropAt(drop);
+
+                DockContextMenu menu = d2.DockContextMenu;
+                Assert.Equal(ElementVisibility.Visible, menu.GetDefaultItem("HorizontalTabGroup").Visibility);
+                Assert.Equal(ElementVisibility.Collapsed, menu.GetDefaultItem("Close").Visibility);
+                ScreenHost.Click(menu.GetDefaultItem("VerticalTabGroup"));
+
+                Assert.NotSame(presenter, d2.DefaultPresenter);
+                Assert.True(((Control)d2.DefaultPresenter).Left > presenter.Left);
+            }
+        }
+
+        [Fact]
+        public void WithoutAllowDragACaptionStartsNoDragAndWithoutGuidesTheEdgeMarginDocks()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
+                host.Manager.AllowDrag = false;
+
+                DragOver(b, a);
+                Assert.False(host.Manager.DragManager.Dragging);
+                ScreenHost.Button(false);
+
+                host.Manager.AllowDrag = true;
+                host.Manager.EnableDockingGuides = false;
+                DragOver(b, a);
+                Assert.True(host.Manager.DragManager.Dragging);
+                Assert.Empty(VisibleGuides());
+                Rectangle ra = ScreenHost.ScreenBounds((Control)a.DefaultPresenter);
+                DropAt(new Point(ra.X + ra.Width / 2, ra.Bottom - 8));
+
+                ra = ScreenHost.ScreenBounds(a);
+                Rectangle rb = ScreenHost.ScreenBounds(b);
+                Assert.Equal(DockState.Docked, b.DockState);
+                Assert.Equal(ra.Left, rb.Left);
+                Assert.True(rb.Top > ra.Bottom);
+                Assert.False(host.Manager.EnableDockingGuides);
             }
         }
     }

@@ -22,6 +22,7 @@ namespace Telerik.WinControls.Docking
         private DockLayoutInfo defaultDockTarget;
         private DockLayoutInfo previousDockTarget;
         bool activateContextMenu;
+        bool controlDown;
 
         public DragDockManager(IDockManager dockingManager)
         {
@@ -57,8 +58,12 @@ namespace Telerik.WinControls.Docking
 
             floating = null;
             dockingGuidesManager.HideDockingGuides(DockingGuidesType.HostAndTargetGuides);
-            this.dockManager.AllowDocking = this.prevAllowDock;
-            this.dockManager.EnableDockingGuides = this.prevGuides;
+            if (this.controlDown)
+            {
+                this.dockManager.AllowDocking = this.prevAllowDock;
+                this.dockManager.EnableDockingGuides = this.prevGuides;
+                this.controlDown = false;
+            }
         }
 
         #endregion
@@ -79,6 +84,12 @@ namespace Telerik.WinControls.Docking
                 case NativeMethods.WM_SYSKEYDOWN:
                     if (keyData == Keys.ControlKey)
                     {
+                        if (!this.controlDown)
+                        {
+                            this.prevAllowDock = this.dockManager.AllowDocking;
+                            this.prevGuides = this.dockManager.EnableDockingGuides;
+                            this.controlDown = true;
+                        }
                         this.dockManager.EnableDockingGuides = false;
                         this.dockManager.AllowDocking = false;
                         this.DockingGuidesManager.HideDockingGuides(DockingGuidesType.HostAndTargetGuides);
@@ -92,6 +103,7 @@ namespace Telerik.WinControls.Docking
                     {
                         this.dockManager.AllowDocking = prevAllowDock;
                         this.dockManager.EnableDockingGuides = prevGuides;
+                        this.controlDown = false;
                         return true;
                     }
                     break;
