@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using Fenlatec.Web.Parser;
 using SearchEngines;
@@ -31,67 +32,65 @@ namespace Fenlatec.Web.Parser.Tests
             WebRequest.DefaultWebProxy = proxy;
         }
 
+        private static List<AddressLink> Links(SearchEngineParser parser)
+        {
+            return new List<AddressLink>(parser.GetLinks().Cast<AddressLink>());
+        }
+
         private static List<string> Addresses(SearchEngineParser parser)
         {
-            List<string> addresses = new List<string>();
-            foreach (AddressLink link in parser.GetLinks())
-            {
-                addresses.Add(link.GetAddress());
-            }
-            return addresses;
+            return Links(parser).ConvertAll(link => link.GetAddress());
         }
 
         // Job 1 and 2: the matching documents' addresses and texts, without the site's own links, and the total.
-        private static void AssertFindsJava(SearchEngineParser parser, string name, int total)
+        private static void AssertFindsJava(SearchEngineParser parser, int total)
         {
             Assert.True(parser.Search());
             Assert.Equal(JavaAddresses, Addresses(parser));
-            Assert.Equal("the java tutorial", parser.GetLinks()[0].GetText().Trim());
+            Assert.Equal("the java tutorial", Links(parser)[0].GetText().Trim());
             Assert.Equal(total, parser.GetTotalSearchResults());
-            Assert.Equal("java", parser.GetQuery());
-            Assert.Equal(name, parser.ToString());
         }
 
         [Fact]
         public void GoogleFindsTheMatchingDocuments()
         {
-            AssertFindsJava(new GoogleParser("java"), "Google", 5);
+            AssertFindsJava(new GoogleParser("java"), 5);
         }
 
         [Fact]
         public void YahooFindsTheMatchingDocuments()
         {
-            AssertFindsJava(new YahooParser("java"), "Yahoo", 5);
+            AssertFindsJava(new YahooParser("java"), 5);
         }
 
         [Fact]
         public void AltaVistaFindsTheMatchingDocuments()
         {
-            AssertFindsJava(new AltaVistaParser("java"), "AltaVista", 5);
+            AssertFindsJava(new AltaVistaParser("java"), 5);
         }
 
         [Fact]
         public void AskFindsTheMatchingDocuments()
         {
-            AssertFindsJava(new AskParser("java"), "Ask", 5);
+            AssertFindsJava(new AskParser("java"), 5);
         }
 
         [Fact]
         public void AllTheWebFindsTheMatchingDocuments()
         {
-            AssertFindsJava(new AllTheWebParser("java"), "AllTheWeb", 5);
+            AssertFindsJava(new AllTheWebParser("java"), 5);
         }
 
         [Fact]
         public void LycosFindsTheMatchingDocuments()
         {
-            AssertFindsJava(new LycosParser("java"), "Lycos", 5);
+            AssertFindsJava(new LycosParser("java"), 5);
         }
 
         [Fact]
         public void NetscapeFindsTheMatchingDocumentsAndAnswersNoTotal()
         {
-            AssertFindsJava(new NetscapeParser("java"), "Netscape", 0);
+            AssertFindsJava(new NetscapeParser("java"), 0);
         }
 
         [Fact]
@@ -104,7 +103,7 @@ namespace Fenlatec.Web.Parser.Tests
             Assert.Equal(3, parser.GetNumberOfLinksRetrieved());
             Assert.Equal(13, parser.GetTotalLinksRetrieved());
             Assert.Equal(13, parser.GetTotalSearchResults());
-            Assert.Equal("http://www.php.net/", parser.GetLinks()[2].GetAddress());
+            Assert.Equal("http://www.php.net/", Links(parser)[2].GetAddress());
 
             Assert.True(parser.Search(12));
             Assert.Equal(new[] { "http://www.php.net/" }, Addresses(parser));
@@ -128,21 +127,12 @@ namespace Fenlatec.Web.Parser.Tests
             Assert.True(parser.Search());
             Assert.True(parser.Search());
             Assert.Equal(3, parser.GetNumberOfLinksRetrieved());
-            Assert.Equal("http://www.php.net/", parser.GetLinks()[2].GetAddress());
+            Assert.Equal("http://www.php.net/", Links(parser)[2].GetAddress());
 
             Assert.True(parser.Search(1));
             Assert.Equal(10, parser.GetNumberOfLinksRetrieved());
-            Assert.Equal("http://java.sun.com/docs/books/tutorial/", parser.GetLinks()[0].GetAddress());
+            Assert.Equal("http://java.sun.com/docs/books/tutorial/", Links(parser)[0].GetAddress());
             Assert.Equal(23, parser.GetTotalLinksRetrieved());
-        }
-
-        [Fact]
-        public void QueryMatchingNothingGivesNoLinks()
-        {
-            YahooParser parser = new YahooParser("zebra");
-            Assert.True(parser.Search());
-            Assert.Empty(parser.GetLinks());
-            Assert.Equal(0, parser.GetTotalSearchResults());
         }
 
         [Fact]

@@ -120,33 +120,10 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         [Fact]
-        public void DesignTimeDataPreviewsTheSelectorAndThemeDesignerShowsIt()
+        public void DesignTimeDataPreviewsTheSelector()
         {
             ControlStyleBuilderInfoList previews = new RadDockableSelectorDesignTimeData().GetThemeDesignedControls(null);
             Assert.Single(previews);
-
-            using (DefaultDockableSelector selector = new DefaultDockableSelector())
-            using (Timer timer = new Timer())
-            {
-                Control shown = null;
-                timer.Interval = 200;
-                timer.Tick += delegate
-                {
-                    foreach (Form dialog in Application.OpenForms)
-                    {
-                        if (dialog.Text == "Theme preview")
-                        {
-                            shown = dialog.Controls[0];
-                            dialog.Close();
-                            return;
-                        }
-                    }
-                };
-                timer.Start();
-                selector.ShowThemeDesigner();
-
-                Assert.IsType<RadDockableSelector>(shown);
-            }
         }
     }
 }

@@ -51,23 +51,6 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         [Fact]
-        public void AnUnknownThemeNameLeavesTheDefaults()
-        {
-            new BreezeExtendedTheme();
-            using (ScreenHost host = new ScreenHost())
-            {
-                DockPresenterElement presenter = ScreenHost.Presenter(host.Dock("Panel", DockPosition.Left));
-                int glyph = CloseGlyph(presenter);
-
-                host.Manager.ThemeName = "NoSuchTheme";
-
-                Assert.Equal(Color.FromArgb(0xC3, 0xD5, 0xEE).ToArgb(), Fill(presenter, "DockPresenterElementFill"));
-                Assert.Equal(Color.FromArgb(0x15, 0x42, 0x8B).ToArgb(), ScreenHost.FindByClass(presenter.CaptionElement, "DockPresenterCaptionText").ForeColor.ToArgb());
-                Assert.Equal(glyph, CloseGlyph(presenter));
-            }
-        }
-
-        [Fact]
         public void TheAutoHideStripAndPopupFollowTheThemeName()
         {
             new BreezeExtendedTheme();

@@ -12,11 +12,6 @@ namespace Fenlatec.Web.Parser
 		{
 			return List.Add(link);
 		}
-
-		public AddressLink this[int index]
-		{
-			get { return (AddressLink)List[index]; }
-		}
 	}//class AddressLinkCollection
 
 }//namespace
