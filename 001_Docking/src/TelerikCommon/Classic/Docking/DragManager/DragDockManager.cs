@@ -22,7 +22,6 @@ namespace Telerik.WinControls.Docking
         private DockLayoutInfo defaultDockTarget;
         private DockLayoutInfo previousDockTarget;
         bool activateContextMenu;
-        bool controlDown;
 
         public DragDockManager(IDockManager dockingManager)
         {
@@ -58,12 +57,19 @@ namespace Telerik.WinControls.Docking
 
             floating = null;
             dockingGuidesManager.HideDockingGuides(DockingGuidesType.HostAndTargetGuides);
-            if (this.controlDown)
+            this.dockManager.AllowDocking = this.prevAllowDock;
+            this.dockManager.EnableDockingGuides = this.prevGuides;
+        }
+
+        protected override void InitializeOutlineForm(Bitmap image)
+        {
+            // BeginDrag calls it before the drag runs: Ctrl's restore gives back what the host has set by then
+            if (!this.Dragging)
             {
-                this.dockManager.AllowDocking = this.prevAllowDock;
-                this.dockManager.EnableDockingGuides = this.prevGuides;
-                this.controlDown = false;
+                this.prevAllowDock = this.dockManager.AllowDocking;
+                this.prevGuides = this.dockManager.EnableDockingGuides;
             }
+            base.InitializeOutlineForm(image);
         }
 
         #endregion
@@ -84,12 +90,6 @@ namespace Telerik.WinControls.Docking
                 case NativeMethods.WM_SYSKEYDOWN:
                     if (keyData == Keys.ControlKey)
                     {
-                        if (!this.controlDown)
-                        {
-                            this.prevAllowDock = this.dockManager.AllowDocking;
-                            this.prevGuides = this.dockManager.EnableDockingGuides;
-                            this.controlDown = true;
-                        }
                         this.dockManager.EnableDockingGuides = false;
                         this.dockManager.AllowDocking = false;
                         this.DockingGuidesManager.HideDockingGuides(DockingGuidesType.HostAndTargetGuides);
@@ -103,7 +103,6 @@ namespace Telerik.WinControls.Docking
                     {
                         this.dockManager.AllowDocking = prevAllowDock;
                         this.dockManager.EnableDockingGuides = prevGuides;
-                        this.controlDown = false;
                         return true;
                     }
                     break;
