@@ -64,10 +64,19 @@ namespace Telerik.WinControls.Docking.Tests
             {
                 DockPanel a = host.Dock("A", DockPosition.Left);
                 DockPanel b = host.Dock("B", DockPosition.Right);
+                host.Dock("C", DockPosition.Bottom);
                 Point caption = ScreenHost.Center(ScreenHost.Presenter(a).CaptionElement);
                 ScreenHost.Click(caption);
                 ScreenHost.Click(caption);
                 Assert.Equal(DockState.Floating, a.DockState);
+                Assert.Equal(0, ((Control)b.DefaultPresenter).Left);
+
+                Form container = a.DockingSite.HostForm;
+                Point location = container.Location;
+                Point title = new Point(container.Left + container.Width / 2, (container.Top + ScreenHost.ScreenBounds(container).Top) / 2);
+                ScreenHost.DoubleClick(title);
+                Assert.False(host.Manager.DragManager.Dragging);
+                Assert.Equal(location, container.Location);
 
                 b.DockContextMenu.Show(new Point(600, 100));
                 ScreenHost.Pump();

@@ -117,6 +117,17 @@ namespace Telerik.WinControls.Docking.Tests
             Button(false);
         }
 
+        // Two clicks queued at once, so that the second comes before the first is handled: a fast double-click.
+        public static void DoubleClick(Point p)
+        {
+            MoveTo(p);
+            for (int i = 0; i < 4; i++)
+            {
+                XTestFakeButtonEvent(Display, 1, i % 2 == 0, IntPtr.Zero);
+            }
+            Pump();
+        }
+
         // The middle of an element on the screen.
         public static Point Center(RadElement element)
         {

@@ -11,6 +11,7 @@ namespace Telerik.WinControls.Docking
     public class FloatContainer : Form, IDockable, IDraggable
     {
         private const int WM_NCLBUTTONDOWN = 0xA1;
+        private const int WM_NCLBUTTONUP = 0xA2;
         private const int HTCAPTION = 2;
 
         private DockingManager manager;
@@ -95,6 +96,10 @@ namespace Telerik.WinControls.Docking
                 this.Activate();
                 ((DragManager)this.manager.DragManager).BeginDrag(Control.MousePosition, this, null);
                 return;
+            }
+            if (m.Msg == WM_NCLBUTTONUP && this.manager.DragManager.Dragging)
+            {
+                ((DragManager)this.manager.DragManager).EndDrag(Control.MousePosition);
             }
             base.WndProc(ref m);
         }

@@ -62,7 +62,8 @@ namespace Telerik.WinControls.Docking
             {
                 if (this.parent.left == this)
                 {
-                    this.parent.left = null;
+                    this.parent.left = this.parent.right;
+                    this.parent.right = null;
                 }
                 else if (this.parent.right == this)
                 {
