@@ -68,7 +68,12 @@ namespace Telerik.WinControls.Docking.Tests
                 DragOver(b, a);
                 Assert.True(host.Manager.DragManager.Dragging);
                 Assert.Equal(5, VisibleGuides().Count);
+                // Over B (no target) and back over A: the cross shown there again is drawn (issue 17).
+                ScreenHost.MoveTo(ScreenHost.Center(ScreenHost.ScreenBounds(b)));
+                ScreenHost.MoveTo(ScreenHost.ScreenBounds(a).Location + new Size(40, 40));
                 Point cross = CrossCenter();
+                Bitmap image = (Bitmap)VisibleGuides().Find(g => g.Width == 90).BackgroundImage;
+                Assert.Equal(image.GetPixel(image.Width / 2, image.Height / 2).ToArgb(), ScreenHost.ScreenPixel(cross).ToArgb());
                 DropAt(new Point(cross.X - 2, cross.Y + 30));
 
                 Assert.Empty(VisibleGuides());

@@ -97,6 +97,19 @@ namespace Telerik.WinControls.Docking.Tests
             return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
         }
 
+        // The colour of one pixel on the screen.
+        public static Color ScreenPixel(Point p)
+        {
+            using (Bitmap pixel = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(pixel))
+                {
+                    g.CopyFromScreen(p, Point.Empty, new Size(1, 1));
+                }
+                return pixel.GetPixel(0, 0);
+            }
+        }
+
         public static void MoveTo(Point p)
         {
             XTestFakeMotionEvent(Display, -1, p.X, p.Y, IntPtr.Zero);

@@ -163,6 +163,8 @@ namespace Telerik.WinControls.Docking.Assistance
             {
                 guide.Visible = true;
             }
+
+            guide.Refresh();
         }
 
         public void HideDockingGuides(DockingGuidesType type)
