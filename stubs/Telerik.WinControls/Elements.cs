@@ -665,6 +665,11 @@ namespace Telerik.WinControls
         {
         }
 
+        // A mouse button is pressed on this element: called before OnMouseDown, which subclasses may override without calling the base.
+        internal virtual void OnMousePressed(MouseEventArgs e)
+        {
+        }
+
         // The mouse button that was pressed on this element is up again (wherever the mouse is).
         internal virtual void OnMouseReleased()
         {

@@ -263,6 +263,7 @@ namespace Telerik.WinControls
                 return;
             }
             target.SetValue(RadElement.IsMouseDownProperty, true);
+            target.OnMousePressed(e);
             target.OnMouseDown(e);
             RadItem item = target as RadItem;
             if (item != null && item.ClickMode == ClickMode.Press && e.Button == MouseButtons.Left)

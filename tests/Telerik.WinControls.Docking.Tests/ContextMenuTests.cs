@@ -49,8 +49,9 @@ namespace Telerik.WinControls.Docking.Tests
             {
                 DocumentPane d1 = host.Document("D1");
                 DocumentPane d2 = host.Document("D2");
-                DockContextMenu menu = d2.DockContextMenu;
-                ScreenHost.MoveTo(ScreenHost.Center(((DocumentPresenterControl)d2.DefaultPresenter).DocumentPresenterElement.TabStripElement.SelectedTab));
+                DockContextMenu menu = d1.DockContextMenu;
+                // D1's tab is not the selected one: the right press selects it (issue 17).
+                ScreenHost.MoveTo(ScreenHost.Center(d1.DockableTab));
                 ScreenHost.Button(true, 3);
                 ScreenHost.Button(false, 3);
 
@@ -58,7 +59,7 @@ namespace Telerik.WinControls.Docking.Tests
                 ScreenHost.Click(menu.GetDefaultItem("Close"));
 
                 Assert.Equal(1, host.Manager.Documents.Count);
-                Assert.Same(d1, host.Manager.Documents[0]);
+                Assert.Same(d2, host.Manager.Documents[0]);
             }
         }
 

@@ -954,13 +954,8 @@ namespace Telerik.WinControls.Docking
 
         }
 
-        public bool AllowDragingInDocking { get; set; }
-
-        public bool IsUsedInDocking { get; set; }
-
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            base.OnMouseDown(e);
         }
     }
 }
