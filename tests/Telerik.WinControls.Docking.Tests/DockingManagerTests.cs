@@ -10,6 +10,30 @@ namespace Telerik.WinControls.Docking.Tests
 {
     public class DockingManagerTests
     {
+        private static Bitmap Square(Color color)
+        {
+            Bitmap image = new Bitmap(12, 12);
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.Clear(color);
+            }
+            return image;
+        }
+
+        // Whether the window's tab shows its one-colour Image in the left half of its middle line (issue 17).
+        private static bool TabShowsImage(DockWindow window)
+        {
+            Rectangle tab = window.DockableTab.ElementTree.Control.RectangleToScreen(window.DockableTab.ControlBoundingRectangle);
+            for (int x = tab.Left; x < tab.Left + tab.Width / 2; x++)
+            {
+                if (ScreenHost.ScreenPixel(new Point(x, tab.Top + tab.Height / 2)).ToArgb() == ((Bitmap)window.Image).GetPixel(0, 0).ToArgb())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         [Fact]
         public void HostFormShowsTheDockingArea()
         {
@@ -60,8 +84,12 @@ namespace Telerik.WinControls.Docking.Tests
                 DockPanel solution = host.Dock("Solution", DockPosition.Left);
                 DockPanel properties = new DockPanel();
                 properties.Text = "Properties";
+                properties.Image = Square(Color.Red);
                 host.Manager.SetDock(properties, solution, DockPosition.Fill);
+                solution.Image = Square(Color.Lime);
                 ScreenHost.Pump();
+                Assert.True(TabShowsImage(properties));
+                Assert.True(TabShowsImage(solution));
 
                 DockPresenterElement presenter = ScreenHost.Presenter(solution);
                 Assert.Same(presenter, ScreenHost.Presenter(properties));
@@ -89,6 +117,9 @@ namespace Telerik.WinControls.Docking.Tests
                 DocumentPane one = host.Document("One");
                 DocumentPane two = host.Document("Two");
                 DocumentPane three = host.Document("Three");
+                two.Image = Square(Color.Red);
+                ScreenHost.Pump();
+                Assert.True(TabShowsImage(two));
 
                 DocumentPresenterControl presenter = (DocumentPresenterControl)three.DefaultPresenter;
                 Assert.Equal(3, host.Manager.Documents.Count);

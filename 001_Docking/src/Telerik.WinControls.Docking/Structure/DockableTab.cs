@@ -1,4 +1,3 @@
-using System.Drawing;
 using Telerik.WinControls.UI;
 
 namespace Telerik.WinControls.Docking
@@ -9,7 +8,6 @@ namespace Telerik.WinControls.Docking
     public class DockableTab : TabItem
     {
         private IDockable element;
-        private Image image;
 
         public DockableTab(IDockable element)
             : this(element, element.Text, false)
@@ -21,17 +19,12 @@ namespace Telerik.WinControls.Docking
         {
             this.element = element;
             this.Text = text;
+            this.Image = element != null ? element.Image : null;
         }
 
         public IDockable Element
         {
             get { return this.element; }
-        }
-
-        public Image Image
-        {
-            get { return this.image; }
-            set { this.image = value; }
         }
     }
 }
