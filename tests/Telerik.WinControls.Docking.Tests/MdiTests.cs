@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -12,10 +13,28 @@ namespace Telerik.WinControls.Docking.Tests
         {
             Form child = new Form();
             child.Text = text;
+            TextBox box = new TextBox();
+            box.Multiline = true;
+            box.BackColor = Color.Yellow;
+            box.Dock = DockStyle.Fill;
+            child.Controls.Add(box);
+            child.Tag = box;
             child.MdiParent = host.Form;
             child.Show();
             ScreenHost.Pump();
             return child;
+        }
+
+        private static DocumentPane DocumentOf(ScreenHost host, Form child)
+        {
+            foreach (DocumentPane document in host.Manager.Documents)
+            {
+                if (document.MdiChild == child)
+                {
+                    return document;
+                }
+            }
+            return null;
         }
 
         [Fact]
@@ -31,7 +50,34 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.Contains(c2, host.Manager.MdiChildren);
                 Assert.Equal(2, host.Manager.Documents.Count);
                 Assert.Equal("Child 2", host.Manager.ActiveDocument.Text);
-                Assert.Same(host.Manager.ActiveDocument, c2.Parent);
+                Assert.Same(host.Manager.ActiveDocument, DocumentOf(host, c2));
+            }
+        }
+
+        [Fact]
+        public void ClickedTabShowsItsChildsControlsWhichTakeInput()
+        {
+            using (ScreenHost host = new ScreenHost(true))
+            {
+                host.Manager.TdiContainerVisible = true;
+                host.Dock("Tools", DockPosition.Left);
+                Form c1 = OpenChild(host, "Child 1");
+                Form c2 = OpenChild(host, "Child 2");
+
+                foreach (Form child in new[] { c1, c2 })
+                {
+                    DocumentPane document = DocumentOf(host, child);
+                    ScreenHost.Click(document.DockableTab);
+                    TextBox box = (TextBox)child.Tag;
+                    Assert.True(box.Visible);
+                    Assert.True(ScreenHost.ScreenBounds(document).Contains(ScreenHost.ScreenBounds(box)));
+                    Assert.Same(child, host.Manager.ActiveMdiChild);
+
+                    ScreenHost.Click(ScreenHost.Center(ScreenHost.ScreenBounds(box)));
+                    ScreenHost.Key('a', true);
+                    ScreenHost.Key('a', false);
+                    Assert.Equal("a", box.Text);
+                }
             }
         }
 
@@ -48,7 +94,8 @@ namespace Telerik.WinControls.Docking.Tests
                 host.Manager.ActivateMdiChild(c1);
                 ScreenHost.Pump();
 
-                Assert.Same(c1.Parent, host.Manager.ActiveDocument);
+                Assert.Same(DocumentOf(host, c1), host.Manager.ActiveDocument);
+                Assert.Same(c1, host.Manager.ActiveMdiChild);
                 Assert.True(raised > 0);
             }
         }
@@ -65,7 +112,7 @@ namespace Telerik.WinControls.Docking.Tests
                 ScreenHost.Pump();
                 Assert.Equal(new[] { c1 }, host.Manager.MdiChildren);
 
-                host.Manager.CloseDocument((IDockable)c1.Parent);
+                host.Manager.CloseDocument(DocumentOf(host, c1));
                 ScreenHost.Pump();
                 Assert.True(c1.IsDisposed);
                 Assert.Equal(0, host.Manager.Documents.Count);
@@ -86,6 +133,7 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.IsType<MdiClient>(c1.Parent);
                 Assert.Equal(new[] { c1 }, host.Form.MdiChildren);
                 Assert.Equal(FormBorderStyle.Sizable, c1.FormBorderStyle);
+                Assert.Same(c1, ((TextBox)c1.Tag).Parent);
             }
         }
     }

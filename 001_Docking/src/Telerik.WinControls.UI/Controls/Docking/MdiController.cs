@@ -57,19 +57,18 @@ namespace Telerik.WinControls.Docking
         {
             DocumentPane pane = new DocumentPane();
             pane.Text = child.Text;
-            pane.Tag = child.FormBorderStyle;
             pane.MdiChildInternal = child;
             pane.Activated += new EventHandler(pane_Activated);
             pane.Closing += new CancelEventHandler(pane_Closing);
             child.FormClosed += new FormClosedEventHandler(child_FormClosed);
             this.panes.Add(child, pane);
 
-            // the form stays an MDI child of the host form, shown inside its document pane; it may only be added
-            // to a control that sits on the host form, so the pane does until the document area takes it
-            child.FormBorderStyle = FormBorderStyle.None;
-            child.Dock = DockStyle.Fill;
-            this.hostForm.Controls.Add(pane);
-            pane.Controls.Add(child);
+            // the form stays in the host form's MDI client, where the host form finds its active MDI child; Mono keeps
+            // an MDI child's window there, so the form's controls move into its document pane
+            while (child.Controls.Count > 0)
+            {
+                pane.Controls.Add(child.Controls[0]);
+            }
 
             this.manager.SetDocument(pane);
             pane.Activate();
@@ -106,7 +105,7 @@ namespace Telerik.WinControls.Docking
         }
 
         /// <summary>
-        /// Gives the forms back to the host form's MDI client, unless the host form is being disposed.
+        /// Gives the forms back their controls, unless the host form is being disposed.
         /// </summary>
         public void Dispose()
         {
@@ -116,25 +115,16 @@ namespace Telerik.WinControls.Docking
             }
 
             this.hostForm.MdiChildActivate -= new EventHandler(hostForm_MdiChildActivate);
-            MdiClient client = null;
-            foreach (Control control in this.hostForm.Controls)
-            {
-                if (control is MdiClient)
-                {
-                    client = (MdiClient)control;
-                }
-            }
-
             foreach (Form child in new List<Form>(this.panes.Keys))
             {
                 DocumentPane pane = this.panes[child];
                 this.Release(child);
                 if (!this.hostForm.Disposing)
                 {
-                    pane.Controls.Remove(child);
-                    child.Dock = DockStyle.None;
-                    child.FormBorderStyle = (FormBorderStyle)pane.Tag;
-                    client.Controls.Add(child);
+                    while (pane.Controls.Count > 0)
+                    {
+                        child.Controls.Add(pane.Controls[0]);
+                    }
                     pane.Dispose();
                 }
             }
