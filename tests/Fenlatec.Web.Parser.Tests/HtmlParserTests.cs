@@ -72,6 +72,9 @@ namespace Fenlatec.Web.Parser.Tests
             Assert.Same(parser.RootStructure, parser.GetStructureByIndex(1));
             Assert.Null(parser.GetStructureByIndex(2));
             Assert.True(parser.IsLocalParsing());
+
+            // Latin-1 and typographic numeric entities decode; a comment left open at the very end stops the parse cleanly
+            Assert.Contains("caf\u00e9 5\u20ac", ParseFile("<p>Caf&#233; 5&#8364;</p><!-- open --").RootStructure.TextArray);
         }
 
         [Fact]
@@ -97,6 +100,19 @@ namespace Fenlatec.Web.Parser.Tests
                 Assert.True(byMeta.ParseMe());
                 Assert.Equal("na\u00efve", byMeta.Header.Title);
                 Assert.Equal(Encoding.GetEncoding("iso-8859-1"), byMeta.GetEncoding());
+
+                // a quoted meta charset, with more quoted markup after it on the same line
+                server.Serve("/quoted.html", "text/html", Encoding.GetEncoding("iso-8859-1").GetBytes(
+                    "<html><head><meta charset=\"iso-8859-1\"><title>Cr\u00e8me</title></head><body class=\"b\">x</body></html>"));
+                HtmlParser byQuoted = new HtmlParser(server.Address + "quoted.html", Encoding.UTF8);
+                Assert.True(byQuoted.ParseMe());
+                Assert.Equal("cr\u00e8me", byQuoted.Header.Title);
+
+                // a charset the runtime does not know falls back to the given encoding
+                server.Serve("/unknown.html", "text/html; charset=x-unknown", Encoding.UTF8.GetBytes("<html><head><title>Caf\u00e9</title></head></html>"));
+                HtmlParser byUnknown = new HtmlParser(server.Address + "unknown.html", Encoding.UTF8);
+                Assert.True(byUnknown.ParseMe());
+                Assert.Equal("caf\u00e9", byUnknown.Header.Title);
             }
         }
 

@@ -247,7 +247,7 @@ namespace Fenlatec.Web.Parser
                     ParserLogEvent(this,  new ParserEventArgs("Parser : " + m_fileName + " : " + e.Message + Environment.NewLine + e.StackTrace, null));
                 }
 
-                throw e;
+                throw;
             }
             
 
@@ -384,11 +384,12 @@ namespace Fenlatec.Web.Parser
 				if (m_currentWord.Length > 0)
 				{
 					htmlStructure.AddText(m_currentWord);
+					m_currentWord = string.Empty;
 				}
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				throw ex;
+				throw;
 			}
 		}
 
@@ -439,7 +440,10 @@ namespace Fenlatec.Web.Parser
                         char uniCodeChar = GetUnicodeChar(uniCode);
 
                         if (uniCodeChar == 0)
+                        {
+                            this.AdvanceIndex(1 - uniCode.Length);
                             return false;
+                        }
 
                         character = uniCodeChar;
 

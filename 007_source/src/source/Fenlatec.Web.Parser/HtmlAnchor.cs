@@ -391,11 +391,11 @@ namespace Fenlatec.Web.Parser
       {
          string linkText = string.Empty;
 
-         Match foundImg = Regex.Match(text, PatternImg);
+         Match foundImg = Regex.Match(text, PatternImg, RegexOptions.IgnoreCase);
          if(foundImg.Success)
          {
             // This is an image and no real anchor
-            Match foundAlt = Regex.Match(text, PatternAlt);
+            Match foundAlt = Regex.Match(text, PatternAlt, RegexOptions.IgnoreCase);
             if(foundAlt.Success)
             {
 

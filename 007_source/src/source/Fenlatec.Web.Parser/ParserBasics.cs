@@ -315,7 +315,7 @@ namespace Fenlatec.Web.Parser
          {
             case ParserBasics.FindDirection.Right:
                // Check whether we play with memory
-               if( Eof(relativePosition+text.Length-2) )
+               if( Eof(text.Length) )
                {
                    return false;
                }
@@ -323,7 +323,7 @@ namespace Fenlatec.Web.Parser
                // Inspect from the left to the right, going on in the positive direction
                for(int i = relativePosition; i < text.Length; i++)
                {
-                  if( Eof(relativePosition) )
+                  if( Eof(relativePosition+1) )
                      break;
 
                   // Forget about upper cases
@@ -532,7 +532,7 @@ namespace Fenlatec.Web.Parser
                case (char)149 :
                   return (char)0;
                default    :
-                  if(((search_char <160)||(search_char >255))&&//check for ISO-8859-1
+                  if(!((search_char >255)&&//check for ISO-8859-1
                      (search_char != 338)&& //check for &OElig,
                      (search_char != 339)&& //check for &oelig,
                      (search_char != 352)&& //check for &Scaron,
@@ -563,7 +563,7 @@ namespace Fenlatec.Web.Parser
                      (search_char != 8249)&& //check for &lsaquo;
                      (search_char != 8250)&& //check for &rsaquo;
                      (search_char != 8364)&& //check for &euro;
-                     (search_char != 8482)) // check for &trade;
+                     (search_char != 8482))) // check for &trade;
                      return search_char;
                   return (char)0;
             } //switch(search_char)

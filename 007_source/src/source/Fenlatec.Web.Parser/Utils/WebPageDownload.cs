@@ -16,7 +16,7 @@ namespace Fenlatec.Web.Parser.Utils
       protected static readonly string m_contentTypePattern = 
          @"charset\s*=\s*(?<charset>.+)";
       protected static readonly string m_contentTypePatternSecondChance =
-         @"charset\s*=\s*(?<charset>.+)[""']";
+         @"charset\s*=\s*[""']?(?<charset>[^""']+)[""']";
       protected static int m_timeOut = 10000;
       
       #endregion
@@ -91,7 +91,14 @@ namespace Fenlatec.Web.Parser.Utils
                // Content-Type => text/HTML; charset=ISO-8859-1
                charset = content_type_match.Groups["charset"].Value;   
                Encoding tmpEncoding;
-               tmpEncoding = Encoding.GetEncoding(charset);
+               try
+               {
+                  tmpEncoding = Encoding.GetEncoding(charset);
+               }
+               catch(Exception)
+               {
+                  tmpEncoding = null;
+               }
                if(null != tmpEncoding)
                   encoding = tmpEncoding;
             }
@@ -154,9 +161,9 @@ namespace Fenlatec.Web.Parser.Utils
             return buffer;
             
          } //try
-         catch(Exception e)
+         catch(Exception)
          {
-            throw e;
+            throw;
          } 
          finally
          {
