@@ -16,7 +16,7 @@ namespace Fenlatec.Web.Parser
             m_startQuerySearchPattern = "http://search.lycos.com/default.asp?pmore=more&query=";
             m_startSearchPattern = "&first=";
 
-            m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern + 0;
+            m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern + 0;
 
             m_fileName = m_queryPathString; //start the query to get web page specified with a URL
             m_encoding = Encoding.UTF8; //this is set to indicate that the web page stream contains UTF8 encoded text
@@ -127,7 +127,7 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search()
         {
-            m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern +
+            m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern +
                                              m_totalLinksRetrieved;
             m_baseUri = new Uri(m_fileName);
 
@@ -145,7 +145,7 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search(int nextIndex)
         {
-            m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern + nextIndex;
+            m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern + nextIndex;
             m_baseUri = new Uri(m_fileName);
 
             bool b = ParseMe();

@@ -23,7 +23,7 @@ namespace Fenlatec.Web.Parser
             m_startQuerySearchPattern = "http://www.alltheweb.com/search?cat=web&cs=utf8&rys=0&itag=crv&_sb_lang=any&&q=";
             m_startSearchPattern = "&o=";
 
-            m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern + 0.ToString();
+            m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern + 0.ToString();
 
             m_fileName = m_queryPathString;
             m_encoding = Encoding.UTF8;
@@ -116,7 +116,7 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search()
         {
-            m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern +
+            m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern +
                                                                                   m_totalLinksRetrieved.ToString();
             m_baseUri = new Uri(m_fileName);
             bool success = ParseMe();
@@ -133,7 +133,7 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search(int nextIndex)
         {
-            m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern +
+            m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern +
                                                                                   nextIndex.ToString();
             m_baseUri = new Uri(m_fileName);
             bool success = ParseMe();

@@ -11,7 +11,7 @@ namespace Fenlatec.Web.Parser
 
 			m_startQuerySearchPattern					="http://www.altavista.com/web/results?itag=ody&kgs=1&kls=0&q=";
 			m_startSearchPattern						="&stq=";
-			m_queryPathString							=m_startQuerySearchPattern+m_query+m_startSearchPattern+(0).ToString();
+			m_queryPathString							=m_startQuerySearchPattern+Uri.EscapeDataString(m_query)+m_startSearchPattern+(0).ToString();
 
 			m_fileName									=m_queryPathString;
 			m_encoding									=System.Text.Encoding.UTF8;
@@ -112,7 +112,7 @@ namespace Fenlatec.Web.Parser
 
 		public override bool Search()
 		{
-                        m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query +
+                        m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) +
 				m_startSearchPattern + m_totalLinksRetrieved.ToString();			
 			
 			m_baseUri									= new Uri(m_fileName);
@@ -131,7 +131,7 @@ namespace Fenlatec.Web.Parser
 
 		public override bool Search(int nextIndex)
 		{
-			m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query +
+			m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) +
 				m_startSearchPattern + nextIndex.ToString();			;
 
 			m_baseUri									= new Uri(m_fileName);

@@ -12,7 +12,7 @@ namespace Fenlatec.Web.Parser
 			
 			// Set the start my path string point
 			m_queryPathString = m_startQuerySearchPattern +
-				m_query + m_startSearchPattern + m_pageIndex.ToString();
+				Uri.EscapeDataString(m_query) + m_startSearchPattern + m_pageIndex.ToString();
 
 			// Set the path and file to be parser
 			m_fileName = m_queryPathString;
@@ -125,7 +125,7 @@ namespace Fenlatec.Web.Parser
 		{
 			// Set the start my path string point
 			m_queryPathString = m_fileName = m_startQuerySearchPattern +
-				m_query + m_startSearchPattern + m_pageIndex.ToString();
+				Uri.EscapeDataString(m_query) + m_startSearchPattern + m_pageIndex.ToString();
 
 			// Switch to the next page  
 			++m_pageIndex;
@@ -153,7 +153,7 @@ namespace Fenlatec.Web.Parser
 		{
 			// Set the start my path string point
 			m_queryPathString = m_fileName = m_startQuerySearchPattern +
-				m_query + m_startSearchPattern + nextIndex.ToString();
+				Uri.EscapeDataString(m_query) + m_startSearchPattern + nextIndex.ToString();
 
 
 

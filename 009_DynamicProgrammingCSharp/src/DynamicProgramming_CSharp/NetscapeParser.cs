@@ -18,7 +18,7 @@ namespace Fenlatec.Web.Parser
 			m_startQuerySearchPattern = "http://search.netscape.com/ns/search?query=";
 			m_startSearchPattern = "&page=";
 			m_pageIndex = 1;
-			m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern + m_pageIndex.ToString();
+			m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern + m_pageIndex.ToString();
 			m_fileName = m_queryPathString; 
 			m_encoding = System.Text.Encoding.UTF8;
 			m_source = ReadSource.Web ;
@@ -87,7 +87,7 @@ namespace Fenlatec.Web.Parser
 			// build the link to search as a query.
 
 			m_fileName = m_queryPathString = m_startQuerySearchPattern + 
-				m_query + m_startSearchPattern + m_pageIndex.ToString();
+				Uri.EscapeDataString(m_query) + m_startSearchPattern + m_pageIndex.ToString();
 			m_pageIndex++;
 			m_baseUri = new Uri (m_fileName);
 			bool bSucceeded = base.ParseMe();
@@ -108,7 +108,7 @@ namespace Fenlatec.Web.Parser
 			// build the link to search as a query.
 
 			m_fileName = m_queryPathString = m_startQuerySearchPattern + 
-				m_query + m_startSearchPattern + nextIndex.ToString();
+				Uri.EscapeDataString(m_query) + m_startSearchPattern + nextIndex.ToString();
 			m_baseUri = new Uri (m_fileName);
 			bool bSucceeded = base.ParseMe();
 			if (bSucceeded == true)

@@ -14,7 +14,7 @@ namespace Fenlatec.Web.Parser
             m_startQuerySearchPattern    = "http://search.yahoo.com/search?prssweb=Search&&cop=&ei=UTF-8&fl=0&fr=FP-tab-web-t&p=";
             m_startSearchPattern        = "&b="; 
 
-            m_queryPathString           = m_startQuerySearchPattern + m_query + m_startSearchPattern + (0).ToString();
+            m_queryPathString           = m_startQuerySearchPattern + System.Uri.EscapeDataString(m_query) + m_startSearchPattern + (0).ToString();
             
             m_fileName                  = m_queryPathString;
             m_encoding                  = System.Text.Encoding.UTF8;
@@ -116,7 +116,7 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search()
         {
-            m_fileName                  = m_queryPathString         = m_startQuerySearchPattern + m_query + m_startSearchPattern + m_totalLinksRetrieved.ToString();
+            m_fileName                  = m_queryPathString         = m_startQuerySearchPattern + System.Uri.EscapeDataString(m_query) + m_startSearchPattern + m_totalLinksRetrieved.ToString();
             m_baseUri                    = new System.Uri(m_fileName);
             
             bool    parsed  = ParseMe();
@@ -133,7 +133,7 @@ namespace Fenlatec.Web.Parser
 
         public override bool Search(int nextIndex)
         {
-            m_fileName      = m_queryPathString   = m_startQuerySearchPattern + m_query + m_startSearchPattern + nextIndex.ToString();
+            m_fileName      = m_queryPathString   = m_startQuerySearchPattern + System.Uri.EscapeDataString(m_query) + m_startSearchPattern + nextIndex.ToString();
             m_baseUri                = new System.Uri(m_fileName);
             
             bool    parsed  = ParseMe();

@@ -17,7 +17,7 @@ namespace Fenlatec.Web.Parser
 			m_startQuerySearchPattern = "http://www.google.com/search?hl=en&hs=23e&lr=&rls=en&ie=utf-8&oe=utf-8&sa=N&q=";
 			m_startSearchPattern = "&start=";
 			
-			m_queryPathString = m_startQuerySearchPattern + m_query + m_startSearchPattern + 0.ToString();
+			m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern + 0.ToString();
 
 			m_fileName = m_queryPathString;
 			m_encoding = Encoding.UTF8;
@@ -125,7 +125,7 @@ namespace Fenlatec.Web.Parser
 		public override bool Search()
 		{
 
-			m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + this.m_startSearchPattern + m_totalLinksRetrieved.ToString();
+			m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + this.m_startSearchPattern + m_totalLinksRetrieved.ToString();
 			m_baseUri = new Uri(m_fileName);
 
 
@@ -142,7 +142,7 @@ namespace Fenlatec.Web.Parser
 		public override bool Search(int nextIndex)
 		{
 
-			m_fileName = m_queryPathString = m_startQuerySearchPattern + m_query + this.m_startSearchPattern + nextIndex.ToString();
+			m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + this.m_startSearchPattern + nextIndex.ToString();
 			m_baseUri = new Uri(m_fileName);
 
 
