@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
 using Xunit;
@@ -258,6 +260,46 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.False(ScreenHost.Presenter(first).CaptionElement.IsActivated);
                 Assert.Equal(Color.FromArgb(0xFF, 0xE7, 0xA2).ToArgb(), ScreenHost.FindByClass(ScreenHost.Presenter(second).CaptionElement, "DockPresenterCaptionFill").BackColor.ToArgb());
                 Assert.Equal(Color.FromArgb(0xDC, 0xE6, 0xF4).ToArgb(), ScreenHost.FindByClass(ScreenHost.Presenter(first).CaptionElement, "DockPresenterCaptionFill").BackColor.ToArgb());
+            }
+        }
+
+        [Fact]
+        public void PresentersClearedOfTheirListsDeactivateAndIgnoreACaptionDoubleClick()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel first = host.Dock("First", DockPosition.Left);
+                DockPanel second = host.Dock("Second", DockPosition.Right);
+                DocumentPane document = host.Document("Document");
+                List<Exception> errors = new List<Exception>();
+                ThreadExceptionEventHandler handler = delegate(object sender, ThreadExceptionEventArgs e) { errors.Add(e.Exception); };
+                Application.ThreadException += handler;
+                try
+                {
+                    second.Activate();
+                    ILayoutPresenter presenter = second.DefaultPresenter;
+                    presenter.Clear();
+                    document.Activate();
+                    Assert.False(presenter.IsActive);
+
+                    Point caption = ScreenHost.Center(((DockPresenterControl)presenter).DockPresenterElement.CaptionElement);
+                    // The left end of the caption, clear of its buttons; two clicks make a double-click.
+                    caption.X = ScreenHost.ScreenBounds((Control)presenter).Left + 8;
+                    ScreenHost.Click(caption);
+                    ScreenHost.Click(caption);
+                    Assert.Empty(errors);
+                    Assert.Equal(DockState.Docked, second.DockState);
+
+                    document.Activate();
+                    presenter = document.DefaultPresenter;
+                    presenter.Clear();
+                    first.Activate();
+                    Assert.False(presenter.IsActive);
+                }
+                finally
+                {
+                    Application.ThreadException -= handler;
+                }
             }
         }
     }

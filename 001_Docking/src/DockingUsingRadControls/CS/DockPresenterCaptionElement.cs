@@ -173,7 +173,7 @@ namespace Telerik.WinControls.Docking
         protected override void OnDoubleClick(EventArgs e)
         {
             base.OnDoubleClick(e);
-            if (this.IsPinned && this.presenterElement.LayoutList.DockManager.AllowFloating &&
+            if (this.IsPinned && this.presenterElement.LayoutList != null && this.presenterElement.LayoutList.DockManager.AllowFloating &&
                 this.presenterElement.LayoutList.DockingSite != null)
             {
                 this.presenterElement.LayoutList.DockingSite.Float(this.presenterElement.LayoutList);

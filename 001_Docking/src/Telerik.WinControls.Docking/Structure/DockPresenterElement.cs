@@ -689,8 +689,8 @@ namespace Telerik.WinControls.Docking
             {
                 this.CaptionElement.Deactivate();
 
-                IDockable first = this.list.Count > 0 ? this.list[0] : null;
-                IDockable presentingElement = this.list.ActiveElement != null ? this.list.ActiveElement : first;
+                IDockable first = this.list != null && this.list.Count > 0 ? this.list[0] : null;
+                IDockable presentingElement = this.list != null && this.list.ActiveElement != null ? this.list.ActiveElement : first;
 
                 this.RaiseDeactivated(presentingElement, new EventArgs());
 

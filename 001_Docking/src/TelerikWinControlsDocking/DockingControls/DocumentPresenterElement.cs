@@ -108,8 +108,8 @@ namespace Telerik.WinControls.Docking
         {
             if (this.IsActive)
             {
-                IDockable first = list.Count > 0 ? list[0] : null;
-                IDockable activeElement = list.ActiveElement != null ? list.ActiveElement : first;
+                IDockable first = list != null && list.Count > 0 ? list[0] : null;
+                IDockable activeElement = list != null && list.ActiveElement != null ? list.ActiveElement : first;
 
                 RaiseDeactivated(activeElement, EventArgs.Empty);
                 this.isActive = false;
