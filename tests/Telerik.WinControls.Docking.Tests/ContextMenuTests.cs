@@ -43,6 +43,28 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         [Fact]
+        public void AutoHideIsDisabledWhenHidingIsNotAllowedOrTheWindowIsAlreadyAutoHidden()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
+                host.Manager.Hide(b, true);
+                ScreenHost.Pump();
+                b.DockContextMenu.Show(new Point(600, 100));
+                ScreenHost.Pump();
+                Assert.False(b.DockContextMenu.GetDefaultItem("AutoHide").Enabled);
+                b.DockContextMenu.Hide();
+
+                host.Manager.AllowHiding = false;
+                a.DockContextMenu.Show(new Point(100, 100));
+                ScreenHost.Pump();
+                Assert.False(a.DockContextMenu.GetDefaultItem("AutoHide").Enabled);
+                Assert.False(a.DockContextMenu.GetDefaultItem("Hide").Enabled);
+            }
+        }
+
+        [Fact]
         public void DocumentTabMenuListsTheDocumentCommandsAndCloseClosesTheDocument()
         {
             using (ScreenHost host = new ScreenHost())

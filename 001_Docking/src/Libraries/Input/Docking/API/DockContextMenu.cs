@@ -388,7 +388,7 @@ namespace Telerik.WinControls.Docking
 				break;
 			}
 
-            this.menus["AutoHide"].Enabled = (this.dockable.DockingSite == null) || (this.dockable.DockingSite.DockingSiteType != DockingSiteType.FloatingContainerSite);
+            this.menus["AutoHide"].Enabled &= (this.dockable.DockingSite == null) || (this.dockable.DockingSite.DockingSiteType != DockingSiteType.FloatingContainerSite);
 		}
 
 		/// <summary>
