@@ -127,7 +127,10 @@ namespace Telerik.WinControls.Docking
         {
             bool removed = items.Remove(item);
 
-            OnLayoutListChanged(new LayoutListEventArgs(LayoutListChangeType.Remove, new object[] { item }));
+            if (removed)
+            {
+                OnLayoutListChanged(new LayoutListEventArgs(LayoutListChangeType.Remove, new object[] { item }));
+            }
 
             return removed;
         }
@@ -136,7 +139,10 @@ namespace Telerik.WinControls.Docking
         {
             bool removed = items.Remove(item);
 
-            OnLayoutListChanged(new LayoutListEventArgs(LayoutListChangeType.Remove, new object[] { item }));
+            if (removed)
+            {
+                OnLayoutListChanged(new LayoutListEventArgs(LayoutListChangeType.Remove, new object[] { item }));
+            }
 
             return removed;
         }
@@ -257,6 +263,7 @@ namespace Telerik.WinControls.Docking
         }
 
         public LayoutList(string text)
+            : this()
         {
             this.text = text;
         }
@@ -603,7 +610,7 @@ namespace Telerik.WinControls.Docking
                     return 1;
                 }
 
-                return -1;
+                return DockPosition < c.DockPosition ? -1 : 0;
             }
 
             return 1;
