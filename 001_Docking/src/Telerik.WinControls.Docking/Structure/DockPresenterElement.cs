@@ -95,7 +95,7 @@ namespace Telerik.WinControls.Docking
             this.Children.Add(background);
 
             border = new BorderPrimitive();
-            background.AutoSizeMode = RadAutoSizeMode.FitToAvailableSize;
+            border.AutoSizeMode = RadAutoSizeMode.FitToAvailableSize;
             border.Class = "DockPresenterElementBorder";
             this.Children.Add(border);
 
@@ -344,6 +344,13 @@ namespace Telerik.WinControls.Docking
         {
             if (this.list != list)
             {
+                if (this.list != null)
+                {
+                    this.list.LayoutListChanged -= new LayoutListEventHandler(list_LayoutListChanged);
+                    this.list.ActiveElementChanged -= new LayoutListEventHandler(list_ActiveElementChanged);
+                    this.list.PropertyChanged -= new PropertyChangedEventHandler(list_PropertyChanged);
+                }
+
                 this.list = list;
 
                 this.list.LayoutListChanged += new LayoutListEventHandler(list_LayoutListChanged);
@@ -364,7 +371,8 @@ namespace Telerik.WinControls.Docking
                     else
                     {
                         TabStripElement.Items[i].Visibility = ElementVisibility.Visible;
-                        this.list.ActiveElement = ((DockableTab)TabStripElement.Items[i]).Element;
+                        if (this.list.ActiveElement == null || (this.list.ActiveElement.DockState != DockState.Docked && this.list.ActiveElement.DockState != DockState.Floating))
+                            this.list.ActiveElement = ((DockableTab)TabStripElement.Items[i]).Element;
                     }
                 }
 
@@ -725,6 +733,13 @@ namespace Telerik.WinControls.Docking
                 return false;
             }
 
+            if (this.list != null)
+            {
+                this.list.LayoutListChanged -= new LayoutListEventHandler(list_LayoutListChanged);
+                this.list.ActiveElementChanged -= new LayoutListEventHandler(list_ActiveElementChanged);
+                this.list.PropertyChanged -= new PropertyChangedEventHandler(list_PropertyChanged);
+            }
+
             this.list = list;
 
             if (this.list != null)
@@ -802,9 +817,9 @@ namespace Telerik.WinControls.Docking
                         tab.Visibility = ElementVisibility.Visible;
                     }
                     ((DockSite)list[i].DockingSite).SetExplicitLayout(list[i], this.PresenterClientBounds, true);
-                }
 
-                count++;
+                    count++;
+                }
             }
 
             //Perform the layout for the active element that accomplishes the IToolWindowLayoutController
