@@ -165,7 +165,7 @@ namespace Telerik.WinControls.Docking
                 if (list != null && list.ActiveElement != null && list.ActiveElement != null 
                     && list.ActiveElement.DockingSite != null)
                 {
-                    Control control = list.ActiveElement as DockSite;
+                    Control control = list.ActiveElement as Control;
                     if (control != null && (control.IsDisposed || control.Disposing))
                     {
                         return;
@@ -517,7 +517,7 @@ namespace Telerik.WinControls.Docking
 			this.Children.Add(background);
 
             this.border = new BorderPrimitive();
-            this.background.AutoSizeMode = RadAutoSizeMode.WrapAroundChildren;
+            this.border.AutoSizeMode = RadAutoSizeMode.WrapAroundChildren;
             this.border.Class = "DockPresenterElementBorder";
 			this.Children.Add(border);
 
@@ -670,6 +670,13 @@ namespace Telerik.WinControls.Docking
         {
 			if (this.list != list)
             {
+                if (this.list != null)
+                {
+                    this.list.LayoutListChanged -= new LayoutListEventHandler(list_LayoutListChanged);
+                    this.list.ActiveElementChanged -= new LayoutListEventHandler(list_ActiveElementChanged);
+                    this.list.PropertyChanged -= new PropertyChangedEventHandler(list_PropertyChanged);
+                }
+
 				this.list = list;
 				this.list.LayoutListChanged += new LayoutListEventHandler(list_LayoutListChanged);
 				this.list.ActiveElementChanged += new LayoutListEventHandler(list_ActiveElementChanged);
@@ -687,7 +694,8 @@ namespace Telerik.WinControls.Docking
                     else
                     {
                         this.TabStripElement.Items[i].Visibility = ElementVisibility.Visible;
-                        this.list.ActiveElement = ((DockableTab)this.TabStripElement.Items[i]).Element;
+                        if (this.list.ActiveElement == null || this.list.ActiveElement.DockState != DockState.Docked)
+                            this.list.ActiveElement = ((DockableTab)this.TabStripElement.Items[i]).Element;
                     }
                 }
                 if (this.list.ActiveElement == null)
@@ -784,6 +792,12 @@ namespace Telerik.WinControls.Docking
             if (this.list == list)
             {
                 return false;
+            }
+            if (this.list != null)
+            {
+                this.list.LayoutListChanged -= new LayoutListEventHandler(list_LayoutListChanged);
+                this.list.ActiveElementChanged -= new LayoutListEventHandler(list_ActiveElementChanged);
+                this.list.PropertyChanged -= new PropertyChangedEventHandler(list_PropertyChanged);
             }
             this.list = list;
 
