@@ -670,6 +670,8 @@ namespace Telerik.WinControls.Docking
             {
                 this.dockManager.LocalizationSettings.PropertyChanged -= new PropertyChangedEventHandler(LocalizationSettings_PropertyChanged);
             }
+
+            base.Dispose();
         }
 
         #endregion
