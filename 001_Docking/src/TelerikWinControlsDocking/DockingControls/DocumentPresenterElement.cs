@@ -694,8 +694,7 @@ namespace Telerik.WinControls.Docking
                     else
                     {
                         this.TabStripElement.Items[i].Visibility = ElementVisibility.Visible;
-                        if (this.list.ActiveElement == null || this.list.ActiveElement.DockState != DockState.Docked)
-                            this.list.ActiveElement = ((DockableTab)this.TabStripElement.Items[i]).Element;
+                        this.list.ActiveElement = ((DockableTab)this.TabStripElement.Items[i]).Element;
                     }
                 }
                 if (this.list.ActiveElement == null)
