@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -174,6 +176,46 @@ namespace Telerik.WinControls.Docking.Tests
 
                 Assert.NotSame(presenter, d2.DefaultPresenter);
                 Assert.True(((Control)d2.DefaultPresenter).Left > presenter.Left);
+            }
+        }
+
+        [Fact]
+        public void ADocumentTabDragAfterACaptionClickPaintsItsGhostAndEscapeReleasesTheMouse()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                host.Document("D1");
+                DocumentPane d2 = host.Document("D2");
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                // A press and release on the caption: a drag that never starts and never shows its ghost (issue 22).
+                Rectangle caption = ScreenHost.ScreenBounds((Control)a.DefaultPresenter);
+                ScreenHost.Click(new Point(caption.X + 10, caption.Y + 8));
+
+                List<Exception> errors = new List<Exception>();
+                ThreadExceptionEventHandler handler = delegate(object sender, ThreadExceptionEventArgs e) { errors.Add(e.Exception); };
+                Application.ThreadException += handler;
+                try
+                {
+                    Point tab = ScreenHost.Center(((DocumentPresenterControl)d2.DefaultPresenter).DocumentPresenterElement.TabStripElement.SelectedTab);
+                    ScreenHost.MoveTo(tab);
+                    ScreenHost.Button(true);
+                    for (int i = 1; i <= 4; i++)
+                    {
+                        ScreenHost.MoveTo(new Point(tab.X + 30 * i, tab.Y + 15 * i));
+                    }
+                    Assert.True(host.Manager.DragManager.Dragging);
+                    ScreenHost.MoveTo(ScreenHost.Center(ScreenHost.ScreenBounds(d2)));
+                    ScreenHost.Key(ScreenHost.EscapeKey, true);
+                    ScreenHost.Key(ScreenHost.EscapeKey, false);
+                    Assert.False(host.Manager.DragManager.Dragging);
+                    Assert.False(d2.Capture);
+                    ScreenHost.Button(false);
+                }
+                finally
+                {
+                    Application.ThreadException -= handler;
+                }
+                Assert.Empty(errors);
             }
         }
 

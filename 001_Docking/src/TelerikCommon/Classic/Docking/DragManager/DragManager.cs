@@ -196,10 +196,9 @@ namespace Telerik.WinControls.Docking
                     ((Control)this.draggedInstance).Cursor = Cursors.Default;
                 }
 
-                this.draggedInstance = null;
                 this.isRealDrag = false;
 
-                if (this.OutlineForm != null && this.OutlineForm.Visible)
+                if (this.outlineForm != null)
                 {
                     this.OutlineForm.Dispose();
                     this.OutlineForm = null;
@@ -218,6 +217,7 @@ namespace Telerik.WinControls.Docking
                     if (!control.IsDisposed && !control.Visible)
                         control.Visible = true;
                 }
+                this.draggedInstance = null;
                 Application.RemoveMessageFilter(this);
             }
             finally
