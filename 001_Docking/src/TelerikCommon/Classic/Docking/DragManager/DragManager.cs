@@ -498,7 +498,7 @@ namespace Telerik.WinControls.Docking
 
             int message = msg.Msg;
             int num = (int)msg.WParam;
-            int num2 = msg.LParam.ToInt32();
+            long num2 = msg.LParam.ToInt64();
             Keys data2 = (Keys)num;
 
             if ((message >= NativeMethods.WM_KEYFIRST) && (message <= NativeMethods.WM_KEYLAST))
