@@ -216,6 +216,35 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         [Fact]
+        public void TheSplitterOfAWindowSlidOutFromTheRightGrowsItAndStopsAtItsMinimumSize()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                host.Dock("Other", DockPosition.Left);
+                DockPanel panel = host.Dock("Panel", DockPosition.Right);
+                panel.AutoHideSize = new Size(200, 200);
+                panel.MinSize = 150;
+                host.Manager.Hide(panel, true);
+                ScreenHost.Pump();
+                AutoHidePanel popup = host.Manager.AutoHidePanel;
+                ScreenHost.MoveTo(ScreenHost.Center(host.Strip(DockStyle.Right).Items[0]));
+                Wait(500);
+                Assert.True(popup.Visible);
+
+                foreach (int move in new int[] { -50, 150 })
+                {
+                    Rectangle grip = popup.RectangleToScreen(new Rectangle(2, popup.Height / 2, 1, 1));
+                    ScreenHost.MoveTo(grip.Location);
+                    Wait(500);
+                    ScreenHost.Button(true);
+                    ScreenHost.MoveTo(new Point(grip.X + move, grip.Y));
+                    ScreenHost.Button(false);
+                    Assert.Equal(250, popup.Width);
+                }
+            }
+        }
+
+        [Fact]
         public void AClickedStripTabStaysOutUntilAnotherWindowIsClicked()
         {
             using (ScreenHost host = new ScreenHost())

@@ -306,7 +306,8 @@ namespace Telerik.WinControls.Docking
                 }
 
                 int curNCSize = this.Dock == DockStyle.Left || this.Dock == DockStyle.Right ? this.Tab.Content.Size.Width : this.Tab.Content.Size.Height;
-                if (this.beginSplitterDistance - tempSplitterDistance > 0 && this.tab.Content is DockWindow && ((DockWindow)tab.Content).MinSize > (curNCSize - (this.beginSplitterDistance - tempSplitterDistance)))
+                int shrink = this.Dock == DockStyle.Left || this.Dock == DockStyle.Top ? this.beginSplitterDistance - tempSplitterDistance : tempSplitterDistance - this.beginSplitterDistance;
+                if (shrink > 0 && this.tab.Content is DockWindow && ((DockWindow)tab.Content).MinSize > (curNCSize - shrink))
                 {
                     tempSplitterDistance = this.splitterDistance;
                 }
