@@ -160,6 +160,31 @@ namespace Telerik.WinControls.Docking.Tests
             }
         }
 
+        [Fact]
+        public void ShowingAGroupWithAHiddenWindowLeavesTheOtherGroupsOfItsStrip()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                host.Manager.Hide(host.Dock("Three", DockPosition.Left), true);
+                DockPanel one = host.Dock("One", DockPosition.Left);
+                DockPanel two = new DockPanel();
+                DockPanel hidden = new DockPanel();
+                host.Manager.SetDock(two, one, DockPosition.Fill);
+                host.Manager.SetDock(hidden, one, DockPosition.Fill);
+                host.Manager.Hide(hidden);
+                host.Manager.Hide(one, true);
+                AutoHideTabStrip strip = host.Strip(DockStyle.Left);
+                Assert.Equal(2, strip.TabGroups.Count);
+
+                host.Manager.Show(one);
+                ScreenHost.Pump();
+                Assert.Equal(DockState.Docked, two.DockState);
+                Assert.Equal(DockState.Hidden, hidden.DockState);
+                Assert.Equal(1, strip.TabGroups.Count);
+                Assert.Equal("Three", strip.Items[0].Text);
+            }
+        }
+
         private static int FloatContainers()
         {
             int count = 0;

@@ -390,7 +390,10 @@ namespace Telerik.WinControls.Docking
 								}
 
 								if (tabStrip.TabGroups[i].Tabs.Count == 0)
+								{
 									tabStrip.TabGroups.RemoveAt(i);
+									break;
+								}
 
 								if (tabStrip.TabGroups.Count == 0)
 									break;
