@@ -87,8 +87,12 @@ namespace Telerik.WinControls.Docking
 
         public void Clear() {
             while (this.items.Count > 0) {
+                AutoHideTab tab = this.items[0];
                 this.RemoveTabStripItem(this.items[0]);
                 this.items.RemoveAt(0);
+                if (this.itemRemoved != null) {
+                    this.itemRemoved(this, new AutoHideTabEventArgs(tab));
+                }
             }            
         }
 
@@ -115,6 +119,11 @@ namespace Telerik.WinControls.Docking
         bool ICollection<AutoHideTab>.Remove(AutoHideTab item)
         {
             bool retVal = this.items.Remove(item);
+
+            if (retVal)
+            {
+                this.RemoveTabStripItem(item);
+            }
 
             if (retVal && this.itemRemoved != null)
             {
