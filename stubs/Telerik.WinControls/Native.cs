@@ -104,6 +104,12 @@ namespace Telerik.WinControls
             return IntPtr.Zero;
         }
 
+        // Nothing was handed out by GetWindowDC, so there is nothing to give back.
+        public static int ReleaseDC(HandleRef hWnd, HandleRef hDC)
+        {
+            return 1;
+        }
+
         // The deepest visible control under the screen point, in the topmost open form that contains it and does not
         // let the mouse through (shims, and forms answering WM_NCHITTEST with HTTRANSPARENT).
         public static IntPtr WindowFromPoint(int x, int y)

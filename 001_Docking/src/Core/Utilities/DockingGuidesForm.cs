@@ -379,6 +379,7 @@ namespace Telerik.WinControls.Docking.Assistance
                         g.DrawImage(this.image, new Rectangle(Point.Empty, this.BackgroundImage.Size));
                     }
                 }
+                UnsafeNativeMethods.ReleaseDC(new HandleRef(this, this.Handle), new HandleRef(null, dc));
             }
             else
             {
