@@ -244,9 +244,15 @@ namespace Telerik.WinControls.Docking.Assistance
             Bitmap guideBitmap = GetGuideImage(this.dockingGuidesPosition);
             if (guideBitmap != null)
             {
+                Bitmap oldImage = this.image;
                 this.image = guideBitmap;
                 this.CreateRegion();
                 this.SetRegion();
+
+                if (oldImage != null)
+                {
+                    oldImage.Dispose();
+                }
             }
         }
 
@@ -274,6 +280,11 @@ namespace Telerik.WinControls.Docking.Assistance
                 if (stream != null)
                 {
                     stream.Dispose();
+                }
+
+                if (tmpImage != null)
+                {
+                    tmpImage.Dispose();
                 }
             }
             return tmpImage;
