@@ -22,6 +22,8 @@ namespace Telerik.WinControls.Docking
         private DockLayoutInfo defaultDockTarget;
         private DockLayoutInfo previousDockTarget;
         bool activateContextMenu;
+        private Cursor documentValidCursor;
+        private Cursor documentInvalidCursor;
 
         public DragDockManager(IDockManager dockingManager)
         {
@@ -79,6 +81,10 @@ namespace Telerik.WinControls.Docking
             base.Dispose();
             if (floating != null)
                 floating = null;
+            if (documentValidCursor != null)
+                documentValidCursor.Dispose();
+            if (documentInvalidCursor != null)
+                documentInvalidCursor.Dispose();
             dockingGuidesManager.Dispose();
         }
 
@@ -232,7 +238,9 @@ namespace Telerik.WinControls.Docking
 
                                 if (dragControl1 != null)
                                 {
-                                    dragControl1.Cursor = new Cursor(new MemoryStream(global::Telerik.WinControls.Docking.Resource.DocumentValid));
+                                    if (this.documentValidCursor == null)
+                                        this.documentValidCursor = new Cursor(new MemoryStream(global::Telerik.WinControls.Docking.Resource.DocumentValid));
+                                    dragControl1.Cursor = this.documentValidCursor;
                                     this.activateContextMenu = true;
                                 }
 
@@ -249,7 +257,9 @@ namespace Telerik.WinControls.Docking
 
                                 if (dragControl1 != null)
                                 {
-                                    dragControl1.Cursor = new Cursor(new MemoryStream(global::Telerik.WinControls.Docking.Resource.DocumentInvalid));
+                                    if (this.documentInvalidCursor == null)
+                                        this.documentInvalidCursor = new Cursor(new MemoryStream(global::Telerik.WinControls.Docking.Resource.DocumentInvalid));
+                                    dragControl1.Cursor = this.documentInvalidCursor;
                                     this.activateContextMenu = false;
                                 }
                                 this.DockingGuidesManager.HideDockingGuides(DockingGuidesType.HostAndTargetGuides);

@@ -14,6 +14,7 @@ namespace Telerik.WinControls.Docking
 
         private RadShimControl outlineForm;
         private RadShimControl shimForm;
+        private Cursor dragCursor;
         private bool isDragging;
         protected bool isRealDrag;
         protected Bitmap draggedInstanceImage;
@@ -217,6 +218,11 @@ namespace Telerik.WinControls.Docking
                     if (!control.IsDisposed && !control.Visible)
                         control.Visible = true;
                 }
+                if (this.dragCursor != null)
+                {
+                    this.dragCursor.Dispose();
+                    this.dragCursor = null;
+                }
                 this.draggedInstance = null;
                 Application.RemoveMessageFilter(this);
             }
@@ -410,8 +416,8 @@ namespace Telerik.WinControls.Docking
                 if (control != null)
                 {
                     control.Capture = true;
-                    Cursor cursor = new Cursor(new MemoryStream(Telerik.WinControls.Docking.Resource.DocumentValid));
-                    control.Cursor = cursor;
+                    this.dragCursor = new Cursor(new MemoryStream(Telerik.WinControls.Docking.Resource.DocumentValid));
+                    control.Cursor = this.dragCursor;
                 }
                 Application.AddMessageFilter(this);
             }
