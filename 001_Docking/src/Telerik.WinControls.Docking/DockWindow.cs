@@ -726,7 +726,7 @@ namespace Telerik.WinControls.Docking
 
 		protected override void Dispose(bool disposing)
 		{
-            if (this.dockContextMenu != null)
+            if (disposing && this.dockContextMenu != null)
             {
                 this.dockContextMenu.Dispose();
                 this.dockContextMenu = null;
