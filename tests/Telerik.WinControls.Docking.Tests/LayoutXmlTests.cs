@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using Xunit;
 
 namespace Telerik.WinControls.Docking.Tests
@@ -94,6 +95,46 @@ namespace Telerik.WinControls.Docking.Tests
                 Assert.Equal(id, created.ID);
                 Assert.Equal("A", created.Text);
                 Assert.Equal(DockState.Docked, created.DockState);
+            }
+        }
+
+        // The layout of the host's windows with one element of it taken out.
+        private static string WithoutElement(ScreenHost host, string xpath)
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml(host.Manager.GetTreeXml());
+            XmlNode node = xml.SelectSingleNode(xpath);
+            node.ParentNode.RemoveChild(node);
+            return xml.OuterXml;
+        }
+
+        [Fact]
+        public void LayoutsWithoutSomeNodesLoadAndKeepThePrimarySite()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockingManager manager = host.Manager;
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = new DockPanel();
+                b.Text = "B";
+                manager.SetDock(b, a, DockPosition.Bottom);
+                ScreenHost.Pump();
+
+                // B's node is left alone in its parent, as its Right.
+                manager.SetTreeXml(WithoutElement(host, "//Left[Window/@Text='A']"));
+                ScreenHost.Pump();
+                Assert.NotNull(b.DefaultPresenter);
+                Assert.Equal(((Control)manager.PrimarySite).ClientRectangle, ((Control)b.DefaultPresenter).Bounds);
+
+                // A site without its tree of nodes.
+                manager.SetTreeXml(WithoutElement(host, "/DockingTree/Sites/Sites"));
+                Assert.Equal(0, manager.PrimarySite.ManagedDockables.Count);
+
+                manager.SetTreeXml(WithoutElement(host, "/DockingTree/Sites"));
+                Assert.Equal(new IDockingSite[] { manager.PrimarySite }, manager.DockingSites.ToArray());
+                manager.SetDock(a, DockPosition.Left);
+                ScreenHost.Pump();
+                Assert.True(a.Visible);
             }
         }
 

@@ -63,7 +63,8 @@ namespace Telerik.WinControls.Docking
             if (site == null)
                 return null;
             site.DockingManager = manager;
-            site.LoadState(RootNode.Deserialize(manager, host));
+            if (RootNode != null)
+                site.LoadState(RootNode.Deserialize(manager, host));
 
             DockSite dockSite = site as DockSite;
             if (FloatingLocation != null && dockSite != null)

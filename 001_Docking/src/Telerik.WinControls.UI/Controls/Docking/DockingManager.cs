@@ -396,7 +396,7 @@ namespace Telerik.WinControls.Docking
                 }
             }
             // just in case someone does not close the FloatForm;
-            DockingSites.Clear();
+            DockingSites.RemoveAll(delegate(IDockingSite site) { return site != this.PrimarySite; });
 
             if ((tdcList.Count > 0) && (tdcList[0] is DockSite))
             {

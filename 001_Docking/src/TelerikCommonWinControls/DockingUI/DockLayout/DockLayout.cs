@@ -150,12 +150,12 @@ namespace Telerik.WinControls.Docking
 				if (leadNode.IsLeaf)
 					ShowPresenter(leadNode);
 				else
-					BuildLayout(leadNode.Left);
+					BuildLayout(leadNode.Left != null ? leadNode.Left : leadNode.Right);
 
 				if (followedNode.IsLeaf)
 					ShowPresenter(followedNode);
 				else
-					BuildLayout(followedNode.Left);
+					BuildLayout(followedNode.Left != null ? followedNode.Left : followedNode.Right);
 			}
 		}
 
@@ -234,7 +234,7 @@ namespace Telerik.WinControls.Docking
 				}
 				else
 				{
-					BuildLayout(leafNode.Left);
+					BuildLayout(leafNode.Left != null ? leafNode.Left : leafNode.Right);
 				}
 				return true;
 			}
@@ -279,7 +279,7 @@ namespace Telerik.WinControls.Docking
 				if (rightLeafNode.IsLeaf)
 					this.ShowPresenter(rightLeafNode);
 				else
-					BuildLayout(rightLeafNode.Left);
+					BuildLayout(rightLeafNode.Left != null ? rightLeafNode.Left : rightLeafNode.Right);
 
 				return true;
 			}
@@ -298,7 +298,7 @@ namespace Telerik.WinControls.Docking
 				if (leftLeafNode.IsLeaf)
 					this.ShowPresenter(leftLeafNode);
 				else
-					BuildLayout(leftLeafNode.Left);
+					BuildLayout(leftLeafNode.Left != null ? leftLeafNode.Left : leftLeafNode.Right);
 
 				return true;
 			}

@@ -1970,7 +1970,10 @@ namespace Telerik.WinControls.Docking
 
             this.RecreateNodeControls(this.rootNode);
             
-            this.DockingManager.DockingSites.Add(this);
+            if (!this.DockingManager.DockingSites.Contains(this))
+            {
+                this.DockingManager.DockingSites.Add(this);
+            }
 
             this.ResumeLayout();
         }
