@@ -164,6 +164,63 @@ namespace Telerik.WinControls.Docking.Tests
         }
 
         [Fact]
+        public void ActiveDocumentReachesEveryTabGroupAndClosingAllNeedsNoDocumentContainer()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                host.Dock("Tool", DockPosition.Left);
+                host.Manager.CloseAllDocuments(true);
+
+                DocumentPane one = host.Document("One");
+                DocumentPane two = host.Document("Two");
+                DocumentPane three = host.Document("Three");
+                host.Manager.NewVerticalTabGroup(three);
+                host.Manager.MoveToNextTabGroup(two);
+                ScreenHost.Pump();
+                DocumentPresenterElement group = ((DocumentPresenterControl)three.DefaultPresenter).DocumentPresenterElement;
+                Assert.Same(two, group.LayoutList.ActiveElement);
+
+                host.Manager.ActiveDocument = three;
+                Assert.Same(three, group.LayoutList.ActiveElement);
+                Assert.Equal("Three", group.TabStripElement.SelectedTab.Text);
+            }
+        }
+
+        [Fact]
+        public void MakingADocumentOfAWindowInAFloatWindowKeepsTheOthersThere()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockPanel a = host.Dock("A", DockPosition.Left);
+                DockPanel b = host.Dock("B", DockPosition.Right);
+                DockPanel c = host.Dock("C", DockPosition.Bottom);
+                host.Manager.Float(a);
+                host.Manager.SetDock(b, a.DockingSite, a, DockPosition.Fill);
+                host.Manager.Float(c);
+                ScreenHost.Pump();
+                Form shared = a.DockingSite.HostForm, alone = c.DockingSite.HostForm;
+
+                host.Manager.SetDocument(a);
+                host.Manager.SetDocument(c);
+                ScreenHost.Pump();
+
+                Assert.Equal(2, host.Manager.Documents.Count);
+                Assert.Same(host.Manager.PrimarySite, a.Parent);
+                Assert.True(alone.IsDisposed);
+                Assert.False(b.IsDisposed);
+                Assert.Same(shared, b.DockingSite.HostForm);
+                Assert.True(b.Visible);
+                Assert.Equal(2, host.Manager.DockingSites.Count);
+
+                // A float window hidden when its layout is saved comes back hidden, without its site in it yet.
+                shared.Hide();
+                host.Manager.SetTreeXml(host.Manager.GetTreeXml());
+                host.Manager.SetDocument(b);
+                Assert.Same(host.Manager.PrimarySite, b.Parent);
+            }
+        }
+
+        [Fact]
         public void HideShowCloseAndRemoveRaiseTheirEvents()
         {
             using (ScreenHost host = new ScreenHost())

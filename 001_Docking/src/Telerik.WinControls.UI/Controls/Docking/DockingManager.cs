@@ -145,6 +145,7 @@ namespace Telerik.WinControls.Docking
 					}
 				}
 				site.Dispose();
+				dockingSites.Remove(site);
 			}
 			dockingSites.Clear();
 			managedDockables.Clear();

@@ -2172,7 +2172,7 @@ namespace Telerik.WinControls.Docking
 
                 if(node.IsLeaf)
                 {
-                    return SiteComplexity.Plain;
+                    return node.Value.Count > 1 ? SiteComplexity.ComplexMultiple : SiteComplexity.Plain;
                 }
             }
 
@@ -2747,7 +2747,7 @@ namespace Telerik.WinControls.Docking
 
             set
             {
-                BinaryNode<LayoutList> node = FindDockable(value, this.rootDocumentNode);
+                BinaryNode<LayoutList> node = FindDockable(value, this.rootNode);
 
                 if (node != null && node.Value.ActiveElement != value)
                 {
@@ -2821,14 +2821,14 @@ namespace Telerik.WinControls.Docking
                 SiteComplexity tempComplexity = oldContainer.GetSiteComplexity();
 
                 if ((tempComplexity == SiteComplexity.Empty || tempComplexity == SiteComplexity.Plain) &&
-                    window.DockingSite.Host != null)
+                    oldContainer.Host != null)
                 {
                     oldContainer.Host.Dispose();
                 }
                 else
                 {
                     BinaryNode<LayoutList> tempNode = oldContainer.FindDockable(window, oldContainer.rootNode);
-                    oldContainer.Detach(tempNode, window, true);
+                    oldContainer.Detach(tempNode, window, false);
                     oldContainer.PerformLayout();
                 }
             }
@@ -2898,7 +2898,7 @@ namespace Telerik.WinControls.Docking
 
             if (removeDocumentContainer)
             {
-                if (this.rootDocumentNode.Parent != null)
+                if (this.rootDocumentNode != null && this.rootDocumentNode.Parent != null)
                 {
                     if (this.rootDocumentNode.Value.LayoutPresenter != null)
                     {
