@@ -296,6 +296,35 @@ namespace Telerik.WinControls.Docking.Tests
             ScreenHost.Button(false);
         }
 
+        // Escape ends a splitter move; it leaves the splitter's cursor alone when no move is on.
+        [Fact]
+        public void EscapeAfterAPressOffASplitterOrACancelledMoveKeepsTheSplitterCursor()
+        {
+            using (ScreenHost host = new ScreenHost())
+            {
+                DockSite site = (DockSite)host.Manager.PrimarySite;
+                ScreenHost.Click(ScreenHost.Center(ScreenHost.ScreenBounds(site)));
+                host.Dock("Left", DockPosition.Left);
+                host.Dock("Right", DockPosition.Right);
+                Rectangle splitter = site.Splitters[0].Rectangle;
+                Point start = new Point(splitter.X + splitter.Width / 2, splitter.Y + splitter.Height / 2);
+                PressEscapeOver(site, start);
+                Assert.Equal(Cursors.VSplit, site.Cursor);
+
+                site.SplitterMoving += delegate(object sender, SplitterCancelEventArgs e) { e.Cancel = true; };
+                Drag(site, start, 40);
+                PressEscapeOver(site, start);
+                Assert.Equal(Cursors.VSplit, site.Cursor);
+            }
+        }
+
+        private static void PressEscapeOver(Control site, Point p)
+        {
+            ScreenHost.MoveTo(site.PointToScreen(p));
+            ScreenHost.Key(ScreenHost.EscapeKey, true);
+            ScreenHost.Key(ScreenHost.EscapeKey, false);
+        }
+
         [Fact]
         public void ClickingAWindowActivatesItAndDeactivatesTheLastOne()
         {

@@ -369,7 +369,10 @@ namespace Telerik.WinControls.Docking
                     this.CalcSplitterMargin(ref currentSplitter);
                 }
 
-                Application.AddMessageFilter(this);
+                if (this.resizing)
+                {
+                    Application.AddMessageFilter(this);
+                }
             }
         }
 
@@ -535,6 +538,7 @@ namespace Telerik.WinControls.Docking
                     this.resizing = false;
                     this.DrawSplitBar();
                     this.Cursor = Cursors.Arrow;
+                    Application.RemoveMessageFilter(this);
                 }
                 else
                 {
