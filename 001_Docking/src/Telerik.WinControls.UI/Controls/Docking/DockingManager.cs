@@ -552,16 +552,20 @@ namespace Telerik.WinControls.Docking
 	
 		#region Overrides
 
+        // The form whose FormClosed is handled; by OnParentChanged, ParentForm is already the new one.
+        private Form parentForm;
+
         protected override void OnParentChanged(EventArgs e)
         {
-            if (ParentForm != null)
+            if (parentForm != null)
             {
-                ParentForm.FormClosed -= ParentFormClosed;
+                parentForm.FormClosed -= ParentFormClosed;
             }
             base.OnParentChanged(e);
-            if (ParentForm != null)
+            parentForm = ParentForm;
+            if (parentForm != null)
             {
-                ParentForm.FormClosed += ParentFormClosed;
+                parentForm.FormClosed += ParentFormClosed;
             }
         }
 
@@ -1593,10 +1597,16 @@ namespace Telerik.WinControls.Docking
 		public void SaveXML(string fileName)
 		{
 			XmlTextWriter xmlWriter = new XmlTextWriter(fileName, Encoding.UTF8);
-			XmlDockingManager xmlDockingManager = new XmlDockingManager(this);
-			XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
-			serializer.Serialize(xmlWriter, xmlDockingManager);
-			xmlWriter.Close();
+			try
+			{
+				XmlDockingManager xmlDockingManager = new XmlDockingManager(this);
+				XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
+				serializer.Serialize(xmlWriter, xmlDockingManager);
+			}
+			finally
+			{
+				xmlWriter.Close();
+			}
 			OnLayoutSaved();
 		}
 
@@ -1612,13 +1622,20 @@ namespace Telerik.WinControls.Docking
             long l = DateTime.Now.Ticks;
             ProcessEvents = false;
             XmlTextReader reader = new XmlTextReader(fileName);
-            reader.XmlResolver = null;
-            XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
-            XmlDockingManager xdm = serializer.Deserialize(reader) as XmlDockingManager;
-            reader.Close();
-            this.LoadFromXmlCore(xdm);
-            OnLayoutLoaded();
-            ProcessEvents = true;
+            try
+            {
+                reader.XmlResolver = null;
+                XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
+                XmlDockingManager xdm = serializer.Deserialize(reader) as XmlDockingManager;
+                reader.Close();
+                this.LoadFromXmlCore(xdm);
+                OnLayoutLoaded();
+            }
+            finally
+            {
+                reader.Close();
+                ProcessEvents = true;
+            }
             TimeSpan t = new TimeSpan(DateTime.Now.Ticks - l);
             Console.WriteLine(t.TotalMilliseconds);
         }
@@ -1687,7 +1704,11 @@ namespace Telerik.WinControls.Docking
                     }
                 }
                 this.AutoHideThemeName = this.themeName;
-                (this.dragManager as DragDockManager).ThemeName = this.themeName;
+                DragDockManager dragDockManager = this.dragManager as DragDockManager;
+                if (dragDockManager != null)
+                {
+                    dragDockManager.ThemeName = this.themeName;
+                }
             }
         }
         #endregion

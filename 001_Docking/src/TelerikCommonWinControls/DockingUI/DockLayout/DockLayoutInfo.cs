@@ -285,7 +285,7 @@ namespace Telerik.WinControls.Docking
 
 		public IDockingSite DockingSite
 		{
-			get { return this.dockTarget.DockingSite; }
+			get { return this.dockTarget != null ? this.dockTarget.DockingSite : null; }
 		}
 
 		public virtual bool IsDropAllowed(object draggedInstance)

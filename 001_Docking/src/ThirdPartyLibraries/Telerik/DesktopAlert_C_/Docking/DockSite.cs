@@ -1435,7 +1435,7 @@ namespace Telerik.WinControls.Docking
             {
                 BinaryNode<LayoutList> hostNode = this.FindDockable(host, this.rootNode);
 
-                if (host != null && hostNode.Value.Count == 1 && windowNode == hostNode)
+                if (host != null && hostNode != null && hostNode.Value.Count == 1 && windowNode == hostNode)
                 {
                     return false;
                 }
