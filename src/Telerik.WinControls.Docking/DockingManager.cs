@@ -14,7 +14,6 @@ using System.IO;
 using Telerik.WinControls.Docking.Assistance;
 using Telerik.WinControls.Docking;
 using System.Drawing.Design;
-using Microsoft.Xml.Serialization.GeneratedAssembly;
 
 namespace Telerik.WinControls.Docking
 {
@@ -494,7 +493,7 @@ namespace Telerik.WinControls.Docking
             StringBuilder stringBuilder = new StringBuilder();
             StringWriter writer = new StringWriter(stringBuilder);
             XmlDockingManager xmlDockingManager = new XmlDockingManager(this);
-            XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
+            XmlSerializer serializer = new XmlSerializer(typeof(XmlDockingManager));
 
             // Serialize the docking manager to XML
             serializer.Serialize(writer, xmlDockingManager);
@@ -505,7 +504,7 @@ namespace Telerik.WinControls.Docking
         public void SetTreeXml(string xmlContent)
         {
             StringReader reader = new StringReader(xmlContent);
-            XmlDockingManagerSerializer deserializer = new XmlDockingManagerSerializer();
+            XmlSerializer deserializer = new XmlSerializer(typeof(XmlDockingManager));
             XmlDockingManager docking = deserializer.Deserialize(reader) as XmlDockingManager;
             LoadFromXmlCore(docking);
             this.OnLayoutLoaded();
@@ -1600,7 +1599,7 @@ namespace Telerik.WinControls.Docking
 			try
 			{
 				XmlDockingManager xmlDockingManager = new XmlDockingManager(this);
-				XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
+				XmlSerializer serializer = new XmlSerializer(typeof(XmlDockingManager));
 				serializer.Serialize(xmlWriter, xmlDockingManager);
 			}
 			finally
@@ -1625,7 +1624,7 @@ namespace Telerik.WinControls.Docking
             try
             {
                 reader.XmlResolver = null;
-                XmlDockingManagerSerializer serializer = new XmlDockingManagerSerializer();
+                XmlSerializer serializer = new XmlSerializer(typeof(XmlDockingManager));
                 XmlDockingManager xdm = serializer.Deserialize(reader) as XmlDockingManager;
                 reader.Close();
                 this.LoadFromXmlCore(xdm);

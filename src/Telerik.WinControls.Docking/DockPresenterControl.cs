@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using Telerik.WinControls.Docking.Resources;
 using System.ComponentModel;
 
 namespace Telerik.WinControls.Docking

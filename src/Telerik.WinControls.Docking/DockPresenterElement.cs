@@ -6,7 +6,6 @@ using Telerik.WinControls.UI;
 using Telerik.WinControls.Layouts;
 using Telerik.WinControls.Themes;
 using Telerik.WinControls.Primitives;
-using Telerik.WinControls.Elements;
 
 namespace Telerik.WinControls.Docking
 {

@@ -1,7 +1,6 @@
 using Telerik.WinControls.Themes.Design;
 using System.Windows.Forms;
 using Telerik.WinControls.Primitives;
-using Telerik.WinControls.Elements;
 using Telerik.WinControls.Themes;
 using Telerik.WinControls.UI;
 

@@ -11,7 +11,6 @@ using System.Security.Permissions;
 using Telerik.WinControls;
 using Telerik.WinControls.Docking;
 using Telerik.WinControls.Docking.Enumerations;
-using Telerik.WinControls.UI.Docking;
 
 namespace Telerik.WinControls.Docking
 {
