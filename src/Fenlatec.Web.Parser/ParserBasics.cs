@@ -505,8 +505,7 @@ namespace Fenlatec.Web.Parser
 
          // In the long run we will found close tag, object at the CurrentIndex-1
          int length = CurrentIndex - startIndex + 1; 
-         string text = this.RawHtml.Substring(startIndex, length);
-         return text;
+         return this.RawHtml.Substring(startIndex, length);
       } //ReadUntilPatternFound()
 
       /// <summary>
