@@ -145,15 +145,15 @@ namespace Fenlatec.Web.Parser
 		{
 			if(tag == "a")
 			{
-				string headerURL = this.ReadUntilPatternFound(">", '>', FindDirection.Right);
+				string anchorTag = this.ReadUntilPatternFound(">", '>', FindDirection.Right);
 
-				if(HtmlAnchor.IsHref(headerURL))
+				if(HtmlAnchor.IsHref(anchorTag))
 				{
 					this.AdvanceIndex();
 
 					string anchorText  = this.ReadUntilPatternFound("/a>", '/', FindDirection.Right);
 
-					HtmlAnchor htmlAnchor = HtmlAnchor.ExtractAnchor(headerURL, anchorText, BaseUri);
+					HtmlAnchor htmlAnchor = HtmlAnchor.ExtractAnchor(anchorTag, anchorText, BaseUri);
 
 					if(htmlAnchor != null)
 					{
