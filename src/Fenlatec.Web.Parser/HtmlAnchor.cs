@@ -363,8 +363,8 @@ namespace Fenlatec.Web.Parser
          return baseUri.ToString();
 
          // handles links starting with www.
-         Match handleABC = Regex.Match(link, patternWWW);
-         if(handleABC.Success)
+         Match foundWww = Regex.Match(link, patternWWW);
+         if(foundWww.Success)
             link = "http://" + link;
 
          if(link == string.Empty)
