@@ -87,10 +87,10 @@ namespace Fenlatec.Web.Parser
 
 			for(int i=0;i<resources.Length;i++)
 			{
-				string val=resources[i];
-				if(val.IndexOf(configName)>=0)
+				string resourceName=resources[i];
+				if(resourceName.IndexOf(configName)>=0)
 				{
-					stream=assembly.GetManifestResourceStream(val);
+					stream=assembly.GetManifestResourceStream(resourceName);
 					break;
 				}
 			}
