@@ -90,17 +90,17 @@ namespace Fenlatec.Web.Parser.Utils
             {
                // Content-Type => text/HTML; charset=ISO-8859-1
                charset = content_type_match.Groups["charset"].Value;   
-               Encoding tmpEncoding;
+               Encoding responseEncoding;
                try
                {
-                  tmpEncoding = Encoding.GetEncoding(charset);
+                  responseEncoding = Encoding.GetEncoding(charset);
                }
                catch(Exception)
                {
-                  tmpEncoding = null;
+                  responseEncoding = null;
                }
-               if(null != tmpEncoding)
-                  encoding = tmpEncoding;
+               if(null != responseEncoding)
+                  encoding = responseEncoding;
             }
             
             if(!content_type_match.Success)
