@@ -65,42 +65,42 @@ namespace Fenlatec.Web.Parser
                         continue;
 
                     //fix up this link, matching it against encoded links
-                    Uri u = FilterLink(anchor.Href);
-                    AddressLink l = new AddressLink(u.ToString(), anchor.Text);
-                    linkCollection.Add(l);
+                    Uri linkUri = FilterLink(anchor.Href);
+                    AddressLink addressLink = new AddressLink(linkUri.ToString(), anchor.Text);
+                    linkCollection.Add(addressLink);
                 }
             }
 
             IList structures = structure.Structure;
-            foreach (HtmlStructure s in structures)
-                GetLinks(s, linkCollection);
+            foreach (HtmlStructure childStructure in structures)
+                GetLinks(childStructure, linkCollection);
         }
 
         protected override int GetTotalSearchResults(HtmlStructure structure)
         {
-            int ret = -1;
+            int total = -1;
             if (null == structure)
                 return -1;
-            if ((structure.TagName == "TD") && FindTotalSearchResults(structure.TextArray, out ret))
+            if ((structure.TagName == "TD") && FindTotalSearchResults(structure.TextArray, out total))
             {
-                m_totalSearchResults = ret;
+                m_totalSearchResults = total;
                 m_isTotaSearchResultsFound = true;
-                return ret;
+                return total;
             }
             else
             {
                 IList structures = structure.Structure;
-                foreach (HtmlStructure s in structures)
+                foreach (HtmlStructure childStructure in structures)
                 {
-                    ret = GetTotalSearchResults(s);
-                    if (ret >= 0)
+                    total = GetTotalSearchResults(childStructure);
+                    if (total >= 0)
                     {
                         break;
                     }
                 }
             }
 
-            return ret;
+            return total;
         }
 
         protected override bool FindTotalSearchResults(string text, out int total)
@@ -113,9 +113,9 @@ namespace Fenlatec.Web.Parser
             Match m = Regex.Match(text, TotalSearchResultPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
             try
             {
-                string tmp = m.Groups["total"].Value;
-                tmp = tmp.Replace(",", "");
-                total = int.Parse(tmp);
+                string totalString = m.Groups["total"].Value;
+                totalString = totalString.Replace(",", "");
+                total = int.Parse(totalString);
             }
             catch (Exception)
             {
@@ -131,8 +131,8 @@ namespace Fenlatec.Web.Parser
                                              m_totalLinksRetrieved;
             m_baseUri = new Uri(m_fileName);
 
-            bool b = ParseMe();
-            if (b)
+            bool parsed = ParseMe();
+            if (parsed)
             {
                 m_addressLinkCollection = new AddressLinkCollection();
                 GetLinks(RootStructure, m_addressLinkCollection);
@@ -140,7 +140,7 @@ namespace Fenlatec.Web.Parser
                 m_totalLinksRetrieved += m_numberOfLinksRetrieved;
             }
 
-            return b;
+            return parsed;
         }
 
         public override bool Search(int nextIndex)
@@ -148,8 +148,8 @@ namespace Fenlatec.Web.Parser
             m_fileName = m_queryPathString = m_startQuerySearchPattern + Uri.EscapeDataString(m_query) + m_startSearchPattern + nextIndex;
             m_baseUri = new Uri(m_fileName);
 
-            bool b = ParseMe();
-            if (b)
+            bool parsed = ParseMe();
+            if (parsed)
             {
                 m_addressLinkCollection = new AddressLinkCollection();
                 GetLinks(RootStructure, m_addressLinkCollection);
@@ -157,7 +157,7 @@ namespace Fenlatec.Web.Parser
                 m_totalLinksRetrieved += m_numberOfLinksRetrieved;
             }
 
-            return b;
+            return parsed;
         }
 
         protected override Uri FilterLink(Uri link)
@@ -185,17 +185,17 @@ namespace Fenlatec.Web.Parser
                     return link;
                 targetString = linkString.Substring(idxq + 2, idxai - idxq - 2);
             }
-            Uri tmp = null;
+            Uri targetUri = null;
             try
             {
-                tmp = new Uri(targetString);
+                targetUri = new Uri(targetString);
             }
             catch (Exception)
             {
 
-                tmp = link;
+                targetUri = link;
             }
-            return tmp;
+            return targetUri;
         }
 
         public override string ToString()
