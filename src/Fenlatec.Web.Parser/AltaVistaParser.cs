@@ -49,9 +49,9 @@ namespace Fenlatec.Web.Parser
 				}
 			}//</TD>
 
-			IList thisStructure=structure.Structure;
-			foreach(HtmlStructure theStructure in thisStructure)
-				GetLinks(theStructure,linkCollection);
+			IList subStructures=structure.Structure;
+			foreach(HtmlStructure childStructure in subStructures)
+				GetLinks(childStructure,linkCollection);
 		}
 
 		protected override int GetTotalSearchResults(HtmlStructure structure)
@@ -79,10 +79,10 @@ namespace Fenlatec.Web.Parser
 
 				}
 			}//</DIV>
-			IList thisStructure=structure.Structure;
-			foreach(HtmlStructure theStructure in thisStructure)
+			IList subStructures=structure.Structure;
+			foreach(HtmlStructure childStructure in subStructures)
 			{
-				total=GetTotalSearchResults(theStructure);
+				total=GetTotalSearchResults(childStructure);
 				if(total>=0)
 				{
 					break;
@@ -158,17 +158,17 @@ namespace Fenlatec.Web.Parser
 			if((astrIndex+1) == linkStr.Length)
 				return link;
 
-			String subStr=linkStr.Substring(astrIndex+1);
-			Uri     retnUri=null;
+			String targetString=linkStr.Substring(astrIndex+1);
+			Uri     targetUri=null;
 			try
 			{
-				retnUri=new Uri(subStr);
+				targetUri=new Uri(targetString);
 			}
 			catch(Exception)
 			{
-				retnUri=link;
+				targetUri=link;
 			}
-			return retnUri;
+			return targetUri;
 		}
 
 		private String m_queryPathString;
