@@ -151,18 +151,18 @@ namespace Fenlatec.Web.Parser
         protected override Uri FilterLink(Uri link)
         {
             string strLinkPrelimenary = link.ToString();
-            int iSlash = strLinkPrelimenary.LastIndexOf("*");
-            if (iSlash < 0)
+            int iAsterisk = strLinkPrelimenary.LastIndexOf("*");
+            if (iAsterisk < 0)
             {
                 return link;
             }
-            else if (iSlash + 1 == strLinkPrelimenary.Length)
+            else if (iAsterisk + 1 == strLinkPrelimenary.Length)
             {
                 return link;
             }
             else
             {
-                string strLastPartLink = strLinkPrelimenary.Substring(iSlash + 1);
+                string strLastPartLink = strLinkPrelimenary.Substring(iAsterisk + 1);
                 Uri urlWorkLink = null;
                 try
                 {
