@@ -129,15 +129,15 @@ namespace Fenlatec.Web.Parser
 			m_baseUri = new Uri(m_fileName);
 
 
-			bool retVal = base.ParseMe();
-			if (retVal)
+			bool parsed = base.ParseMe();
+			if (parsed)
 			{
 				m_addressLinkCollection = new AddressLinkCollection();
 				GetLinks(this.RootStructure, m_addressLinkCollection);
 				m_numberOfLinksRetrieved = m_addressLinkCollection.Count;
 				m_totalLinksRetrieved += m_numberOfLinksRetrieved;
 			}
-			return retVal;
+			return parsed;
 		}
 		public override bool Search(int nextIndex)
 		{
@@ -146,15 +146,15 @@ namespace Fenlatec.Web.Parser
 			m_baseUri = new Uri(m_fileName);
 
 
-			bool retVal = base.ParseMe();
-			if (retVal)
+			bool parsed = base.ParseMe();
+			if (parsed)
 			{
 				m_addressLinkCollection = new AddressLinkCollection();
 				GetLinks(this.RootStructure, m_addressLinkCollection);
 				m_numberOfLinksRetrieved = m_addressLinkCollection.Count;
 				m_totalLinksRetrieved += m_numberOfLinksRetrieved;
 			}
-			return retVal;
+			return parsed;
 		}
 
 		public override string ToString()
