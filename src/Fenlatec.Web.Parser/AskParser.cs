@@ -53,8 +53,8 @@ namespace Fenlatec.Web.Parser
 					if(anchor.Href.ToString().IndexOf("ask.com") >= 0)
 						continue;
 
-					AddressLink res = new AddressLink(anchor.Href.ToString(), anchor.Text);
-					linkCollection.Add(res);
+					AddressLink addressLink = new AddressLink(anchor.Href.ToString(), anchor.Text);
+					linkCollection.Add(addressLink);
 				}
 			}
 			// Go through all the structure in this structure.
