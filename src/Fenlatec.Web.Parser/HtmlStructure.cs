@@ -197,10 +197,10 @@ namespace Fenlatec.Web.Parser
          {  
             if(((HtmlStructure)list[i]).ThisCounter < index)
             {
-               HtmlStructure ret = FindStructure((HtmlStructure)list[i], index);
-               if(null != ret)
+               HtmlStructure found = FindStructure((HtmlStructure)list[i], index);
+               if(null != found)
                {
-                  return ret;
+                  return found;
                }
             } //if(list[i].ThisCounter < index)
             else 
