@@ -471,20 +471,20 @@ namespace Telerik.WinControls.Docking
                 return true;
             }
 
-            int num3 = 0;
+            int distance = 0;
 
             if (tabZone.Parent.Value.Orientation == Orientation.Horizontal)
             {
-                num3 = ((e.X < rect.Left) ? (rect.Right - e.X) : (e.X - rect.Left));
+                distance = ((e.X < rect.Left) ? (rect.Right - e.X) : (e.X - rect.Left));
             }
             else
             {
-                num3 = ((e.Y < rect.Top) ? (rect.Bottom - e.Y) : (e.Y - rect.Top));
+                distance = ((e.Y < rect.Top) ? (rect.Bottom - e.Y) : (e.Y - rect.Top));
             }
 
             if (min != int.MaxValue && max != 0)
             {
-                if (num3 >= min && num3 <= max)
+                if (distance >= min && distance <= max)
                 {
                     return true;
                 }
@@ -492,12 +492,12 @@ namespace Telerik.WinControls.Docking
             }
             else if (min != int.MaxValue)
             {
-                if (num3 >= min)
+                if (distance >= min)
                 {
                     return true;
                 }
             }
-            else if (((max != 0) && (num3 <= max)))
+            else if (((max != 0) && (distance <= max)))
             {
                 return true;
             }
