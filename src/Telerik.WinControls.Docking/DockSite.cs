@@ -430,30 +430,30 @@ namespace Telerik.WinControls.Docking
 
             maxBounds = this.GetMinMaxBounds(tabZone.Left, out min, out max);
 
-            int min2 = int.MaxValue;
-            int max2 = 0;
-            Rectangle maxBounds2 = this.GetMinMaxBounds(tabZone.Right, out min2, out max2);
+            int rightMin = int.MaxValue;
+            int rightMax = 0;
+            Rectangle rightBounds = this.GetMinMaxBounds(tabZone.Right, out rightMin, out rightMax);
 
-            if (maxBounds != Rectangle.Empty && maxBounds2 != Rectangle.Empty)
+            if (maxBounds != Rectangle.Empty && rightBounds != Rectangle.Empty)
             {
-                if (min2 < min)
+                if (rightMin < min)
                 {
-                    min = min2;
+                    min = rightMin;
                 }
 
-                if (max2 > max)
+                if (rightMax > max)
                 {
-                    max = max2;
+                    max = rightMax;
                 }
-                return new Rectangle(Math.Min(maxBounds.Left, maxBounds2.Left), Math.Min(maxBounds.Top, maxBounds2.Top), 
-                    Math.Max(maxBounds.Width, maxBounds2.Width), Math.Max(maxBounds.Height, maxBounds2.Height));
+                return new Rectangle(Math.Min(maxBounds.Left, rightBounds.Left), Math.Min(maxBounds.Top, rightBounds.Top), 
+                    Math.Max(maxBounds.Width, rightBounds.Width), Math.Max(maxBounds.Height, rightBounds.Height));
             }
 
-            if (maxBounds2 != Rectangle.Empty)
+            if (rightBounds != Rectangle.Empty)
             {
-                min = min2;
-                max = max2;
-                return maxBounds2;
+                min = rightMin;
+                max = rightMax;
+                return rightBounds;
             }
 
             return maxBounds;
