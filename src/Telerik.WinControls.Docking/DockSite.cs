@@ -2570,7 +2570,7 @@ namespace Telerik.WinControls.Docking
 
             this.SuspendLayout();
 
-            bool visible = false;
+            bool wasHidden = false;
             
             Control control = window as Control;
 
@@ -2578,7 +2578,7 @@ namespace Telerik.WinControls.Docking
             {
                 if(!control.Visible)
                 {
-                    visible = true;
+                    wasHidden = true;
                 }
 
                 control.Visible = false;
@@ -2592,7 +2592,7 @@ namespace Telerik.WinControls.Docking
             {
                 this.SetController(window, DockState.Hidden);
 
-                if (!visible)
+                if (!wasHidden)
                 {
                     this.ActivateSibling(window, node);
                 }
@@ -2605,7 +2605,7 @@ namespace Telerik.WinControls.Docking
 
             node.Value.BuildList = this.IsBuildNode(node);
 
-            if (visible)
+            if (wasHidden)
             {
                 this.PerformLayout();
             }
