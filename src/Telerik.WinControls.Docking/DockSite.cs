@@ -2671,7 +2671,7 @@ namespace Telerik.WinControls.Docking
 
         public bool PreFilterMessage(ref Message m)
         {            
-            if (m.Msg == 0x100 && (int)m.WParam == 0x1b)
+            if (m.Msg == NativeMethods.WM_KEYDOWN && (int)m.WParam == (int)Keys.Escape)
             {
                 this.resizing = false;
                 this.DrawSplitBar();
