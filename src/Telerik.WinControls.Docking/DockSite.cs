@@ -856,9 +856,7 @@ namespace Telerik.WinControls.Docking
             }
             else
             {
-                Exception x = new Exception("Host IDockable window not found.");
-                ErrorEventArgs ex = new ErrorEventArgs(x);
-                this.OnError(ex);
+                this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
             }
         }
 
@@ -1306,9 +1304,7 @@ namespace Telerik.WinControls.Docking
                 }
                 else
                 {
-                    Exception x = new Exception("Host IDockable window not found.");
-                    ErrorEventArgs ex = new ErrorEventArgs(x);
-                    this.OnError(ex);
+                    this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
                 }
             }
             else
@@ -1349,9 +1345,7 @@ namespace Telerik.WinControls.Docking
 
                         if (list[0].DockPosition == DockPosition.Fill)
                         {
-                            Exception x = new Exception("Fill dock position apply only exist host dockable.");
-                            ErrorEventArgs ex = new ErrorEventArgs(x);
-                            this.OnError(ex);
+                            this.OnError(new ErrorEventArgs(new Exception("Fill dock position apply only exist host dockable.")));
                         }
                         else
                         {
@@ -1408,18 +1402,14 @@ namespace Telerik.WinControls.Docking
                             }
                             else
                             {
-                                Exception x = new Exception("Host IDockable window not found.");
-                                ErrorEventArgs ex = new ErrorEventArgs(x);
-                                this.OnError(ex);
+                                this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
                             }
                         }
                     }
                 }
                 else
                 {
-                    Exception x = new Exception("Host IDockable window not found.");
-                    ErrorEventArgs ex = new ErrorEventArgs(x);
-                    this.OnError(ex);
+                    this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
                 }
             }
 
