@@ -2528,10 +2528,10 @@ namespace Telerik.WinControls.Docking
 
             if (controller != null)
             {
-                CancelEventArgs x = new CancelEventArgs();
-                controller.RaiseClosing(window, x);
+                CancelEventArgs closingArgs = new CancelEventArgs();
+                controller.RaiseClosing(window, closingArgs);
 
-                if (x.Cancel)
+                if (closingArgs.Cancel)
                 {
                     return;
                 }
@@ -2835,14 +2835,14 @@ namespace Telerik.WinControls.Docking
 
         public void CloseDocument(IDockable window)
         {
-            CancelEventArgs x = new CancelEventArgs();
+            CancelEventArgs closingArgs = new CancelEventArgs();
             ISupportDockingInternal controller = window as ISupportDockingInternal;
 
             if (controller != null)
             {
-                controller.RaiseClosing(window, x);
+                controller.RaiseClosing(window, closingArgs);
 
-                if (x.Cancel)
+                if (closingArgs.Cancel)
                 {
                     return;
                 }
@@ -2946,9 +2946,9 @@ namespace Telerik.WinControls.Docking
 
                             if (controller != null)
                             {
-                                CancelEventArgs x = new CancelEventArgs();
-                                controller.RaiseClosing(window, x);                                
-                                canClose = !x.Cancel;
+                                CancelEventArgs closingArgs = new CancelEventArgs();
+                                controller.RaiseClosing(window, closingArgs);                                
+                                canClose = !closingArgs.Cancel;
                             }
 
                             if(canClose)
