@@ -2677,13 +2677,13 @@ namespace Telerik.WinControls.Docking
         #region ITabbedDocument Members
 
         [Browsable(false)]
-        private DockableWindowCollection list;
+        private DockableWindowCollection documents;
 
         public DockableWindowCollection Documents
         {
             get
             {
-                this.list = new DockableWindowCollection();
+                this.documents = new DockableWindowCollection();
 
                 for (int i = 0; i < this.Controls.Count; i++)
                 {
@@ -2694,11 +2694,11 @@ namespace Telerik.WinControls.Docking
                         if (dockable.DockType == DockType.Document || 
                             dockable.DockState == DockState.TabbedDocument)
                         {
-                            this.list.Add((IDockable)this.Controls[i]);
+                            this.documents.Add((IDockable)this.Controls[i]);
                         }
                     }
                 }
-                return this.list;
+                return this.documents;
             }
         }
 
