@@ -430,30 +430,30 @@ namespace Telerik.WinControls.Docking
 
             maxBounds = this.GetMinMaxBounds(tabZone.Left, out min, out max);
 
-            int min2 = int.MaxValue;
-            int max2 = 0;
-            Rectangle maxBounds2 = this.GetMinMaxBounds(tabZone.Right, out min2, out max2);
+            int rightMin = int.MaxValue;
+            int rightMax = 0;
+            Rectangle rightBounds = this.GetMinMaxBounds(tabZone.Right, out rightMin, out rightMax);
 
-            if (maxBounds != Rectangle.Empty && maxBounds2 != Rectangle.Empty)
+            if (maxBounds != Rectangle.Empty && rightBounds != Rectangle.Empty)
             {
-                if (min2 < min)
+                if (rightMin < min)
                 {
-                    min = min2;
+                    min = rightMin;
                 }
 
-                if (max2 > max)
+                if (rightMax > max)
                 {
-                    max = max2;
+                    max = rightMax;
                 }
-                return new Rectangle(Math.Min(maxBounds.Left, maxBounds2.Left), Math.Min(maxBounds.Top, maxBounds2.Top), 
-                    Math.Max(maxBounds.Width, maxBounds2.Width), Math.Max(maxBounds.Height, maxBounds2.Height));
+                return new Rectangle(Math.Min(maxBounds.Left, rightBounds.Left), Math.Min(maxBounds.Top, rightBounds.Top), 
+                    Math.Max(maxBounds.Width, rightBounds.Width), Math.Max(maxBounds.Height, rightBounds.Height));
             }
 
-            if (maxBounds2 != Rectangle.Empty)
+            if (rightBounds != Rectangle.Empty)
             {
-                min = min2;
-                max = max2;
-                return maxBounds2;
+                min = rightMin;
+                max = rightMax;
+                return rightBounds;
             }
 
             return maxBounds;
@@ -471,20 +471,20 @@ namespace Telerik.WinControls.Docking
                 return true;
             }
 
-            int num3 = 0;
+            int distance = 0;
 
             if (tabZone.Parent.Value.Orientation == Orientation.Horizontal)
             {
-                num3 = ((e.X < rect.Left) ? (rect.Right - e.X) : (e.X - rect.Left));
+                distance = ((e.X < rect.Left) ? (rect.Right - e.X) : (e.X - rect.Left));
             }
             else
             {
-                num3 = ((e.Y < rect.Top) ? (rect.Bottom - e.Y) : (e.Y - rect.Top));
+                distance = ((e.Y < rect.Top) ? (rect.Bottom - e.Y) : (e.Y - rect.Top));
             }
 
             if (min != int.MaxValue && max != 0)
             {
-                if (num3 >= min && num3 <= max)
+                if (distance >= min && distance <= max)
                 {
                     return true;
                 }
@@ -492,12 +492,12 @@ namespace Telerik.WinControls.Docking
             }
             else if (min != int.MaxValue)
             {
-                if (num3 >= min)
+                if (distance >= min)
                 {
                     return true;
                 }
             }
-            else if (((max != 0) && (num3 <= max)))
+            else if (((max != 0) && (distance <= max)))
             {
                 return true;
             }
@@ -856,9 +856,7 @@ namespace Telerik.WinControls.Docking
             }
             else
             {
-                Exception x = new Exception("Host IDockable window not found.");
-                ErrorEventArgs ex = new ErrorEventArgs(x);
-                this.OnError(ex);
+                this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
             }
         }
 
@@ -1306,9 +1304,7 @@ namespace Telerik.WinControls.Docking
                 }
                 else
                 {
-                    Exception x = new Exception("Host IDockable window not found.");
-                    ErrorEventArgs ex = new ErrorEventArgs(x);
-                    this.OnError(ex);
+                    this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
                 }
             }
             else
@@ -1349,9 +1345,7 @@ namespace Telerik.WinControls.Docking
 
                         if (list[0].DockPosition == DockPosition.Fill)
                         {
-                            Exception x = new Exception("Fill dock position apply only exist host dockable.");
-                            ErrorEventArgs ex = new ErrorEventArgs(x);
-                            this.OnError(ex);
+                            this.OnError(new ErrorEventArgs(new Exception("Fill dock position apply only exist host dockable.")));
                         }
                         else
                         {
@@ -1408,18 +1402,14 @@ namespace Telerik.WinControls.Docking
                             }
                             else
                             {
-                                Exception x = new Exception("Host IDockable window not found.");
-                                ErrorEventArgs ex = new ErrorEventArgs(x);
-                                this.OnError(ex);
+                                this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
                             }
                         }
                     }
                 }
                 else
                 {
-                    Exception x = new Exception("Host IDockable window not found.");
-                    ErrorEventArgs ex = new ErrorEventArgs(x);
-                    this.OnError(ex);
+                    this.OnError(new ErrorEventArgs(new Exception("Host IDockable window not found.")));
                 }
             }
 
@@ -2538,10 +2528,10 @@ namespace Telerik.WinControls.Docking
 
             if (controller != null)
             {
-                CancelEventArgs x = new CancelEventArgs();
-                controller.RaiseClosing(window, x);
+                CancelEventArgs closingArgs = new CancelEventArgs();
+                controller.RaiseClosing(window, closingArgs);
 
-                if (x.Cancel)
+                if (closingArgs.Cancel)
                 {
                     return;
                 }
@@ -2570,7 +2560,7 @@ namespace Telerik.WinControls.Docking
 
             this.SuspendLayout();
 
-            bool visible = false;
+            bool wasHidden = false;
             
             Control control = window as Control;
 
@@ -2578,7 +2568,7 @@ namespace Telerik.WinControls.Docking
             {
                 if(!control.Visible)
                 {
-                    visible = true;
+                    wasHidden = true;
                 }
 
                 control.Visible = false;
@@ -2592,7 +2582,7 @@ namespace Telerik.WinControls.Docking
             {
                 this.SetController(window, DockState.Hidden);
 
-                if (!visible)
+                if (!wasHidden)
                 {
                     this.ActivateSibling(window, node);
                 }
@@ -2605,7 +2595,7 @@ namespace Telerik.WinControls.Docking
 
             node.Value.BuildList = this.IsBuildNode(node);
 
-            if (visible)
+            if (wasHidden)
             {
                 this.PerformLayout();
             }
@@ -2671,7 +2661,7 @@ namespace Telerik.WinControls.Docking
 
         public bool PreFilterMessage(ref Message m)
         {            
-            if (m.Msg == 0x100 && (int)m.WParam == 0x1b)
+            if (m.Msg == NativeMethods.WM_KEYDOWN && (int)m.WParam == (int)Keys.Escape)
             {
                 this.resizing = false;
                 this.DrawSplitBar();
@@ -2687,13 +2677,13 @@ namespace Telerik.WinControls.Docking
         #region ITabbedDocument Members
 
         [Browsable(false)]
-        private DockableWindowCollection list;
+        private DockableWindowCollection documents;
 
         public DockableWindowCollection Documents
         {
             get
             {
-                this.list = new DockableWindowCollection();
+                this.documents = new DockableWindowCollection();
 
                 for (int i = 0; i < this.Controls.Count; i++)
                 {
@@ -2704,11 +2694,11 @@ namespace Telerik.WinControls.Docking
                         if (dockable.DockType == DockType.Document || 
                             dockable.DockState == DockState.TabbedDocument)
                         {
-                            this.list.Add((IDockable)this.Controls[i]);
+                            this.documents.Add((IDockable)this.Controls[i]);
                         }
                     }
                 }
-                return this.list;
+                return this.documents;
             }
         }
 
@@ -2845,14 +2835,14 @@ namespace Telerik.WinControls.Docking
 
         public void CloseDocument(IDockable window)
         {
-            CancelEventArgs x = new CancelEventArgs();
+            CancelEventArgs closingArgs = new CancelEventArgs();
             ISupportDockingInternal controller = window as ISupportDockingInternal;
 
             if (controller != null)
             {
-                controller.RaiseClosing(window, x);
+                controller.RaiseClosing(window, closingArgs);
 
-                if (x.Cancel)
+                if (closingArgs.Cancel)
                 {
                     return;
                 }
@@ -2956,9 +2946,9 @@ namespace Telerik.WinControls.Docking
 
                             if (controller != null)
                             {
-                                CancelEventArgs x = new CancelEventArgs();
-                                controller.RaiseClosing(window, x);                                
-                                canClose = !x.Cancel;
+                                CancelEventArgs closingArgs = new CancelEventArgs();
+                                controller.RaiseClosing(window, closingArgs);                                
+                                canClose = !closingArgs.Cancel;
                             }
 
                             if(canClose)
