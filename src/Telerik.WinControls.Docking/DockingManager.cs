@@ -228,63 +228,63 @@ namespace Telerik.WinControls.Docking
                     }
                     break;
             }
-            LayoutList pbc = sender as LayoutList;
-            IDockable db = null;
-            if (pbc != null)
+            LayoutList list = sender as LayoutList;
+            IDockable dockable = null;
+            if (list != null)
             {
-                db = pbc.ActiveElement;
+                dockable = list.ActiveElement;
             }
             else
             {
-                db = sender as IDockable;
+                dockable = sender as IDockable;
             }
 
-            if (db == null)
+            if (dockable == null)
             {
                 return;
             }
 
-            DockingChangingEventArgs changeArgs = new DockingChangingEventArgs(e.DockState, db.DockState, db);
+            DockingChangingEventArgs changeArgs = new DockingChangingEventArgs(e.DockState, dockable.DockState, dockable);
             this.OnDockingStateChanging(this, changeArgs);
 
             if (changeArgs.Cancel)
             {
                 return;
             }
-            if ((db.DockState == DockState.Hidden) ||
-                (db.DockState == DockState.AutoHide))
+            if ((dockable.DockState == DockState.Hidden) ||
+                (dockable.DockState == DockState.AutoHide))
             {
                 if (e.DockState == DockState.Docked)
                 {
-                    this.DockingSite.Show(db);
+                    this.DockingSite.Show(dockable);
                     return;
                 }
             }
 
 
-            if ((db.DockState == DockState.Docked) &&
+            if ((dockable.DockState == DockState.Docked) &&
                 (e.DockState == DockState.Docked))
             {
                 return;
             }
-            if ((db.DockState == DockState.TabbedDocument) && (e.DockState == DockState.AutoHide))
+            if ((dockable.DockState == DockState.TabbedDocument) && (e.DockState == DockState.AutoHide))
             {
                 return;
             }
 
 
-            if ((db.DockState == DockState.Docked) &&
+            if ((dockable.DockState == DockState.Docked) &&
                 ((e.DockState == DockState.Hidden) ||
                 (e.DockState == DockState.AutoHide)))
             {
                 if (e.DockState == DockState.Hidden)
                 {
-                    this.DockingSite.Hide(db);
+                    this.DockingSite.Hide(dockable);
                     return;
                 }
                 else
                 {
-                    this.DockingSite.Hide(db, true);
+                    this.DockingSite.Hide(dockable, true);
                     return;
                 }
             }
@@ -294,19 +294,19 @@ namespace Telerik.WinControls.Docking
             switch (e.DockState)
             {
                 case DockState.Floating:
-                    DockingSite.Float(db, new Rectangle(Control.MousePosition, db.PreferredFloatSize));
+                    DockingSite.Float(dockable, new Rectangle(Control.MousePosition, dockable.PreferredFloatSize));
                     break;
                 case DockState.Docked:
-                    DockingSite.SetDock(db, db.DockPosition);
+                    DockingSite.SetDock(dockable, dockable.DockPosition);
                     break;
                 case DockState.TabbedDocument:
-                    DockingSite.SetDocument(db);
+                    DockingSite.SetDocument(dockable);
                     break;
                 case DockState.AutoHide:
-                    DockingSite.Hide(db, true);
+                    DockingSite.Hide(dockable, true);
                     break;
                 case DockState.Hidden:
-                    DockingSite.Hide(db);
+                    DockingSite.Hide(dockable);
                     break;
 
                 case DockState.Floating | DockState.Docked:
@@ -334,37 +334,37 @@ namespace Telerik.WinControls.Docking
 
         private void AutoHide(object sender)
         {
-            LayoutList nc = sender as LayoutList;
-            if ((nc != null) && (nc.Count > 0))
+            LayoutList list = sender as LayoutList;
+            if ((list != null) && (list.Count > 0))
             {
-                AutoHideTabGroup pbc = new AutoHideTabGroup();
-                AutoHideTabGroupCollection ptc = null;
-                switch (nc[0].DockPosition)
+                AutoHideTabGroup group = new AutoHideTabGroup();
+                AutoHideTabGroupCollection groups = null;
+                switch (list[0].DockPosition)
                 {
                     case DockPosition.Left:
-                        ptc = this["Left"];
+                        groups = this["Left"];
                         break;
                     case DockPosition.Right:
-                        ptc = this["Right"];
+                        groups = this["Right"];
                         break;
                     case DockPosition.Top:
-                        ptc = this["Top"];
+                        groups = this["Top"];
                         break;
                     case DockPosition.Bottom:
-                        ptc = this["Bottom"];
+                        groups = this["Bottom"];
                         break;
                     default:
-                        ptc = this["Left"];
+                        groups = this["Left"];
                         break;
                 }
 
-                pbc.TabStrip = ptc.TabStrip;
-                for (int i = 0; i < nc.Count; i++)
+                group.TabStrip = groups.TabStrip;
+                for (int i = 0; i < list.Count; i++)
                 {
-                    nc[i].DockState = DockState.AutoHide;
-                    pbc.Tabs.Add(new AutoHideTab((Control)nc[i]));
+                    list[i].DockState = DockState.AutoHide;
+                    group.Tabs.Add(new AutoHideTab((Control)list[i]));
                 }
-                ptc.Add(pbc);
+                groups.Add(group);
                 this.DockingSite.Focus();
             }
         }
@@ -377,7 +377,7 @@ namespace Telerik.WinControls.Docking
             {
                 host = (IDesignerHost)this.Site.GetService(typeof(IDesignerHost));
             }
-            List<IDockingSite> tdcList = xmlManager.Deserialize(this, host);
+            List<IDockingSite> sites = xmlManager.Deserialize(this, host);
 
             // we need to reverse in order to close the secondary containers 
             // and then the Nodes will update themselves - thus not resulting 
@@ -398,7 +398,7 @@ namespace Telerik.WinControls.Docking
             // just in case someone does not close the FloatForm;
             DockingSites.RemoveAll(delegate(IDockingSite site) { return site != this.PrimarySite; });
 
-            if ((tdcList.Count > 0) && (tdcList[0] is DockSite))
+            if ((sites.Count > 0) && (sites[0] is DockSite))
             {
                 if (LoadFromDesigner)
                 {
@@ -406,19 +406,19 @@ namespace Telerik.WinControls.Docking
                     {
                         if (window is DockPanel)
                         {
-                            bool flag = false;
+                            bool inLayout = false;
                             List<IDockable> dockables = new List<IDockable>();
-                            this.GetDockablesFromTree((tdcList[0] as DockSite).RootNode,
+                            this.GetDockablesFromTree((sites[0] as DockSite).RootNode,
                                 dockables);
                             foreach (IDockable item in dockables)
                             {
                                 if (item.ID == window.ID)
                                 {
-                                    flag = true;
+                                    inLayout = true;
                                 }
                             }
 
-                            if (!flag)
+                            if (!inLayout)
                             {
                                 (this.PrimarySite as DockSite).Remove(window, false);
                                 if (this.DesignMode && window is IComponent)
@@ -431,35 +431,35 @@ namespace Telerik.WinControls.Docking
                     }
                 }
                 this.AutoHideClear();
-                DockingSite.LoadState(((DockSite)tdcList[0]).RootNode);
+                DockingSite.LoadState(((DockSite)sites[0]).RootNode);
                 DockingSite.RebuildSite();
             }
 
             Form parent = this.FindForm();
-            int i = 100;
+            int offset = 100;
            
-            for (int siteIndex = 1; siteIndex < tdcList.Count && !this.DesignMode; siteIndex++)
+            for (int siteIndex = 1; siteIndex < sites.Count && !this.DesignMode; siteIndex++)
             {
                 Size s = new Size(DEFAULT_PANEL_SIZE, DEFAULT_PANEL_SIZE);
                 FloatContainer fl = new FloatContainer(this);
                 fl.Owner = parent;
-                fl.InitializeSite((DockSite)tdcList[siteIndex]);
-                fl.DockingSite.LoadState(((DockSite)tdcList[siteIndex]).RootNode);
+                fl.InitializeSite((DockSite)sites[siteIndex]);
+                fl.DockingSite.LoadState(((DockSite)sites[siteIndex]).RootNode);
                 ((DockSite)fl.DockingSite).RebuildSite();
                 if (((DockSite)fl.DockingSite).ManagedDockables.Count > 0)
                 {
                     s = ((DockSite)fl.DockingSite).ManagedDockables[0].PreferredFloatSize;
                 }
 
-                Point p = ((DockSite)tdcList[siteIndex]).Location;
+                Point p = ((DockSite)sites[siteIndex]).Location;
                 if (p == Point.Empty)
                 {
-                    p = new Point(i, i);
+                    p = new Point(offset, offset);
                 }
                 fl.Bounds = new Rectangle(p, s);
-                if (((DockSite)tdcList[siteIndex]).Hashtable.ContainsKey("Visible"))
+                if (((DockSite)sites[siteIndex]).Hashtable.ContainsKey("Visible"))
                 {
-                    if ((bool)((DockSite)tdcList[siteIndex]).Hashtable["Visible"])
+                    if ((bool)((DockSite)sites[siteIndex]).Hashtable["Visible"])
                     {
                         fl.Show();
                     }
@@ -468,7 +468,7 @@ namespace Telerik.WinControls.Docking
                 {
                     fl.Show();
                 }
-                i += 20;
+                offset += 20;
             }
 
             this.ResumeLayout();
