@@ -134,7 +134,7 @@ namespace Telerik.WinControls.Docking
 			while ((dockingSites.Count > 1) && !DesignMode)
 			{
 				DockSite site = (DockSite)dockingSites[1];
-				Control c = site as Control;
+				Control c = site;
 				if ((c != null) && (c != this.PrimarySite))
 				{
 					Form f = c.FindForm();
@@ -505,8 +505,7 @@ namespace Telerik.WinControls.Docking
         {
             StringReader reader = new StringReader(xmlContent);
             XmlSerializer deserializer = new XmlSerializer(typeof(XmlDockingManager));
-            XmlDockingManager docking = deserializer.Deserialize(reader) as XmlDockingManager;
-            LoadFromXmlCore(docking);
+            LoadFromXmlCore(deserializer.Deserialize(reader) as XmlDockingManager);
             this.OnLayoutLoaded();
         }
 
@@ -611,7 +610,7 @@ namespace Telerik.WinControls.Docking
 			if (dockingSites.Count > 0)
 			{
 				DockSite top = dockingSites[dockingSites.Count - 1] as DockSite;
-				Control c = top as Control;
+				Control c = top;
 				if ((c != null) && (c != this.PrimarySite))
 				{
 					Form f = c.FindForm();
@@ -1618,7 +1617,7 @@ namespace Telerik.WinControls.Docking
 		/// settings.</param>
         public void LoadXML(string fileName)
         {
-            long l = DateTime.Now.Ticks;
+            long startTicks = DateTime.Now.Ticks;
             ProcessEvents = false;
             XmlTextReader reader = new XmlTextReader(fileName);
             try
@@ -1635,8 +1634,7 @@ namespace Telerik.WinControls.Docking
                 reader.Close();
                 ProcessEvents = true;
             }
-            TimeSpan t = new TimeSpan(DateTime.Now.Ticks - l);
-            Console.WriteLine(t.TotalMilliseconds);
+            Console.WriteLine(new TimeSpan(DateTime.Now.Ticks - startTicks).TotalMilliseconds);
         }
 
         /// <summary>
