@@ -11,7 +11,6 @@ namespace Telerik.WinControls.Docking
     public class FloatContainer : Form, IDockable, IDraggable
     {
         private const int WM_NCLBUTTONDOWN = 0xA1;
-        private const int WM_NCLBUTTONUP = 0xA2;
         private const int HTCAPTION = 2;
 
         private DockingManager manager;
@@ -97,7 +96,7 @@ namespace Telerik.WinControls.Docking
                 ((DragManager)this.manager.DragManager).BeginDrag(Control.MousePosition, this, null);
                 return;
             }
-            if (m.Msg == WM_NCLBUTTONUP && this.manager.DragManager.Dragging)
+            if (m.Msg == NativeMethods.WM_NCLBUTTONUP && this.manager.DragManager.Dragging)
             {
                 ((DragManager)this.manager.DragManager).EndDrag(Control.MousePosition);
             }
