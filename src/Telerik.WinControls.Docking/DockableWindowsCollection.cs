@@ -52,11 +52,11 @@ namespace Telerik.WinControls.Docking
 		}
 
 		//Adds a range of windows to the collection
-		internal void AddRange(IDockable[] window)
+		internal void AddRange(IDockable[] windows)
 		{
-			for (int i = 0; i < window.Length; i++)
+			for (int i = 0; i < windows.Length; i++)
 			{
-				this.Add(window[i]);
+				this.Add(windows[i]);
 			}
 		}
 
