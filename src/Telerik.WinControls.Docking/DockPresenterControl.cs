@@ -9,7 +9,7 @@ namespace Telerik.WinControls.Docking
     [Telerik.WinControls.Themes.Design.RadThemeDesignerData(typeof(DockPresenterDesignTimeData))]
     public class DockPresenterControl : RadControl, IDockTarget, IDropTarget, ISupportDockingInternal, ILayoutPresenter
     {
-        private DockPresenterElement dockShimElement;
+        private DockPresenterElement presenterElement;
 
         static DockPresenterControl()
         {
@@ -27,7 +27,7 @@ namespace Telerik.WinControls.Docking
         {
             get
             {
-                return dockShimElement;
+                return presenterElement;
             }
         }
 
@@ -232,10 +232,10 @@ namespace Telerik.WinControls.Docking
 
         protected override void CreateChildItems(RadElement parent)
         {
-            this.dockShimElement = new DockPresenterElement();
-            this.dockShimElement.AutoSizeMode = RadAutoSizeMode.FitToAvailableSize;
-            this.RootElement.Children.Add(this.dockShimElement);
-            base.CreateChildItems(this.dockShimElement);
+            this.presenterElement = new DockPresenterElement();
+            this.presenterElement.AutoSizeMode = RadAutoSizeMode.FitToAvailableSize;
+            this.RootElement.Children.Add(this.presenterElement);
+            base.CreateChildItems(this.presenterElement);
         }        
 
         #endregion
