@@ -513,10 +513,10 @@ namespace Telerik.WinControls.Docking
 
                 if (newTab != this.prevTab)
                 {
-                    DockTabChangingEventArgs dock = new DockTabChangingEventArgs(newTab);
+                    DockTabChangingEventArgs e = new DockTabChangingEventArgs(newTab);
 
-                    ((DockingManager)this.manager).RaiseDockTabChanging(dock);
-                    args.Cancel = dock.Cancel;
+                    ((DockingManager)this.manager).RaiseDockTabChanging(e);
+                    args.Cancel = e.Cancel;
                 }
             }
         }
@@ -635,10 +635,10 @@ namespace Telerik.WinControls.Docking
                     this.ElementTree.Control.Parent != null &&
                     !this.ElementTree.Control.Parent.IsDisposed)
                 {
-                    Rectangle bound = this.ElementTree.Control.RectangleToScreen(boundingRect);
-                    if (bound.Width < 0 || bound.Height < 0)
+                    Rectangle screenBounds = this.ElementTree.Control.RectangleToScreen(boundingRect);
+                    if (screenBounds.Width < 0 || screenBounds.Height < 0)
                         return this.ElementTree.Control.ClientRectangle;
-                    return this.ElementTree.Control.Parent.RectangleToClient(bound);
+                    return this.ElementTree.Control.Parent.RectangleToClient(screenBounds);
                 }
                 return Rectangle.Empty;
             }
@@ -709,13 +709,13 @@ namespace Telerik.WinControls.Docking
         {
             this.list = list;
 
-            IToolWindowLayoutController tabsLayout = this.list.ActiveElement as IToolWindowLayoutController;
-            if (tabsLayout != null)
+            IToolWindowLayoutController toolWindowLayout = this.list.ActiveElement as IToolWindowLayoutController;
+            if (toolWindowLayout != null)
             {
-                this.captionElement.DropDownButtonVisible = tabsLayout.DropDownButtonVisible;
+                this.captionElement.DropDownButtonVisible = toolWindowLayout.DropDownButtonVisible;
 
-                this.captionElement.HideButtonVisible = tabsLayout.HideButtonVisible;
-                this.captionElement.CloseButtonVisible = tabsLayout.CloseButtonVisible;
+                this.captionElement.HideButtonVisible = toolWindowLayout.HideButtonVisible;
+                this.captionElement.CloseButtonVisible = toolWindowLayout.CloseButtonVisible;
 
                 if (this.list.ActiveElement is DockWindow &&
                     !string.IsNullOrEmpty(((DockWindow)list.ActiveElement).ToolTipText))
@@ -763,9 +763,9 @@ namespace Telerik.WinControls.Docking
 
         void manager_DockingStateChanged(object sender, DockingChangedEventArgs e)
         {
-            LayoutList newList = sender as LayoutList;
+            LayoutList senderList = sender as LayoutList;
 
-            if (this.list != null && newList == null && e.DockState != DockState.Default)
+            if (this.list != null && senderList == null && e.DockState != DockState.Default)
             {
                 IDockable dockable = sender as IDockable;
 
@@ -922,10 +922,10 @@ namespace Telerik.WinControls.Docking
         {
             if (this.active != sender || !this.IsActive)
             {
-                ISupportDockingInternal handlable = sender as ISupportDockingInternal;
-                if (handlable != null)
+                ISupportDockingInternal supportDock = sender as ISupportDockingInternal;
+                if (supportDock != null)
                 {
-                    handlable.RaiseActivated(handlable, e);
+                    supportDock.RaiseActivated(supportDock, e);
                 }
 
                 this.active = sender as IDockable;
@@ -934,10 +934,10 @@ namespace Telerik.WinControls.Docking
 
         public void RaiseDeactivated(object sender, EventArgs e)
         {
-            ISupportDockingInternal handlable = sender as ISupportDockingInternal;
-            if (handlable != null)
+            ISupportDockingInternal supportDock = sender as ISupportDockingInternal;
+            if (supportDock != null)
             {
-                handlable.RaiseDeactivated(handlable, e);
+                supportDock.RaiseDeactivated(supportDock, e);
             }
         }
 
