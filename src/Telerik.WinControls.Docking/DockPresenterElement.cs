@@ -592,7 +592,7 @@ namespace Telerik.WinControls.Docking
             {
                 if (this.ElementTree != null)
                 {
-                    return this.ElementTree.Control.Parent as Control;
+                    return this.ElementTree.Control.Parent;
                 }
 
                 return null;
