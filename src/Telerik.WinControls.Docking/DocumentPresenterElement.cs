@@ -51,14 +51,14 @@ namespace Telerik.WinControls.Docking
         { 
             get 
             {
-                Rectangle p = new Rectangle(contentPrimitive.LocationToControl(), contentPrimitive.Size);
+                Rectangle boundingRect = new Rectangle(contentPrimitive.LocationToControl(), contentPrimitive.Size);
 
                 if (this.ElementTree == null || this.ElementTree.Control.Parent == null || this.ElementTree.Control.Parent.IsDisposed || this.ElementTree.Control.Parent.Disposing)
                 {
                     return System.Drawing.Rectangle.Empty;
                 }
-                Rectangle p2 = this.ElementTree.Control.RectangleToScreen(p);
-                return this.ElementTree.Control.Parent.RectangleToClient(p2);
+                Rectangle screenBounds = this.ElementTree.Control.RectangleToScreen(boundingRect);
+                return this.ElementTree.Control.Parent.RectangleToClient(screenBounds);
             } 
         }
 
@@ -209,8 +209,8 @@ namespace Telerik.WinControls.Docking
             //Context Menu
             if (e.Button == MouseButtons.Right)
             {
-                Rectangle r = tabStripElement.SelectedTab.ControlBoundingRectangle;
-                if (r.Contains(new Point(e.X, e.Y)))
+                Rectangle tabBounds = tabStripElement.SelectedTab.ControlBoundingRectangle;
+                if (tabBounds.Contains(new Point(e.X, e.Y)))
                 {
 					tab = (DockableTab)tabStripElement.SelectedTab;
 					if (tab.Element is DockWindow)
@@ -220,9 +220,9 @@ namespace Telerik.WinControls.Docking
 					}
 					else
 					{
-						DockContextMenu d = new DockContextMenu(tab.Element);
-						d.TdiContextMenuMode = TdiContextMenuMode.TabContext;
-						d.Show(Control.MousePosition);
+						DockContextMenu menu = new DockContextMenu(tab.Element);
+						menu.TdiContextMenuMode = TdiContextMenuMode.TabContext;
+						menu.Show(Control.MousePosition);
 					}
                     return;
                 }
@@ -231,8 +231,8 @@ namespace Telerik.WinControls.Docking
             //Close docked window
             if (e.Button == MouseButtons.Middle)
             {
-                Rectangle r = tabStripElement.SelectedTab.ControlBoundingRectangle;
-                if (r.Contains(new Point(e.X, e.Y)))
+                Rectangle tabBounds = tabStripElement.SelectedTab.ControlBoundingRectangle;
+                if (tabBounds.Contains(new Point(e.X, e.Y)))
                 {
 					tab = (DockableTab)tabStripElement.SelectedTab;
 					if (tab != null && tab.Element != null)
@@ -256,7 +256,7 @@ namespace Telerik.WinControls.Docking
             }
         }
 
-        void Items_ItemsChanged(RadItemCollection changed, RadItem tartet, ItemsChangeOperation operation)
+        void Items_ItemsChanged(RadItemCollection changed, RadItem target, ItemsChangeOperation operation)
         {
             UnWireEvents();
 
@@ -294,7 +294,7 @@ namespace Telerik.WinControls.Docking
 
             for (int i = 0; i < tabStripElement.Items.Count; i++)
             {
-                this.tabStripElement.Items[i].TextChanged -= new EventHandler(DocumentPresenterElement_TextChanged);
+                this.tabStripElement.Items[i].TextChanged -= new EventHandler(tabItem_TextChanged);
             }
         }
 
@@ -307,11 +307,11 @@ namespace Telerik.WinControls.Docking
 
             for (int i = 0; i < tabStripElement.Items.Count; i++)
             {
-                this.tabStripElement.Items[i].TextChanged += new EventHandler(DocumentPresenterElement_TextChanged);
+                this.tabStripElement.Items[i].TextChanged += new EventHandler(tabItem_TextChanged);
             }
         }
 
-        void DocumentPresenterElement_TextChanged(object sender, EventArgs e)
+        void tabItem_TextChanged(object sender, EventArgs e)
         {
             TabItem tabItem = sender as TabItem;
             for (int i = 0; i < this.dropDownButton.Items.Count; i++)
@@ -413,15 +413,15 @@ namespace Telerik.WinControls.Docking
                 case LayoutListChangeType.Add:
                     if (ContainsTab(e.Context[0] as IDockable) == false)
                     {
-                        IDockable d = e.Context[0] as IDockable;
-						this.TabStripElement.Items.Add(new DockableTab(d, d.Text, true));
+                        IDockable dockable = e.Context[0] as IDockable;
+						this.TabStripElement.Items.Add(new DockableTab(dockable, dockable.Text, true));
                     }
                     break;
                 case LayoutListChangeType.Insert:
                     if (ContainsTab(e.Context[1] as IDockable) == false)
                     {
-						IDockable d = e.Context[1] as IDockable;
-						this.TabStripElement.Items.Insert((int)e.Context[0], new DockableTab(d, d.Text, true));
+						IDockable dockable = e.Context[1] as IDockable;
+						this.TabStripElement.Items.Insert((int)e.Context[0], new DockableTab(dockable, dockable.Text, true));
                     }
                     break;
                 case LayoutListChangeType.Remove:
@@ -597,11 +597,11 @@ namespace Telerik.WinControls.Docking
 
         internal DockableTab GetTabByElement(IDockable element)
 		{
-            foreach (DockableTab i in TabStripElement.Items)
+            foreach (DockableTab tab in TabStripElement.Items)
             {
-                if (i.Element == element)
+                if (tab.Element == element)
                 {
-                    return i;
+                    return tab;
                 }
             }
             return null;
@@ -609,7 +609,7 @@ namespace Telerik.WinControls.Docking
 
         #region Internal
 
-        internal void Perform(LayoutList list, bool proccessDrag)
+        internal void Perform(LayoutList list, bool processDrag)
         {
             int dockedCount = 0;
             
@@ -634,7 +634,7 @@ namespace Telerik.WinControls.Docking
 					((DockSite)list[i].DockingSite).SetExplicitLayout(list[i], PresenterClientBounds, true);
                 }
             }
-            if(proccessDrag) 
+            if(processDrag) 
             {
                 tabStripElement.AllowDragingInDocking = dockedCount > 1;
             }
@@ -814,9 +814,9 @@ namespace Telerik.WinControls.Docking
 
             if (this.list != null && this.list.Count > 0)
             {
-                foreach (IDockable d in this.list)
+                foreach (IDockable dockable in this.list)
                 {
-					this.TabStripElement.Items.Add(new DockableTab(d, d.Text, true));
+					this.TabStripElement.Items.Add(new DockableTab(dockable, dockable.Text, true));
                 }
                 if (this.list.ActiveElement == null)
                 {
@@ -837,9 +837,9 @@ namespace Telerik.WinControls.Docking
 
         void manager_DockingStateChanged(object sender, DockingChangedEventArgs e)
 		{
-			LayoutList list = sender as LayoutList;
+			LayoutList senderList = sender as LayoutList;
 			IDockable dockable = sender as IDockable;
-			if (this.list != null && list == null && dockable != null && (e.DockState != DockState.Default && this.list.Contains(dockable)))
+			if (this.list != null && senderList == null && dockable != null && (e.DockState != DockState.Default && this.list.Contains(dockable)))
 			{
 				DockableTab tab = GetTabByElement(dockable);
 				if (e.DockState != DockState.Docked)
