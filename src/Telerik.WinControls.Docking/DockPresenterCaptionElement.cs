@@ -133,8 +133,8 @@ namespace Telerik.WinControls.Docking
         public override void PerformLayoutCore(RadElement affectedElement)
         {            
             base.PerformLayoutCore(affectedElement);
-            Size s = this.layoutPanel.GetPreferredSize(this.Size);
-            this.layoutPanel.Size = new Size(this.Size.Width - (int)this.border.HorizontalWidth, s.Height - (int)this.border.VerticalWidth);
+            Size preferredSize = this.layoutPanel.GetPreferredSize(this.Size);
+            this.layoutPanel.Size = new Size(this.Size.Width - (int)this.border.HorizontalWidth, preferredSize.Height - (int)this.border.VerticalWidth);
         }
 
         protected override void OnPropertyChanged(RadPropertyChangedEventArgs e)
