@@ -43,7 +43,7 @@ namespace Telerik.WinControls.Docking
            new RadElementPropertyMetadata(null, ElementPropertyOptions.AffectsDisplay)
            );
 
-        internal const int CaptionHeght = 26;
+        internal const int CaptionHeight = 26;
 
         private const string RadImageEditorString = "Telerik.WinControls.Design.RadImageTypeEditor, Telerik.WinControls.UI.Design, Version=2010.2.10.0914, Culture=neutral, PublicKeyToken=5bb2a467cbec794e";
 
