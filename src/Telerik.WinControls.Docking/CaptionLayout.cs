@@ -34,8 +34,8 @@ namespace Telerik.WinControls.Docking
 
         public override void PerformLayoutCore(RadElement affectedElement)
         {
-            int location1 = 0;
-            int location2 = 0;
+            int firstOffset = 0;
+            int lastOffset = 0;
             Rectangle bounds = this.Bounds;
             bounds.Size = TelerikLayoutEngine.CheckSize(this.Size,
                                 this.MaxSize, this.MinSize);
@@ -47,18 +47,18 @@ namespace Telerik.WinControls.Docking
                 bounds.Size = this.GetChildrenListSize(prefSizelist);
             }
 
-            ElementPosition alignemt;
+            ElementPosition position;
             foreach (PreferredSizeData data in prefSizelist)
             {
                 if (data.Element.Visibility != ElementVisibility.Collapsed)
                 {
-                    alignemt = this.GetInvariantPosition(data.Element.Alignment);
+                    position = this.GetInvariantPosition(data.Element.Alignment);
 
-                    switch (alignemt)
+                    switch (position)
                     {
                         case ElementPosition.First:
-                            this.SetElementBoundsAuto(bounds, data, location1);
-                            location1 += this.GetInvariantLength(
+                            this.SetElementBoundsAuto(bounds, data, firstOffset);
+                            firstOffset += this.GetInvariantLength(
                                 data.Element.BoundingRectangle.Size,
                                     data.Element.Margin);
                             break;
@@ -66,8 +66,8 @@ namespace Telerik.WinControls.Docking
                             this.SetElementBoundsAuto(bounds, data, 0);
                             break;
                         case ElementPosition.Last:
-                            this.SetElementBoundsAuto(bounds, data, location2);
-                            location2 -= this.GetInvariantLength(
+                            this.SetElementBoundsAuto(bounds, data, lastOffset);
+                            lastOffset -= this.GetInvariantLength(
                                 data.Element.BoundingRectangle.Size,
                                     data.Element.Margin);
                             break;
