@@ -28,11 +28,11 @@ namespace Telerik.WinControls.Docking
             presenter.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab2", false));
             presenter.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab3", false));
 
-            DockPresenterControl presenter2 = new DockPresenterControl();
-            presenter2.Bounds = new System.Drawing.Rectangle(System.Drawing.Point.Empty, presenter2.Size);
-            presenter2.DockPresenterElement.CaptionElement.Text = "Presenter Preview";
-            presenter2.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab1", false));
-            ControlStyleBuilderInfo info = new ControlStyleBuilderInfo(presenter, presenter2.RootElement);
+            DockPresenterControl presenterStructure = new DockPresenterControl();
+            presenterStructure.Bounds = new System.Drawing.Rectangle(System.Drawing.Point.Empty, presenterStructure.Size);
+            presenterStructure.DockPresenterElement.CaptionElement.Text = "Presenter Preview";
+            presenterStructure.DockPresenterElement.TabStripElement.Items.Add(new DockableTab(null, "DockTab1", false));
+            ControlStyleBuilderInfo info = new ControlStyleBuilderInfo(presenter, presenterStructure.RootElement);
 
             ControlStyleBuilderInfoList list = new ControlStyleBuilderInfoList();
             list.Add(info);
