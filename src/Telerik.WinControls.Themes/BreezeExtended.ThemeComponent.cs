@@ -18,8 +18,7 @@ namespace Telerik.WinControls.Themes
 		{
 			var shape = new TabIEShape();
 
-			var assembly = typeof(BreezeExtendedTheme).Assembly;
-			ThemeResolutionService.LoadPackageResource(assembly, @"Telerik.WinControls.Themes.BreezeExtended.tssp");
+			ThemeResolutionService.LoadPackageResource(typeof(BreezeExtendedTheme).Assembly, @"Telerik.WinControls.Themes.BreezeExtended.tssp");
 		}
 		#endregion
 	}
