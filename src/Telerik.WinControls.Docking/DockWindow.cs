@@ -255,8 +255,8 @@ namespace Telerik.WinControls.Docking
 				autoHideSize = value;
                 if (manager != null)
                 {
-                    DockingManager m = this.manager as DockingManager;
-                    m.PerformLayout(m.AutoHidePanel, "Size");
+                    DockingManager dockingManager = this.manager as DockingManager;
+                    dockingManager.PerformLayout(dockingManager.AutoHidePanel, "Size");
                 }
             }
 		}
