@@ -549,20 +549,20 @@ namespace Telerik.WinControls.Docking
 
         public override int GetHashCode()
         {
-            int result = 1, hash = 0;
+            int weight = 1, hash = 0;
 
             for (int i = 0; i < this.Count; i++)
             {
                 if (this[i].DockState == DockState.Docked)
                 {
-                    hash += result + 1;
+                    hash += weight + 1;
                 }
                 else
                 {
-                    hash += result;
+                    hash += weight;
                 }
 
-                result *= result;
+                weight *= weight;
             }
 
             return hash;
@@ -601,16 +601,16 @@ namespace Telerik.WinControls.Docking
                 return 0;
             }
 
-            LayoutList c = obj as LayoutList;
+            LayoutList other = obj as LayoutList;
 
-            if (c != null)
+            if (other != null)
             {
-                if (DockPosition > c.DockPosition)
+                if (DockPosition > other.DockPosition)
                 {
                     return 1;
                 }
 
-                return DockPosition < c.DockPosition ? -1 : 0;
+                return DockPosition < other.DockPosition ? -1 : 0;
             }
 
             return 1;
