@@ -647,8 +647,8 @@ namespace Telerik.WinControls.Docking
 
             if (this.dockable != null && ((DockMenuItem)sender).DockState != DockState.Default)
             {
-                DockingChangedEventArgs target = new DockingChangedEventArgs(((DockMenuItem)sender).DockState, this.dockable.DockState, this.dockable);
-                (this.dockable.DockManager as DockingManager).CallDockingStateChanged(this.dockable, target);
+                DockingChangedEventArgs args = new DockingChangedEventArgs(((DockMenuItem)sender).DockState, this.dockable.DockState, this.dockable);
+                (this.dockable.DockManager as DockingManager).CallDockingStateChanged(this.dockable, args);
             }
 		}
 
