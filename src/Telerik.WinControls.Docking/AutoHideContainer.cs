@@ -666,7 +666,7 @@ namespace Telerik.WinControls.Docking
         #region TabStrip Events
         private void TabStripElement_TabClicked(object sender, TabEventArgs args)
         {
-            activeTab = (TabItem)args.TabItem;
+            activeTab = args.TabItem;
             if (popup.Tab != null)
             {
                 if (popup.Tab.Content != null)
@@ -685,7 +685,7 @@ namespace Telerik.WinControls.Docking
                 hoverTimer.Tag = args.TabItem;
                 if (popup.Visible &&
                     popup.Tab != null &&
-                    ((AutoHideTab)((TabItem)args.TabItem).Tag).Content == popup.Tab.Content)
+                    ((AutoHideTab)args.TabItem.Tag).Content == popup.Tab.Content)
                     return;
 
                 popup.Animate = false;
@@ -765,7 +765,7 @@ namespace Telerik.WinControls.Docking
 
             public bool PreFilterMessage(ref Message m)
             {
-                if (m.Msg == 0x200)
+                if (m.Msg == NativeMethods.WM_MOUSEMOVE)
                 {
                     if(this.container.AutoHidePanel.IsResizing)
                         return false;
