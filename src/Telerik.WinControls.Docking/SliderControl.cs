@@ -421,20 +421,20 @@ namespace Telerik.WinControls.Docking
 
         internal virtual AnimateWindowFlags GetAnimationFlags(DockStyle hideStyle, AnimationType animationType, bool showing)
         {
-            AnimateWindowFlags flag = 0;
+            AnimateWindowFlags animationFlags = 0;
 
             switch (animationType)
             {
                 case AnimationType.Slide:
-                    flag = AnimateWindowFlags.AW_SLIDE;
+                    animationFlags = AnimateWindowFlags.AW_SLIDE;
                     break;
 
                 case AnimationType.ExpandCollapse:
-                    flag = AnimateWindowFlags.AW_CENTER;
+                    animationFlags = AnimateWindowFlags.AW_CENTER;
                     break;
 
                 case AnimationType.Blend:
-                    flag = AnimateWindowFlags.AW_BLEND;
+                    animationFlags = AnimateWindowFlags.AW_BLEND;
                     break;
             }
 
@@ -443,32 +443,32 @@ namespace Telerik.WinControls.Docking
                 switch (hideStyle)
                 {
                     case DockStyle.Left:
-                        return (AnimateWindowFlags.AW_HOR_POSITIVE | flag);
+                        return (AnimateWindowFlags.AW_HOR_POSITIVE | animationFlags);
                     case DockStyle.Top:
-                        return (AnimateWindowFlags.AW_VER_POSITIVE | flag);
+                        return (AnimateWindowFlags.AW_VER_POSITIVE | animationFlags);
                     case DockStyle.Right:
-                        return (AnimateWindowFlags.AW_HOR_NEGATIVE | flag);
+                        return (AnimateWindowFlags.AW_HOR_NEGATIVE | animationFlags);
                     case DockStyle.Bottom:
-                        return (AnimateWindowFlags.AW_VER_NEGATIVE | flag);
+                        return (AnimateWindowFlags.AW_VER_NEGATIVE | animationFlags);
                 }
 
-                return flag;
+                return animationFlags;
             }
 
             // when hiding
-            flag |= AnimateWindowFlags.AW_HIDE;
+            animationFlags |= AnimateWindowFlags.AW_HIDE;
             switch (hideStyle)
             {
                 case DockStyle.Left:
-                    return (AnimateWindowFlags.AW_HOR_NEGATIVE | flag);
+                    return (AnimateWindowFlags.AW_HOR_NEGATIVE | animationFlags);
                 case DockStyle.Top:
-                    return (AnimateWindowFlags.AW_VER_NEGATIVE | flag);
+                    return (AnimateWindowFlags.AW_VER_NEGATIVE | animationFlags);
                 case DockStyle.Right:
-                    return (AnimateWindowFlags.AW_HOR_POSITIVE | flag);
+                    return (AnimateWindowFlags.AW_HOR_POSITIVE | animationFlags);
                 case DockStyle.Bottom:
-                    return (AnimateWindowFlags.AW_VER_POSITIVE | flag);
+                    return (AnimateWindowFlags.AW_VER_POSITIVE | animationFlags);
             }
-            return flag;
+            return animationFlags;
         }
 
 
