@@ -305,9 +305,9 @@ namespace Telerik.WinControls.Docking
                     tempSplitterDistance = this.Parent.PointToClient(Control.MousePosition).Y;
                 }
 
-                int curNCSize = this.Dock == DockStyle.Left || this.Dock == DockStyle.Right ? this.Tab.Content.Size.Width : this.Tab.Content.Size.Height;
+                int contentSize = this.Dock == DockStyle.Left || this.Dock == DockStyle.Right ? this.Tab.Content.Size.Width : this.Tab.Content.Size.Height;
                 int shrink = this.Dock == DockStyle.Left || this.Dock == DockStyle.Top ? this.beginSplitterDistance - tempSplitterDistance : tempSplitterDistance - this.beginSplitterDistance;
-                if (shrink > 0 && this.tab.Content is DockWindow && ((DockWindow)tab.Content).MinSize > (curNCSize - shrink))
+                if (shrink > 0 && this.tab.Content is DockWindow && ((DockWindow)tab.Content).MinSize > (contentSize - shrink))
                 {
                     tempSplitterDistance = this.splitterDistance;
                 }
