@@ -315,13 +315,11 @@ namespace Telerik.WinControls.Docking
 				RadControl presenter;
 				if (node.Value.DockState == DockState.TabbedDocument)
 				{
-					DocumentPresenterControl docPresenter = new DocumentPresenterControl();
-					presenter = docPresenter;
+					presenter = new DocumentPresenterControl();
 				}
 				else
 				{
-					DockPresenterControl dockPresenter = new DockPresenterControl();
-					presenter = dockPresenter;
+					presenter = new DockPresenterControl();
 				}
 
 				presenter.ThemeName = (manager as DockingManager).ThemeName;
