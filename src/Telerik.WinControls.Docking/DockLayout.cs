@@ -398,25 +398,25 @@ namespace Telerik.WinControls.Docking
 
 		private DockPosition FixPosition(BinaryNode<LayoutList> node)
 		{
-			DockPosition DockPosition = DockPosition.Default;
+			DockPosition position = DockPosition.Default;
 			if (node.Parent != null)
 			{
 				if (node.Parent.Value.Orientation == Orientation.Horizontal)
 				{
 					if (node.Parent.Left == node)
-						DockPosition = DockPosition.Left;
+						position = DockPosition.Left;
 					else
-						DockPosition = DockPosition.Right;
+						position = DockPosition.Right;
 				}
 				else
 				{
 					if (node.Parent.Left == node)
-						DockPosition = DockPosition.Top;
+						position = DockPosition.Top;
 					else
-						DockPosition = DockPosition.Bottom;
+						position = DockPosition.Bottom;
 				}
 			}
-			return DockPosition;
+			return position;
 		}
 
 		private void AddSplitter(BinaryNode<LayoutList> node, Orientation orientation, Rectangle bounds)
