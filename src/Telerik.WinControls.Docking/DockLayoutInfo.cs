@@ -116,24 +116,24 @@ namespace Telerik.WinControls.Docking
 			{
 				if (widthFactor > 1 || heightFactor > 1)
 				{
-					Rectangle leftJunkBounds = new Rectangle(dockArea.X, dockArea.Y, DockingManager.dockPositionMargin.Width, dockArea.Height);
-					Rectangle rightJunkBounds = new Rectangle(dockArea.Right - DockingManager.dockPositionMargin.Width, dockArea.Y, DockingManager.dockPositionMargin.Width, dockArea.Height);
-					Rectangle topJunkBounds = new Rectangle(dockArea.X, dockArea.Y, dockArea.Width, DockingManager.dockPositionMargin.Height);
-					Rectangle bottomJunkBounds = new Rectangle(dockArea.X, dockArea.Bottom - DockingManager.dockPositionMargin.Height, dockArea.Width, DockingManager.dockPositionMargin.Height);
+					Rectangle leftMarginBounds = new Rectangle(dockArea.X, dockArea.Y, DockingManager.dockPositionMargin.Width, dockArea.Height);
+					Rectangle rightMarginBounds = new Rectangle(dockArea.Right - DockingManager.dockPositionMargin.Width, dockArea.Y, DockingManager.dockPositionMargin.Width, dockArea.Height);
+					Rectangle topMarginBounds = new Rectangle(dockArea.X, dockArea.Y, dockArea.Width, DockingManager.dockPositionMargin.Height);
+					Rectangle bottomMarginBounds = new Rectangle(dockArea.X, dockArea.Bottom - DockingManager.dockPositionMargin.Height, dockArea.Width, DockingManager.dockPositionMargin.Height);
 					Rectangle innerBounds = new Rectangle(dockArea.X + DockingManager.dockPositionMargin.Width, dockArea.Y + DockingManager.dockPositionMargin.Height, dockArea.Width - 2 * DockingManager.dockPositionMargin.Width, dockArea.Height - 2 * DockingManager.dockPositionMargin.Height);
 
 
-					Rectangle topLeftCorner = Rectangle.Intersect(leftJunkBounds, topJunkBounds);
-					Rectangle topRightCorner = Rectangle.Intersect(rightJunkBounds, topJunkBounds);
-					Rectangle bottomLeftCorner = Rectangle.Intersect(leftJunkBounds, bottomJunkBounds);
-					Rectangle bottomRightCorner = Rectangle.Intersect(rightJunkBounds, bottomJunkBounds);
+					Rectangle topLeftCorner = Rectangle.Intersect(leftMarginBounds, topMarginBounds);
+					Rectangle topRightCorner = Rectangle.Intersect(rightMarginBounds, topMarginBounds);
+					Rectangle bottomLeftCorner = Rectangle.Intersect(leftMarginBounds, bottomMarginBounds);
+					Rectangle bottomRightCorner = Rectangle.Intersect(rightMarginBounds, bottomMarginBounds);
 
 					int heightWidthRatio = dockArea.Height / dockArea.Width;
 					if (innerBounds.Contains(mousePosition))
 					{
 						return DockPosition.Fill;
 					}
-					else if (topJunkBounds.Contains(mousePosition))
+					else if (topMarginBounds.Contains(mousePosition))
 					{
 						if (heightWidthRatio >= 1)
 							return DockPosition.Top;
@@ -148,7 +148,7 @@ namespace Telerik.WinControls.Docking
 						else
 							return DockPosition.Top;
 					}
-					else if (bottomJunkBounds.Contains(mousePosition))
+					else if (bottomMarginBounds.Contains(mousePosition))
 					{
 						if (heightWidthRatio >= 1)
 							return DockPosition.Bottom;
@@ -163,11 +163,11 @@ namespace Telerik.WinControls.Docking
 						else
 							return DockPosition.Bottom;
 					}
-					else if (leftJunkBounds.Contains(mousePosition))
+					else if (leftMarginBounds.Contains(mousePosition))
 					{
 						return DockPosition.Left;
 					}
-					else if (rightJunkBounds.Contains(mousePosition))
+					else if (rightMarginBounds.Contains(mousePosition))
 					{
 						return DockPosition.Right;
 					}
