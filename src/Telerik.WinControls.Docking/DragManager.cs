@@ -503,9 +503,8 @@ namespace Telerik.WinControls.Docking
                 return false;
 
             int message = msg.Msg;
-            int num = (int)msg.WParam;
-            long num2 = msg.LParam.ToInt64();
-            Keys data2 = (Keys)num;
+            int wParam = (int)msg.WParam;
+            Keys keyData = (Keys)wParam;
 
             if ((message >= NativeMethods.WM_KEYFIRST) && (message <= NativeMethods.WM_KEYLAST))
             {
@@ -516,14 +515,14 @@ namespace Telerik.WinControls.Docking
                 {
                     case NativeMethods.WM_KEYDOWN:
                     case NativeMethods.WM_SYSKEYDOWN:
-                        if (data2 == Keys.ControlKey)
+                        if (keyData == Keys.ControlKey)
                         {
-                            this.ProcessCmdKey(ref message, data2);
+                            this.ProcessCmdKey(ref message, keyData);
                             break;
                         }
-                        if (data2 == Keys.Escape)
+                        if (keyData == Keys.Escape)
                         {
-                            this.ProcessDialogKey(ref message, data2);
+                            this.ProcessDialogKey(ref message, keyData);
                             return false;
                         }
                         break;
@@ -531,8 +530,8 @@ namespace Telerik.WinControls.Docking
                     case NativeMethods.WM_KEYUP:
                     case NativeMethods.WM_SYSKEYUP:
                     case NativeMethods.WM_KEYLAST:
-                        if (data2 == Keys.ControlKey)
-                            this.ProcessCmdKey(ref message, data2);
+                        if (keyData == Keys.ControlKey)
+                            this.ProcessCmdKey(ref message, keyData);
                         break;
 
                     default:
@@ -595,12 +594,12 @@ namespace Telerik.WinControls.Docking
                     }
                     break;
                 case NativeMethods.WM_NCHITTEST:
-                    if (num == 2 && this.Dragging)
+                    if (wParam == 2 && this.Dragging)
                     {
                         CancelDrag();
                         return false;
                     }
-                    else if (num == 0)
+                    else if (wParam == 0)
                     {
                         EndDrag(Control.MousePosition);
                         return false;
