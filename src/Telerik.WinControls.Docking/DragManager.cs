@@ -287,8 +287,7 @@ namespace Telerik.WinControls.Docking
 
         public void BeginDrag(Point mousePosition, IDraggable draggedInstance, ILayoutPresenter presenter, bool immediateDrag)
         {
-            IDraggable draggedElement = draggedInstance;
-            if (this.draggedInstance != null && this.draggedInstance != draggedElement)
+            if (this.draggedInstance != null && this.draggedInstance != draggedInstance)
             {
                 this.CancelDrag();
                 return;
@@ -388,8 +387,7 @@ namespace Telerik.WinControls.Docking
         {
             try
             {
-                IDraggable draggedElement = draggedInstance;
-                if (this.draggedInstance != null && this.draggedInstance != draggedElement)
+                if (this.draggedInstance != null && this.draggedInstance != draggedInstance)
                 {
                     this.CancelDrag();
                     return;
@@ -397,8 +395,7 @@ namespace Telerik.WinControls.Docking
 
                 this.draggedInstance = draggedInstance;
 
-                Control control = null;
-                control = draggedInstance as Control;
+                Control control = draggedInstance as Control;
 
                 if (this.dockingHintsType == DockingHintsType.TranslucentGhostRectangle && control != null)
                     InitializeOutlineForm(this.draggedInstanceImage);
