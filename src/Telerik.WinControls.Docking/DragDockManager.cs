@@ -234,13 +234,13 @@ namespace Telerik.WinControls.Docking
                         {
                             if (this.DefaultDockTarget != null && this.DefaultDockTarget.DockTarget != null && this.DefaultDockTarget.DockTarget is DocumentPresenterControl)
                             {
-                                Control dragControl1 = dockableInstance as Control;
+                                Control dragControl = dockableInstance as Control;
 
-                                if (dragControl1 != null)
+                                if (dragControl != null)
                                 {
                                     if (this.documentValidCursor == null)
                                         this.documentValidCursor = new Cursor(new MemoryStream(global::Telerik.WinControls.Docking.Resource.DocumentValid));
-                                    dragControl1.Cursor = this.documentValidCursor;
+                                    dragControl.Cursor = this.documentValidCursor;
                                     this.activateContextMenu = true;
                                 }
 
@@ -253,13 +253,13 @@ namespace Telerik.WinControls.Docking
                             }
                             else
                             {
-                                Control dragControl1 = dockableInstance as Control;
+                                Control dragControl = dockableInstance as Control;
 
-                                if (dragControl1 != null)
+                                if (dragControl != null)
                                 {
                                     if (this.documentInvalidCursor == null)
                                         this.documentInvalidCursor = new Cursor(new MemoryStream(global::Telerik.WinControls.Docking.Resource.DocumentInvalid));
-                                    dragControl1.Cursor = this.documentInvalidCursor;
+                                    dragControl.Cursor = this.documentInvalidCursor;
                                     this.activateContextMenu = false;
                                 }
                                 this.DockingGuidesManager.HideDockingGuides(DockingGuidesType.HostAndTargetGuides);
