@@ -380,12 +380,12 @@ namespace Telerik.WinControls.Docking
                                     {
                                         if (dropableFloat)
                                         {
-                                            ((DockSite)info.DockTarget.DockingSite).SetDock(node, (IDockable)info.DockTarget.LayoutList, info.SugestedDockPosition);
+                                            ((DockSite)info.DockTarget.DockingSite).SetDock(node, info.DockTarget.LayoutList, info.SugestedDockPosition);
                                         }
                                         else if (info.DockTarget.DockingSite == dragInstance.DockingSite)
-                                            info.DockTarget.DockingSite.SetDock(dragInstance, (IDockable)info.DockTarget.LayoutList, info.SugestedDockPosition);
+                                            info.DockTarget.DockingSite.SetDock(dragInstance, info.DockTarget.LayoutList, info.SugestedDockPosition);
                                         else
-                                            ((DockingManager)info.DockTarget.DockManager).SetDock(dragInstance, info.DockTarget.DockingSite, (IDockable)info.DockTarget.LayoutList, info.SugestedDockPosition);
+                                            ((DockingManager)info.DockTarget.DockManager).SetDock(dragInstance, info.DockTarget.DockingSite, info.DockTarget.LayoutList, info.SugestedDockPosition);
                                     }
                                     else if (info.DockTarget == null)
                                     {
