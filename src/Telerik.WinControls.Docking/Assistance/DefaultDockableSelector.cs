@@ -28,9 +28,9 @@ namespace Telerik.WinControls.Docking.Assistance
 
         void List_ItemSelected(object sender, Telerik.WinControls.UI.RadListViewItem item)
         {
-            if ((((RadElement)item).Tag as IDockable).Description != null)
+            if ((item.Tag as IDockable).Description != null)
             {
-                this.radDockableSelector1.Description.Description = (((RadElement)item).Tag as IDockable).Description;
+                this.radDockableSelector1.Description.Description = (item.Tag as IDockable).Description;
             }
         }
 
