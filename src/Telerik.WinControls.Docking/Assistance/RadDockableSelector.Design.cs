@@ -15,24 +15,24 @@ namespace Telerik.WinControls.Docking.Assistance
     {
 		public override ControlStyleBuilderInfoList GetThemeDesignedControls(Control previewSurface)
 		{
-			RadDockableSelector t1 = new RadDockableSelector();
-			t1.Size = new Size(200, 200);
-			t1.List.Items.Add(new RadListViewItem("Tool window 1", null));
-			t1.List.Items.Add(new RadListViewItem("Tool window 2", null));
-			t1.List.Items.Add(new RadListViewItem("Tool window 3", null));
-			t1.List.Items.Add(new RadListViewItem("Tool window 4", null));
-			t1.Description.Title = "Tool window 1";
-			t1.Description.Description = "Tool window 1 description";
+			RadDockableSelector preview = new RadDockableSelector();
+			preview.Size = new Size(200, 200);
+			preview.List.Items.Add(new RadListViewItem("Tool window 1", null));
+			preview.List.Items.Add(new RadListViewItem("Tool window 2", null));
+			preview.List.Items.Add(new RadListViewItem("Tool window 3", null));
+			preview.List.Items.Add(new RadListViewItem("Tool window 4", null));
+			preview.Description.Title = "Tool window 1";
+			preview.Description.Description = "Tool window 1 description";
 
-			RadDockableSelector t2 = new RadDockableSelector();
-			t2.Size = new Size(200, 200);			
-			t2.List.Items.Add(new RadListViewItem("Tool window 1", null));
-			t2.Description.Title = "Tool window 1";
-			t2.Description.Description = "Tool window 1 description";
+			RadDockableSelector structure = new RadDockableSelector();
+			structure.Size = new Size(200, 200);			
+			structure.List.Items.Add(new RadListViewItem("Tool window 1", null));
+			structure.Description.Title = "Tool window 1";
+			structure.Description.Description = "Tool window 1 description";
 
-			ControlStyleBuilderInfo cs1 = new ControlStyleBuilderInfo(t1, t2.RootElement);
+			ControlStyleBuilderInfo designed = new ControlStyleBuilderInfo(preview, structure.RootElement);
 			ControlStyleBuilderInfoList list = new ControlStyleBuilderInfoList();
-			list.Add(cs1);
+			list.Add(designed);
 			return list;
 		}
 
