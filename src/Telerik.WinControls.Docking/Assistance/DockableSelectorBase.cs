@@ -56,9 +56,9 @@ namespace Telerik.WinControls.Docking.Assistance
             if ((Int32)e.wParam == WindowsHook.WM_LBUTTONDOWN)
             {
                 WindowsHook.MSLLHOOKSTRUCT hookedMouse = (WindowsHook.MSLLHOOKSTRUCT)Marshal.PtrToStructure(e.lParam, typeof(WindowsHook.MSLLHOOKSTRUCT));
-                Point relativePoint = new Point(hookedMouse.pt.x, hookedMouse.pt.y);
+                Point screenPoint = new Point(hookedMouse.pt.x, hookedMouse.pt.y);
 
-                if (!this.Bounds.Contains(relativePoint))
+                if (!this.Bounds.Contains(screenPoint))
                 {
                     HideSelector(false);
                 }
