@@ -22,7 +22,7 @@ namespace Telerik.WinControls.Docking.Assistance
 			// Required for Windows Form Designer support
 			//
             this.InitializeComponent();
-            this.radDockableSelector1.List.ItemClicked += new Telerik.WinControls.UI.RadListViewEventHandler(radListView1_ItemClicked);
+            this.radDockableSelector1.List.ItemClicked += new Telerik.WinControls.UI.RadListViewEventHandler(List_ItemClicked);
             this.radDockableSelector1.List.ItemSelected += new Telerik.WinControls.UI.RadListViewEventHandler(List_ItemSelected);
 		}
 
@@ -120,7 +120,7 @@ namespace Telerik.WinControls.Docking.Assistance
             }
         }
 
-        private void radListView1_ItemClicked(object sender, Telerik.WinControls.UI.RadListViewItem item)
+        private void List_ItemClicked(object sender, Telerik.WinControls.UI.RadListViewItem item)
 		{
 			HideSelector(true);
 		}
@@ -130,7 +130,7 @@ namespace Telerik.WinControls.Docking.Assistance
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-            this.radDockableSelector1.List.ItemClicked -= new Telerik.WinControls.UI.RadListViewEventHandler(radListView1_ItemClicked);
+            this.radDockableSelector1.List.ItemClicked -= new Telerik.WinControls.UI.RadListViewEventHandler(List_ItemClicked);
             this.radDockableSelector1.List.ItemSelected -= new Telerik.WinControls.UI.RadListViewEventHandler(List_ItemSelected);
 
 			if( disposing )
