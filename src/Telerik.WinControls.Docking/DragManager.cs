@@ -287,8 +287,7 @@ namespace Telerik.WinControls.Docking
 
         public void BeginDrag(Point mousePosition, IDraggable draggedInstance, ILayoutPresenter presenter, bool immediateDrag)
         {
-            IDraggable draggedElement = draggedInstance;
-            if (this.draggedInstance != null && this.draggedInstance != draggedElement)
+            if (this.draggedInstance != null && this.draggedInstance != draggedInstance)
             {
                 this.CancelDrag();
                 return;
@@ -388,8 +387,7 @@ namespace Telerik.WinControls.Docking
         {
             try
             {
-                IDraggable draggedElement = draggedInstance;
-                if (this.draggedInstance != null && this.draggedInstance != draggedElement)
+                if (this.draggedInstance != null && this.draggedInstance != draggedInstance)
                 {
                     this.CancelDrag();
                     return;
@@ -397,8 +395,7 @@ namespace Telerik.WinControls.Docking
 
                 this.draggedInstance = draggedInstance;
 
-                Control control = null;
-                control = draggedInstance as Control;
+                Control control = draggedInstance as Control;
 
                 if (this.dockingHintsType == DockingHintsType.TranslucentGhostRectangle && control != null)
                     InitializeOutlineForm(this.draggedInstanceImage);
@@ -503,9 +500,8 @@ namespace Telerik.WinControls.Docking
                 return false;
 
             int message = msg.Msg;
-            int num = (int)msg.WParam;
-            long num2 = msg.LParam.ToInt64();
-            Keys data2 = (Keys)num;
+            int wParam = (int)msg.WParam;
+            Keys keyData = (Keys)wParam;
 
             if ((message >= NativeMethods.WM_KEYFIRST) && (message <= NativeMethods.WM_KEYLAST))
             {
@@ -516,14 +512,14 @@ namespace Telerik.WinControls.Docking
                 {
                     case NativeMethods.WM_KEYDOWN:
                     case NativeMethods.WM_SYSKEYDOWN:
-                        if (data2 == Keys.ControlKey)
+                        if (keyData == Keys.ControlKey)
                         {
-                            this.ProcessCmdKey(ref message, data2);
+                            this.ProcessCmdKey(ref message, keyData);
                             break;
                         }
-                        if (data2 == Keys.Escape)
+                        if (keyData == Keys.Escape)
                         {
-                            this.ProcessDialogKey(ref message, data2);
+                            this.ProcessDialogKey(ref message, keyData);
                             return false;
                         }
                         break;
@@ -531,8 +527,8 @@ namespace Telerik.WinControls.Docking
                     case NativeMethods.WM_KEYUP:
                     case NativeMethods.WM_SYSKEYUP:
                     case NativeMethods.WM_KEYLAST:
-                        if (data2 == Keys.ControlKey)
-                            this.ProcessCmdKey(ref message, data2);
+                        if (keyData == Keys.ControlKey)
+                            this.ProcessCmdKey(ref message, keyData);
                         break;
 
                     default:
@@ -595,12 +591,12 @@ namespace Telerik.WinControls.Docking
                     }
                     break;
                 case NativeMethods.WM_NCHITTEST:
-                    if (num == 2 && this.Dragging)
+                    if (wParam == 2 && this.Dragging)
                     {
                         CancelDrag();
                         return false;
                     }
-                    else if (num == 0)
+                    else if (wParam == 0)
                     {
                         EndDrag(Control.MousePosition);
                         return false;
